@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Maps server type names to data classes so payloads can be built by name.
+/// </summary>
+public class BubbleDataFactory {
+	
+	public const string USER = "com.torlatec.bubbleTree.model.vo.UserVO";
+	public const string GIFT = "com.torlatec.bubbleTree.model.vo.GiftVO";
+	public const string LEVEL = "com.torlatec.bubbleTree.model.vo.LevelVO";
+	public const string AREA = "com.torlatec.bubbleTree.model.vo.AreaVO";
+	public const string ITEM = "com.torlatec.bubbleTree.model.vo.ItemVO";
+	public const string FRIEND = "com.torlatec.bubbleTree.model.vo.FriendVO";
+	public const string APP_CONFIG = "com.lorvizo.bubbles.AppCofing";
+	public const string GAME_CONFIG = "com.lorvizo.bubbles.GameConfig";
+	public const string STORE_CONFIG = "com.lorvizo.bubbles.StoreConfig";
+	public const string BUBBLES_CONFIG = "com.lorvizo.bubbles.BubblesConfig";
+	
+	private Dictionary<string, Type> _data;
+	
+	/// <summary>
+	/// The table is built lazily on first CreateInstance.
+	/// </summary>
+	private BubbleDataFactory() {
+		_data = new Dictionary<string, Type>();
+		_data.Add(USER, typeof(UserData));
+		_data.Add(LEVEL, typeof(LevelData));
+		_data.Add(AREA, typeof(AreaData));
+		_data.Add(ITEM, typeof(ItemData));
+		_data.Add(GIFT, typeof(GiftData));
+		_data.Add(FRIEND, typeof(FriendData));
+		_data.Add(APP_CONFIG, typeof(AppConfigData));
+		_data.Add(GAME_CONFIG, typeof(GameConfigData));
+		_data.Add(STORE_CONFIG, typeof(StoreConfigData));
+		_data.Add(BUBBLES_CONFIG, typeof(BubblesConfigData));
+
+	}
+	
+	private static BubbleDataFactory _internal = null;
+
+	public static BaseData CreateInstance(string name) {
+		if (_internal == null) {
+			_internal = new BubbleDataFactory();
+		}
+		Type type;
+		if(_internal._data.TryGetValue(name, out type)) {
+			// Types need a public parameterless constructor for Activator; a type that isn't
+			// BaseData gives null.
+			return Activator.CreateInstance(type) as BaseData;
+		}
+		
+		// Unknown type names throw rather than return null.
+		throw new System.Exception("Data type not exist");
+	}
+}

@@ -1,0 +1,162 @@
+using UnityEngine;
+
+namespace BubblesEngine
+{
+    /// <summary>
+    /// A meteor keeps flying through bubbles and pops each one it touches; it stops only on a
+    /// non-bubble collision.
+    /// </summary>
+    [RequireComponent(typeof(Bubble))]
+    public class FlyingMeteorBubble : MonoBehaviour, IFlyingBubble
+    {
+        public static void Fire(BubbleMeteor bubble, Vector2 startPosition, Vector2 startDirection, float moveSpeed, float bubbleRadius, CollisionInfo[] collisionsFromAim)
+        {
+            // The existing component is reused, so firing again does not stack a second mover on
+            // the same bubble.
+            FlyingMeteorBubble flyingMeteorBubble = bubble.GetComponent<FlyingMeteorBubble>();
+            if (flyingMeteorBubble == null)
+            {
+                flyingMeteorBubble = bubble.gameObject.AddComponent<FlyingMeteorBubble>();
+            }
+            flyingMeteorBubble.Fire(startPosition, startDirection, moveSpeed, bubbleRadius, collisionsFromAim);
+        }
+        private void Fire(Vector2 startPosition, Vector2 startDirection, float moveSpeed, float bubbleRadius, CollisionInfo[] collisionsFromAim)
+        {
+            this.levelController = this.bubble.collisionManager.levelController;
+            this.Register();
+            this.transform.parent = this.bubble.collisionManager.transform;
+            this.radius = bubbleRadius;
+            this.speed = moveSpeed;
+            this.velocity = startDirection.normalized * this.speed;
+            if (this.bubble.mainBubbleGraph != null)
+            {
+                Transform transform = this.bubble.mainBubbleGraph.transform;
+                transform.localScale = new Vector3(1f, 1f, 1f);
+            }
+            this.isMoving = true;
+            return;
+        }
+        public float GetRadius()
+        {
+            return this.radius;
+        }
+        private void Awake()
+        {
+            this.bubble = base.GetComponent<Bubble>();
+            return;
+        }
+        private void Update()
+        {
+            if (this.isMoving)
+            {
+                this.MoveStep();
+            }
+            return;
+        }
+        private void OnDestroy()
+        {
+            // Skips unregistering when the manager or controller has already been torn down, such
+            // as during scene unload.
+            if (this.bubble != null && this.bubble.collisionManager != null && this.bubble.collisionManager.levelController != null)
+            {
+                this.Unregister();
+            }
+            return;
+        }
+        private void MoveStep()
+        {
+            Vector3 localPosition = this.transform.localPosition;
+            Vector2 vector = localPosition;
+            // Every pop this frame sits between Begin and End, so the controller can treat them as
+            // one batch.
+            this.levelController.NotifyBubblePopBegin();
+            Vector2 a = this.velocity * Time.deltaTime;
+            CollisionInfo collisionInfo;
+            // Each pass destroys the bubble it hits, so the next check finds the next one on the
+            // same step; the 100 cap stops the loop if a hit bubble is never removed.
+            int num = 100;
+            while (num > 0 && this.bubble.collisionManager.CheckBubbleCollision(vector, this.radius, a, true, out collisionInfo))
+            {
+                if (collisionInfo.type == CollisionType.Bubble)
+                {
+                    Bubble bubble = collisionInfo.bubble;
+                    // Cage bubbles are dropped rather than destroyed.
+                    if (bubble.type == LevelGridLoader.BUBBLE_TYPE_CAGE_BIG || bubble.type == LevelGridLoader.BUBBLE_TYPE_CAGE_SMALL)
+                    {
+                        this.levelController.NotifyBubblePop();
+                        bubble.DropSelf();
+                    }
+                    else
+                    {
+                        this.levelController.NotifyBubblePop();
+                        bubble.DestroyWithSpecial();
+                    }
+                    GamePlaySoundController.Instance.PlayPopSound();
+                }
+                else
+                {
+                    this.levelController.RequestTestAndDropBubbles();
+                    this.levelController.NotifyFlyingEndsJurney();
+                    this.isMoving = false;
+                    // The step is cut short at the contact point before the explosion, so the
+                    // final position is the wall, ceiling or floor hit.
+                    a = collisionInfo.point - vector;
+                    this.FireExplosionAnimation();
+                    break;
+                }
+                num--;
+                if (num <= 0)
+                {
+                    Debug.LogError("Problem with destroying some bubbles on level.");
+                    break;
+                }
+            }
+            this.levelController.NotifyBubblePopEnd();
+            Vector2 vector2 = vector + a;
+            Transform transform = this.transform;
+            // Keeps the existing z, unlike FlyingBubble, which forces BUBBLE_Z_FOR_FLYING.
+            transform.localPosition = new Vector3(vector2.x, vector2.y, localPosition.z);
+            return;
+        }
+        private void FireExplosionAnimation()
+        {
+            this.Unregister();
+            this.bubble.DestroyBubble();
+            return;
+        }
+        private void Register()
+        {
+            if (!this.registerd)
+            {
+                this.registerd = true;
+                this.bubble.collisionManager.levelController.RegisterFlyingBubble(this);
+                this.bubble.collisionManager.levelController.RegisterWatchedBubble(this.transform);
+            }
+            return;
+        }
+        private void Unregister()
+        {
+            if (this.registerd)
+            {
+                this.registerd = false;
+                this.bubble.collisionManager.levelController.UnregisterFlyingBubble(this);
+                this.bubble.collisionManager.levelController.UnregisterWatchedBubble(this.transform);
+            }
+            return;
+        }
+        GameObject IFlyingBubble.gameObject
+        {
+            get
+            {
+                return base.gameObject;
+            }
+        }
+        private Bubble bubble;
+        private LevelControl levelController;
+        private Vector2 velocity;
+        private float speed;
+        private float radius;
+        private bool isMoving;
+        private bool registerd;
+    }
+}

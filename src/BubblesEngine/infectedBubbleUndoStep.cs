@@ -1,0 +1,31 @@
+using UnityEngine;
+
+namespace BubblesEngine
+{
+    /// <summary>
+    /// Restores an infected bubble with its counter and the grid coordinates it tracks.
+    /// </summary>
+    public class InfectedBubbleUndoStep : BubbleUndoStep
+    {
+        public InfectedBubbleUndoStep(BubbleInfected bubble) : base(bubble)
+        {
+            bubble.GetInternalState(out this.counter, out disaremd, out this.gridCoords);
+        }
+        public override void Execute()
+        {
+            base.Execute();
+            BubbleInfected bubbleInfected = this.newBubble as BubbleInfected;
+            if (bubbleInfected != null)
+            {
+                bubbleInfected.SetInternalState(this.counter, this.disaremd, this.gridCoords);
+            }
+            else
+            {
+                Debug.LogError("Internal error.");
+            }
+        }
+        private GridCoord[] gridCoords;
+        private int counter;
+        private bool disaremd;
+    }
+}

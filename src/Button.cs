@@ -1,0 +1,59 @@
+using System;
+using UnityEngine;
+
+[RequireComponent(typeof(BoxCollider))]
+public class Button : MonoBehaviour
+{
+	public Action<GameObject> onTapBegin;
+	public Action<GameObject> onTapEnd;
+	public Action<GameObject> onTapCancel;
+	
+	public AudioSource soundOnClick = null;
+
+	private void Awake()
+	{
+		onTapBegin += begin;
+		onTapEnd += end;
+		onTapCancel += cancel;
+	}
+
+	private void OnDestroy()
+	{
+		onTapBegin = null;
+		onTapEnd = null;
+		onTapCancel = null;
+	}
+
+    public void onTouchBegan()
+    {
+    	onTapBegin(gameObject);
+    }
+
+	public void onTouchEnded(bool buttonHit)
+    {
+		if(buttonHit) {
+			if(soundOnClick != null && !soundOnClick.isPlaying) {
+				soundOnClick.Play();
+			}
+			onTapEnd(gameObject);
+		} else {
+			onTapCancel(gameObject);
+		}
+    }
+
+	protected virtual void begin(GameObject button)
+	{
+
+	}
+
+	protected virtual void end(GameObject button)
+	{
+
+	}
+
+	protected virtual void cancel(GameObject button)
+	{
+
+	}
+	
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Shows one end-of-level message together with the shared fade plane.
+/// </summary>
+public class GamePlayEndMessageController : MonoBehaviour 
+{
+	public GameObject fadePlane;
+	public GameObject noBubblesObject;
+	public GameObject disasterObject;
+	public GameObject noStarsObject;
+	
+	public void ShowNoBubllesMessage()
+	{
+		noBubblesObject.SetActive(true);
+		fadePlane.SetActive(true);
+	}
+	
+	public void ShowDisasterMessage()
+	{
+		disasterObject.SetActive(true);
+		fadePlane.SetActive(true);		
+	}
+	
+	public void ShowNoStarsMessage()
+	{
+		noStarsObject.SetActive(true);
+		fadePlane.SetActive(true);		
+	}
+}

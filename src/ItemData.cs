@@ -1,0 +1,35 @@
+using Amf;
+
+public class ItemData: BaseData
+{
+    public int id;
+    public string name;
+    public string description;
+    public int price;
+    public int level;
+    public int quantity;
+
+    public ItemData()
+    {
+    }
+    
+    protected override void fillData(Amf3Object data)
+    {
+        id = (int)data["id"];
+        name = (string)data["name"];
+        description = (string)data["description"];
+        price = (int)data["price"];
+        level = (int)data["level"];
+        // quantity is optional and becomes 0 when it is absent. The other keys are required and
+        // throw if missing.
+        if (data["quantity"] == null)
+        {
+            quantity = 0;
+        }
+        else
+        {
+            quantity = (int)data["quantity"];
+        }
+
+    }
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+/// <summary>
+/// Draws the dotted path between level nodes.
+/// </summary>
+public class MapLevelsPath : MonoBehaviour {
+	public GameObject pathElement;
+	public string assetRoot = "Graphics";
+	public string assetPath = "Map";
+	public string assetName = "dot";
+	public float spaceThreshold = 0.06f;
+
+	private int _maxLevel = 0;
+
+	private void Awake() {
+		if (pathElement == null) {
+			throw new UnityException("Element path needed");
+		}
+		var pathTextureSize = Resources.Load(assetRoot + "/" + DeviceSupportInfo.GraphicPrefix + "/" + assetPath + "/" + assetName, typeof(Texture2D)) as Texture2D;
+		_maxLevel = 1;
+	}
+
+	private System.Collections.IEnumerator animateDots(Vector3 startPosition, Vector3 endPosition, float time) {
+		Vector3 difference = endPosition - startPosition;
+		// One dot per spaceThreshold of distance, rounded up: a length of 0.3 gives 5 dots, each
+		// placed at i/5 and spaced time/5 seconds apart.
+		var dotNumber = Mathf.CeilToInt(difference.magnitude / spaceThreshold);
+		for (int i = 0; i < dotNumber; ++i) {
+			var nextDot = Instantiate(pathElement) as GameObject;
+			nextDot.transform.parent = gameObject.transform;
+			// i stops at dotNumber-1, so no dot lands exactly on endPosition.
+			nextDot.transform.localPosition = Vector3.Lerp(startPosition, endPosition, 1f / dotNumber * i);
+			yield return new WaitForSeconds(time / dotNumber);
+		}
+	}
+
+	private void showLevel() {
+		gameObject.transform.FindChild ("Level " + _maxLevel).gameObject.SetActive (true);
+	}
+
+	private void addDots(Vector3 startPosition, Vector3 endPosition) {
+			}
+
+	public void ClearPath() {
+	}
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+
+/// <summary>
+/// Requirement - gameObject need to have non-null scale. 
+/// Scale need to be equal width and height of the object.
+/// </summary>
+
+[ExecuteInEditMode]
+public class OrthoAlignment : MonoBehaviour
+{
+    public vAligment verticalAlignment = vAligment.Middle;
+    public hAligment horizontalAlignment = hAligment.Middle;
+
+    public float screenHeightProportion = 0.5f;
+    public float screenWidthProportion = 0.5f;
+
+    private Camera _currentCamera;
+    private Vector2 _currentPosition;
+    private float _globalZ;
+
+    private float _scaleX;
+    private float _scaleY;
+    
+    private void Awake()
+    {
+		_currentCamera = Camera.main;
+		_globalZ = gameObject.transform.position.z;
+
+        if (!_currentCamera.isOrthoGraphic)
+        {
+            throw new UnityException("Camera need to be ortho");
+        }
+				
+		// Getting size of object
+		if(gameObject.renderer) {
+			_scaleX = gameObject.renderer.bounds.extents.x;
+			_scaleY = gameObject.renderer.bounds.extents.y;
+		} else if(gameObject.collider) {
+			_scaleX = gameObject.collider.bounds.extents.x;
+			_scaleY = gameObject.collider.bounds.extents.y;
+		} else {
+        	_scaleX = gameObject.transform.lossyScale.x / 2;
+       		_scaleY = gameObject.transform.lossyScale.y / 2;
+		}
+        
+        Refresh();
+    }
+
+    public void Refresh()
+    {
+        _currentPosition = _currentCamera.ScreenToWorldPoint(new Vector2(Screen.width * screenWidthProportion, Screen.height * screenHeightProportion));
+        gameObject.transform.position = new Vector3(_currentPosition.x + ((int)horizontalAlignment) * _scaleX, _currentPosition.y + ((int)verticalAlignment) * _scaleY, _globalZ);
+    }
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+using Amf;
+
+public class PreLevelPowerupsRemote : BaseBehaviour, ITask
+{
+	private RemoteManager 	_remoteManager;
+	
+	[HideInInspector]
+	public Amf3Array powerupToSend;
+	[HideInInspector]
+	public int cost;
+	
+	public event OnTaskDelegate complete;
+	public event OnTaskDelegate fail;
+	
+	protected override void Init()
+	{
+		_remoteManager = _mainObject.GetComponent<RemoteManager>();
+	}
+	
+	protected override void Clean()
+	{
+		_remoteManager = null;
+	}
+	
+	public void Execute()
+	{
+		Amf3Array body = new Amf3Array();
+		body.DenseArray.Add(powerupToSend);
+		body.DenseArray.Add(cost);
+			
+		AMFRequest request = new AMFRequest("StoreService", "purchaseItems", body);
+		request.successHandler += onRemoteSuccess;
+		request.failHandler += onRemoteFail;
+		
+		_remoteManager.Call(request);
+	}
+	
+	
+	
+	private void onRemoteSuccess(object data)
+	{
+		Destroy(this);
+	}
+	
+	private void onRemoteFail(object data)
+	{
+		Destroy(this);
+	}
+}

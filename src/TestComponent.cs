@@ -1,0 +1,53 @@
+using BubblesEngine;
+
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class TestComponent : MonoBehaviour
+{
+    private float angle;
+    /// <summary>
+    /// Debug drawing: an arrow toward this object's angle from the origin, the cell at (0,0) in
+    /// red, the neighbour cell chosen for the direction in green, and six blue rays 60° apart,
+    /// offset by 30°.
+    /// </summary>
+    private void OnDrawGizmos()
+    {
+        this.CheckBubble();
+        Vector3 localPosition = base.transform.localPosition;
+        // The constants turn radians to degrees and back; Repeat maps negative angles into [0,
+        // 360).
+        this.angle = Mathf.Atan2(localPosition.y, localPosition.x) * 57.29578f;
+        float num = Mathf.Repeat(this.angle, 360f) * 0.0174532924f;
+        float d = 4f;
+        GizmosExtension.DrawArrow(Vector3.zero, new Vector3(Mathf.Cos(num), Mathf.Sin(num), 0f) * d, 0.1f);
+        Vector2 position;
+        Bubble.GetWorldPosition(this.bubble.line, this.bubble.column, out position);
+        Gizmos.color = Color.red;
+        Gizmos.DrawSphere(position, 0.25f);
+        this.bubble.GetNeighbourWorldPositionWithVector(base.transform.localPosition, out position);
+        Gizmos.color = Color.green;
+        Gizmos.DrawSphere(position, 0.25f);
+        Gizmos.color = Color.blue;
+        float num2 = 1.04719758f;
+        float num3 = 0.5235988f;
+        for (int i = 0; i < 6; i++)
+        {
+            Gizmos.DrawLine(Vector3.zero, new Vector3(Mathf.Cos((float)i * num2 + num3), Mathf.Sin((float)i * num2 + num3)));
+        }
+        return;
+    }
+    private void CheckBubble()
+    {
+        if (this.bubble == null)
+        {
+            // A Bubble made with new has no GameObject; it is used only for its grid fields and
+            // position math.
+            this.bubble = new Bubble();
+            this.bubble.line = 0;
+            this.bubble.column = 0;
+        }
+        return;
+    }
+    private Bubble bubble;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class VersionInfoStorage : ScriptableObject
+{
+	[HideInInspector]
+	public string bundleVersionString;
+	public bool displayInRelease;
+}
