@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Motion;
 
 /// <summary>
 /// Confirms leaving the current level. Resume and close only hide this popup.

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Motion;
 
 using Prime31;
 

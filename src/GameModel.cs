@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using com.facebook.MiniJSON;
-using TP;
 using UnityEngine;
 /// <summary>
 /// Central game state. The item, gift and language lists are injected through write-only setters,

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Motion;
 
 /// <summary>
 /// Settings shown during play: an exit button that asks for confirmation and a control sensitivity
