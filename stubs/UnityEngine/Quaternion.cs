@@ -68,7 +68,7 @@ namespace UnityEngine
         static float Wrap(double radians)
         {
             double d = radians * (180.0 / Math.PI) % 360.0;
-            if (d < 0) d += 360.0;
+            if (d <= 0) d += 360.0; // also turns -0 into 0 below
             float f = (float)d;
             return f >= 360f ? 0f : f;
         }

@@ -1,0 +1,17 @@
+// Stand-in for TPMeshTexture / TPMeshTextureEx of the TexturePacker mesh-sprite toolkit: holds the atlas and texture
+// (frame) name; nothing is drawn here, so UpdateView only records the texture as the one shown.
+using UnityEngine;
+
+public class TPMeshTexture : MonoBehaviour
+{
+    public string atlas;        // atlas resource path, e.g. "ch01_t01/.../atl_s_1"
+    public string texture;      // frame name in the atlas, e.g. "Powerup_1.png"
+    public string shownTexture; // the texture the last UpdateView put on the mesh
+
+    public void UpdateView()
+    {
+        shownTexture = texture;
+    }
+}
+
+public class TPMeshTextureEx : TPMeshTexture { }
