@@ -9,12 +9,6 @@ public static class Easing
             return k * k * k * k;
         }
 
-        public static float easeOut(float k)
-        {
-            k -= 1f;
-            return 1f - k * k * k * k;
-        }
-
         public static float easeInOut(float k)
         {
             k *= 2f;

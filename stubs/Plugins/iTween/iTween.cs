@@ -9,7 +9,7 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-    public enum EaseType { linear, easeInQuad, easeOutQuad, easeInCubic, easeOutCubic, easeInQuint, easeOutQuint, easeOutExpo }
+    public enum EaseType { linear, easeInCubic, easeOutQuint, easeOutExpo } // easeOutExpo is iTween's default
 
     enum Kind { Move, Fade }
 
@@ -109,8 +109,6 @@ public class iTween : MonoBehaviour
             points.Add(start + (isLocal ? transform.localRotation : transform.rotation) * amount);
         }
         else if (args["path"] is Vector3[]) points.AddRange((Vector3[])args["path"]);
-        else if (args["path"] is Transform[]) foreach (Transform t in (Transform[])args["path"]) points.Add(isLocal ? t.localPosition : t.position);
-        else if (args["position"] is Transform) points.Add(isLocal ? ((Transform)args["position"]).localPosition : ((Transform)args["position"]).position);
         else points.Add(Axes(args["position"] is Vector3 ? (Vector3)args["position"] : start));
     }
 
@@ -183,11 +181,7 @@ public class iTween : MonoBehaviour
     {
         switch (type)
         {
-            case EaseType.easeInQuad: return t * t;
-            case EaseType.easeOutQuad: return -t * (t - 2f);
             case EaseType.easeInCubic: return t * t * t;
-            case EaseType.easeOutCubic: t -= 1f; return t * t * t + 1f;
-            case EaseType.easeInQuint: return t * t * t * t * t;
             case EaseType.easeOutQuint: t -= 1f; return t * t * t * t * t + 1f;
             case EaseType.easeOutExpo: return t >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);
             default: return t;
