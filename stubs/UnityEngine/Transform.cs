@@ -15,7 +15,7 @@ namespace UnityEngine
         internal Transform() { }
 
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
-        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
+        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value.normalized; } }
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
         public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value.x, value.y, value.z); } }
 
@@ -39,7 +39,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return parentT == null ? _localRotation : parentT.rotation * _localRotation; }
-            set { _localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
+            set { _localRotation = parentT == null ? value.normalized : Quaternion.Inverse(parentT.rotation) * value.normalized; }
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
