@@ -49,6 +49,8 @@ public class ApplicationManager : MonoBehaviour
 		return null;
 	}
 
+	public virtual BaseModel GetModel(string name) { return null; }
+
 	public void Clear()
 	{
 		_controllers.Clear();

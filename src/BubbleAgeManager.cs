@@ -101,7 +101,7 @@ public class BubbleAgeManager : ApplicationManager {
   /// <summary>
   /// Returns null for an unknown name rather than throwing.
   /// </summary>
-  public BaseModel GetModel(string name) {
+  public override BaseModel GetModel(string name) {
     BaseModel model = null;
     if (_models.TryGetValue(name, out model))
       return model;

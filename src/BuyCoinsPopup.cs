@@ -45,8 +45,9 @@ public class BuyCoinsPopup : BuyPopup
 	protected override void buy( GameObject button )
 	{
 		_loader.Show();
-        // The indexer throws when the selected offer has no store product.
-        GoogleSkuInfo product = _configModel.mobileProducts[ "com.norsalin.bubbleland.coins" + _currentOfferId ];
+        // No store product for the offer (billing not ready) gives null: ManagePayments then fails the purchase.
+        GoogleSkuInfo product = null;
+        _configModel.mobileProducts.TryGetValue( "com.norsalin.bubbleland.coins" + _currentOfferId, out product );
 		
 		ManagePayments managePayments = gameObject.AddComponent<ManagePayments>();
 		managePayments.boughtComplete += transactionComplete;

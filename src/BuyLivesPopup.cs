@@ -86,7 +86,8 @@ public class BuyLivesPopup : BuyPopup
 	{
 		_loader.Show();
 		
-        GoogleSkuInfo product = _configModel.mobileProducts[ "com.norsalin.bubbleland.life" + _currentOfferId ];
+        GoogleSkuInfo product = null;
+        _configModel.mobileProducts.TryGetValue( "com.norsalin.bubbleland.life" + _currentOfferId, out product );
 		ManagePayments managePayments = gameObject.AddComponent<ManagePayments>();
 		managePayments.boughtComplete += transactionComplete;
 		managePayments.boughtFail += transactionFail;

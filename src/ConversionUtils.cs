@@ -148,7 +148,7 @@ public class ConversionUtils : MonoBehaviour
 		int index = baseText.IndexOf(SPECIAL_NEW_LINE_STRING);
 		while(index != -1)
 		{
-			baseText = baseText.Remove(index, ConversionUtils.SPECIAL_TEXT_STRING.Length);
+			baseText = baseText.Remove(index, SPECIAL_NEW_LINE_STRING.Length);
 			baseText = baseText.Insert(index, "\n ");
 			index = baseText.IndexOf(SPECIAL_NEW_LINE_STRING);
 		}

@@ -83,7 +83,7 @@ public class GameSettingsPopup : SettingsPopup
 
 		UpdateSensitivityButton();
 
-		SensitivityEvent sensitivityEvent = new SensitivityEvent((SensitivityVariants)Sensitivity);
+		SensitivityEvent sensitivityEvent = new SensitivityEvent(Sensitivity);
 
 		Singleton<EventManager>.Instance.DispatchEvent (sensitivityEvent);
 	}

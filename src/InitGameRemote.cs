@@ -18,7 +18,7 @@ public class InitGameRemote : BaseBehaviour, ITask
 	
     protected override void Init()
     {
-        _remoteManager = _mainController.GetController(BubbleControllerType.REMOTE) as RemoteManager;
+        _remoteManager = _mainController.GetController(BubbleConsts.REMOTE_MANAGER) as RemoteManager;
         _configModel = ((BubbleAgeManager)_mainController).GetModel("Config") as ConfigModel;
         _userModel = ((BubbleAgeManager)_mainController).GetModel("User") as UserModel;
         _gameModel = ((BubbleAgeManager)_mainController).GetModel("Game") as GameModel;

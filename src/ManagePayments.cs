@@ -132,6 +132,8 @@ public class ManagePayments : BaseBehaviour
 
     public void BuyProduct(GoogleSkuInfo productInfo)
 	{
+		// No store product (billing not ready): the purchase fails at once.
+		if(productInfo == null) { boughtFail("No product to buy."); return; }
 		if(CheckPayments.purchasedItems != null)
 		{
 			foreach (GooglePurchase purchase in CheckPayments.purchasedItems)

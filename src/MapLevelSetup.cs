@@ -51,10 +51,11 @@ public class MapLevelSetup : BaseBehaviour {
 	}
 
 	/// <summary>
-	/// With no paid or free lives left, the buy-lives popup opens instead of the level.
+	/// With no whole paid life (as the HUD shows it) and no free lives left, the buy-lives popup
+	/// opens instead of the level.
 	/// </summary>
 	private void showPreLevel(GameObject button) {
-		if (_gameModel.lives > 0 || _gameModel.freeLives > 0) {
+		if ((int)_gameModel.lives > 0 || _gameModel.freeLives > 0) {
 			GameObject popup= _popupManager.CreatePopup("PreLevel_popup");
 			(popup.AddComponent ("PopupData") as PopupData).data =level;
 			_popupManager.ShowPopup(popup);

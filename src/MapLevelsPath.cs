@@ -38,9 +38,56 @@ public class MapLevelsPath : MonoBehaviour {
 		gameObject.transform.FindChild ("Level " + _maxLevel).gameObject.SetActive (true);
 	}
 
-	private void addDots(Vector3 startPosition, Vector3 endPosition) {
+	/// <summary>
+	/// Dots at once along the path from node "Level fromLevel" to node "Level toLevel".
+	/// </summary>
+	public void ShowPath(int fromLevel, int toLevel) {
+		ClearPath();
+		for (int level = fromLevel; level < toLevel; ++level) {
+			Transform start = gameObject.transform.FindChild("Level " + level);
+			Transform end = gameObject.transform.FindChild("Level " + (level + 1));
+			if (start && end) {
+				addDots(start.localPosition, end.localPosition);
 			}
+		}
+		_maxLevel = toLevel;
+	}
 
+	/// <summary>
+	/// Draws the dots from the previous node to "Level level" over time seconds, then shows it.
+	/// </summary>
+	public void UnlockPath(int level, float time) {
+		_maxLevel = level;
+		StartCoroutine(unlockPath(level, time));
+	}
+
+	private System.Collections.IEnumerator unlockPath(int level, float time) {
+		Transform start = gameObject.transform.FindChild("Level " + (level - 1));
+		Transform end = gameObject.transform.FindChild("Level " + level);
+		if (start && end) {
+			yield return StartCoroutine(animateDots(start.localPosition, end.localPosition, time));
+		}
+		showLevel();
+	}
+
+	private void addDots(Vector3 startPosition, Vector3 endPosition) {
+		var dotNumber = Mathf.CeilToInt((endPosition - startPosition).magnitude / spaceThreshold);
+		for (int i = 0; i < dotNumber; ++i) {
+			var dot = Instantiate(pathElement) as GameObject;
+			dot.transform.parent = gameObject.transform;
+			dot.transform.localPosition = Vector3.Lerp(startPosition, endPosition, 1f / dotNumber * i);
+		}
+	}
+
+	/// <summary>
+	/// Stops a running unlock animation and removes every dot (the copies of pathElement).
+	/// </summary>
 	public void ClearPath() {
+		StopAllCoroutines();
+		foreach (Transform child in gameObject.transform) {
+			if (child.name == pathElement.name + "(Clone)") {
+				Destroy(child.gameObject);
+			}
+		}
 	}
 }

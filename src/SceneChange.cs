@@ -32,7 +32,7 @@ public class SceneChange : BaseBehaviour, ITask{
 			_transition = _mainObject.AddComponent<SceneFadeTranstion>();
 			_sceneManager.ChangeSceneAdditively(newScene, _transition);
 		}else{
-			_transition = _mainObject.AddComponent<FadeTransition>();
+			_transition = _mainObject.AddComponent<SceneFadeTranstion>();
 			_sceneManager.ChangeScene(newScene , _transition);
 		}
 		_transition.finishOutHandler += clearTransition;

@@ -12,7 +12,7 @@ public class SettingsPopup : BaseBehaviour {
 	public TextMesh feedbackText;	
 	protected PopupManager _popupManager;	
 	protected GameModel _gameModel;
-	protected BubbleLand.UserModel _userModel;	
+	protected UserModel _userModel;	
 	protected SoundKeeper _soundKeeper;	
 	protected PersistentData _deviceData;
 	protected bool _soundsStatus;
@@ -27,7 +27,7 @@ public class SettingsPopup : BaseBehaviour {
 		_popupManager = _mainObject.GetComponent<PopupManager>();
 		
 		_gameModel = ((BubbleAgeManager)_mainController).GetModel("Game") as GameModel;
-		_userModel = ((BubbleAgeManager)_mainController).GetModel("User") as BubbleLand.UserModel;
+		_userModel = ((BubbleAgeManager)_mainController).GetModel("User") as UserModel;
 		_soundKeeper = _mainObject.GetComponent<SoundKeeper>();
 		_deviceData = _mainObject.GetComponent<PersistentData>();
 		// True means the sound is on, even though the property is named Mute.

@@ -159,8 +159,8 @@ public class StarsControler : MonoBehaviour {
         }
         else
         {
-            // Above star_3 the bar is no longer updated here, but the third star lights along with
-            // the second.
+            // Above star_3 the bar is full, and the third star lights along with the second.
+            setProgressBar(actualScore, 2);
             if (!activeStars[2])
             {
                 GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");

@@ -39,7 +39,7 @@ public class UnlockAreaPopup : ABasePopup {
 	
 	#endregion
 	
-	private BubbleLand.UserModel _userModel;
+	private UserModel _userModel;
 	private ConfigModel _configModel;
 	
 	private AreaData _actualArea;
@@ -60,7 +60,7 @@ public class UnlockAreaPopup : ABasePopup {
 		_areaRemote = this.GetComponent<BuyAreaRemote>();
 		_purchaseRemote = this.GetComponent<PurchaseValueRemote>();
 		
-		_userModel = ((BubbleAgeManager)_mainController).GetModel("User") as BubbleLand.UserModel;
+		_userModel = ((BubbleAgeManager)_mainController).GetModel("User") as UserModel;
 		
 		_gameModel = ((BubbleAgeManager)_mainController).GetModel("Game") as GameModel;
 		_configModel = ((BubbleAgeManager)_mainController).GetModel("Config") as ConfigModel;

@@ -252,12 +252,13 @@ namespace BubblesEngine
 				return neighbourIndex;
 			
 			// If the direct slot is out of the grid, try the two adjacent indices and prefer the
-			// one whose angle is nearer; the other is returned even if it is also invalid.
+			// one whose sector centre (start + 30) is nearer; the other is returned even if it is
+			// also invalid.
 			int neighbourIndex1 = (neighbourIndex + 1) % NEIGHBOURS_COUNT;
 			int neighbourIndex2 = (neighbourIndex + NEIGHBOURS_COUNT - 1) % NEIGHBOURS_COUNT;
 			
-			float angleDiff1 = Mathf.Repeat(GetAngleForNeighbour(neighbourIndex1) - angle + 360, 360);
-			float angleDiff2 = Mathf.Repeat(GetAngleForNeighbour(neighbourIndex2) - angle + 360, 360);
+			float angleDiff1 = Mathf.Repeat(GetAngleForNeighbour(neighbourIndex1) + 30 - angle + 360, 360);
+			float angleDiff2 = Mathf.Repeat(GetAngleForNeighbour(neighbourIndex2) + 30 - angle + 360, 360);
 			
 			// Fold differences into 0..180 so both sides compare as absolute angular distance.
 			if (angleDiff1 > 180)

@@ -103,7 +103,7 @@ namespace BubblesEngine
 
                     // Searches clockwise from the slot after the current one for the next occupied
                     // slot, wrapping with modulo, and stops when it comes back to the start.
-                    while (lastNeighbour != ++nextNeighbour)
+                    while (lastNeighbour != (nextNeighbour = (nextNeighbour + 1) % Bubble.NEIGHBOURS_COUNT))
                     {
                         nextNeighbour = nextNeighbour % Bubble.NEIGHBOURS_COUNT;
                         if (GetNeighbour(nextNeighbour) != null)
@@ -239,7 +239,7 @@ namespace BubblesEngine
 
             // On start the snail faces the first occupied slot from its initial direction; if all
             // slots are empty it ends where it began.
-            while (GetNeighbour(nextNeighbour) == null && lastNeighbour != ++nextNeighbour)
+            while (GetNeighbour(nextNeighbour) == null && lastNeighbour != (nextNeighbour = (nextNeighbour + 1) % Bubble.NEIGHBOURS_COUNT))
             {
                 nextNeighbour = nextNeighbour % Bubble.NEIGHBOURS_COUNT;
             }

@@ -4,9 +4,10 @@ using UnityHelpers;
 
 namespace BubblesEngine
 {
+    public delegate void SimpleDelegate();
+
     public class IceAnimationController : MonoBehaviour
     {
-        public delegate void SimpleDelegate();
         /// <summary>
         /// The sprite frame is reset and pushed at once so the first frame shows without waiting
         /// for Update. Other states are hidden first so only one ice visual is ever shown.

@@ -173,7 +173,7 @@ namespace BubblesServer
         {
             var o = new Amf3Object();
             o["code"] = code;
-            o["description"] = description;
+            o["message"] = description; // what RemoteManager reads from an onStatus body
             return o;
         }
 

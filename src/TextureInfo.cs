@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// One frame of a TexturePacker atlas as AtlasManager keeps it: position and size divided by the
+/// atlas width.
+/// </summary>
+public class TextureInfo
+{
+    public string atlasName;
+    public Vector2 position;
+    public Vector2 size;
+    public bool rotated;
+    public bool trimmed;
+}
