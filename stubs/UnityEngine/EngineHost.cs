@@ -397,7 +397,7 @@ namespace UnityEngine
             var root = CloneTree(srcGo, null, map);
             root.name = srcGo.name + "(Clone)";
             root.tr.localPosition = place ? position : srcGo.tr.position;
-            root.tr.localRotation = place ? rotation.normalized : srcGo.tr.rotation;  // Unity normalizes the given rotation
+            root.tr.localRotation = place ? rotation : srcGo.tr.rotation;
             foreach (var pair in new List<KeyValuePair<object, object>>(map))
                 if (pair.Value is MonoBehaviour) CopyFields(pair.Key, pair.Value, typeof(MonoBehaviour), map);
             foreach (var value in map.Values)
