@@ -1161,11 +1161,12 @@ public class LevelControl : MonoBehaviour {
 
 		int playerScore = this._userData.playerScore;
 		int playerBubblesLeft = this._userData.playerBubbles;
+		int popCounterValue = this._popCounterValue;
 
 		Bubble[] fallingBubblesToPreserve = this.fallingBubbles.ToArray();
 		Bubble[] spawningBubblesToPreserve = this.spawningBubbles.ToArray();
 
-		// The undo closure restores the score and bubbles left from the snapshot. It destroys
+		// The undo closure restores the score, bubbles left and combo from the snapshot. It destroys
 		// flying bubbles and any falling or spawning bubbles that did not exist when the snapshot
 		// was taken, compared by GameObject.
 		this.undoManager.AddStep(new SimpleUndoStep(delegate() {
@@ -1222,6 +1223,7 @@ public class LevelControl : MonoBehaviour {
 
 			this._userData.SetPlayerScore(playerScore);
 			this._userData.SetPlayerBubbles(playerBubblesLeft);
+			this._popCounterValue = popCounterValue;
 
 			// After undo, the view snaps to the bottom target without animating.
 			this.ScrollInstantlyToDown();

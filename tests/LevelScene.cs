@@ -1,6 +1,6 @@
 // Test helper: the level scene ("Game") as the level code finds it - objects named as it looks them
-// up and the inspector wiring of gameplay.txt 2.3 - on top of Scene.Main(). Everything is built
-// inactive and then woken in scene order; prefabs sit under an inactive holder.
+// up and the inspector fields it reads - on top of Scene.Main(). Everything is built inactive and
+// then woken in scene order; prefabs sit under an inactive holder.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -18,7 +18,7 @@ public class LevelScene
 	public StarsControler stars;
 	public UserModel user;
 	public GameModel game;
-	public Bubble[] colours = new Bubble[6];
+	readonly Bubble[] colours = new Bubble[6];
 	readonly List<GameObject> roots = new List<GameObject>();
 
 	// The view spans local y 0 (ceiling) to -8 (floor) of the layout's parent, at the world origin.
@@ -190,7 +190,8 @@ public class LevelScene
 		// The "need more bubbles" panel: its controller hides its parent when it wakes, after
 		// GamePlayUserData has found it.
 		data.buyExtraBubbles = Child(components, "NeedMoreBubbles");
-		NeedMoreBubblesTransparentControllerAdd(Child(data.buyExtraBubbles, "panel"));
+		GameObject panel = Child(data.buyExtraBubbles, "panel");
+		panel.AddComponent<BubbleLand.NeedMoreBubblesTransparentController>().buttonCollider = panel.AddComponent<BoxCollider>();
 		GameObject labels = Child(components, "labels");
 		data.levelInfo = labels.AddComponent<TextMesh>();
 		data.boostersLabel = labels.AddComponent<TextMesh>();
@@ -214,11 +215,6 @@ public class LevelScene
 		for (int i = 0; i < 3; i++) stars.stars[i] = Child(starsRoot, "star" + i, typeof(TPHelper)).GetComponent<TPHelper>();
 		stars.starEffect = Child(prefabs, "starEffect");
 		stars.progress = Child(starsRoot, "progress");
-	}
-
-	static void NeedMoreBubblesTransparentControllerAdd(GameObject panel)
-	{
-		panel.AddComponent<BubbleLand.NeedMoreBubblesTransparentController>().buttonCollider = panel.AddComponent<BoxCollider>();
 	}
 
 	// A popup prefab for the main object's PopupManager: an inactive template at x 40 whose

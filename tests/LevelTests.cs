@@ -1,9 +1,8 @@
-using System.Collections.Generic;
 using BubblesEngine;
 using UnityEngine;
 using Xunit;
 
-// The level scene's jobs (gameplay.txt G01-G10, G24, G25, G31-G34), driven as a player would.
+// The level scene's jobs, from loading the grid to winning or leaving, driven as a player would.
 public class LevelTests {
 
 	// Four colour pairs twice along the ceiling, a small cage (the win condition) at the end.
@@ -25,27 +24,6 @@ public class LevelTests {
 		Assert.Equal(new[] { 2, 1, 3 }, s.loader.GetMostPopuparColors());
 		Assert.Contains(s.At(1, 3).type, new[] { 1, 2, 3 });
 		Assert.Equal(1, s.loader.GetCagesCount());
-		Assert.Null(EngineHost.LastException);
-	}
-
-	[Fact]
-	public void TheShotEndGivesTheObstaclesTheirTurn()
-	{
-		// A snail right of each pair; the one whose pair pops is left alone on the ceiling.
-		LevelScene s = LevelScene.Load("- - - - 1 1 20 - 2 2 20 - 3 3 20 - 4 4 20 - 33,");
-		LevelScene.Frames(2);
-		int lone = 4 * s.ActualType + 2;
-
-		s.ShootAtPair();
-
-		Assert.Null(s.At(0, lone - 1));
-		for (int c = 6; c <= 18; c += 4) {
-			int counter, next;
-			((BubbleSnail)s.At(0, c)).GetInternalState(out counter, out next);
-			Assert.Equal(0, counter);
-			Assert.Equal(Bubble.NEIGHBOUR_INDEX_LEFT, next);
-		}
-		Assert.Equal(1, s.level.getPopCount());
 		Assert.Null(EngineHost.LastException);
 	}
 
@@ -211,6 +189,28 @@ public class LevelTests {
 	}
 
 	[Fact]
+	public void TheShotEndGivesTheObstaclesTheirTurn()
+	{
+		// A snail right of each pair; the one whose pair pops is left alone on the ceiling. Each
+		// snail takes its turn at the shot end (the lone one finds no neighbour to turn to).
+		LevelScene s = LevelScene.Load("- - - - 1 1 20 - 2 2 20 - 3 3 20 - 4 4 20 - 33,");
+		LevelScene.Frames(2);
+		int lone = 4 * s.ActualType + 2;
+
+		s.ShootAtPair();
+
+		Assert.Null(s.At(0, lone - 1));
+		for (int c = 6; c <= 18; c += 4) {
+			int counter, next;
+			((BubbleSnail)s.At(0, c)).GetInternalState(out counter, out next);
+			Assert.Equal(0, counter);
+			Assert.Equal(Bubble.NEIGHBOUR_INDEX_LEFT, next);
+		}
+		Assert.Equal(1, s.level.getPopCount());
+		Assert.Null(EngineHost.LastException);
+	}
+
+	[Fact]
 	public void ATapOnTheSwitchPlaneSwapsTheNextBubbles()
 	{
 		LevelScene s = LevelScene.Load(Pairs);
@@ -248,6 +248,10 @@ public class LevelTests {
 		Assert.Equal(30, s.data.playerBubbles);
 		Assert.Equal(colour, s.ActualType);
 		Assert.False(Singleton<UndoManager>.Instance.CanUndo);
+
+		// The shot again scores as it did the first time: the combo is taken back too.
+		s.ShootAtPair();
+		Assert.Equal(15, s.data.playerScore);
 		Assert.Null(EngineHost.LastException);
 	}
 
