@@ -49,9 +49,17 @@ public static class Program {
 		EngineHost.Step(1 / 30f);
 
 		string end = problem != null ? "a task failed: " + problem
-			: main.GetComponent<StartPopups>() == null ? "all tasks done, level " + Application.loadedLevelName
+			: main.GetComponent<StartPopups>() == null ? "all tasks done"
 			: "not ended after 60 s";
 		Console.WriteLine("Boot chain ended after " + frame + " frames: " + end);
+		if(problem == null && main.GetComponent<StartPopups>() == null){
+			BubbleAgeManager app = main.GetComponent<BubbleAgeManager>();
+			UserModel user = (UserModel)app.GetModel("User");
+			GameModel game = (GameModel)app.GetModel("Game");
+			ConfigModel config = (ConfigModel)app.GetModel("Config");
+			Console.WriteLine("Models: user " + user.Id + ", coins " + user.Coins + ", cash " + user.Cash + ", max level " + user.MaxLevel
+				+ ", lives " + game.lives + "/" + game.maxLives + ", " + config.LevelsNumber + " levels, billing " + config.isBillingSupported);
+		}
 		return problem == null && main.GetComponent<StartPopups>() == null ? 0 : 1;
 	}
 }

@@ -67,6 +67,7 @@ public class CheckFacebook : BaseBehaviour, ITask
             if (error != null)
             {
                 Debug.Log("CheckFacebook:: Request for user's data is failed! - error: " + error);
+                clean();
                 return;
             }
 

@@ -94,6 +94,9 @@ public class RemoteTests : IDisposable
 
 	T Remote<T>() where T : Component { return main.AddComponent<T>(); }
 
+	// For calls the client hears nothing back from: the server changes its state under this lock.
+	bool OnServer(Func<bool> check) { lock (server.State) return check(); }
+
 	static Amf3Array Items(params object[] nameCount)
 	{
 		Amf3Array a = new Amf3Array();
@@ -153,6 +156,9 @@ public class RemoteTests : IDisposable
 	[Fact]
 	public void StartWithAFacebookSessionMergesTheUserAndFetchesGiftsAndFriends()
 	{
+		User account = server.State.AddUser(null); // this device's account, which had its daily bonus today
+		account.DeviceCode = EngineHost.DeviceUniqueIdentifier;
+		account.LastLoginDay = (long)(1e9 / 86400);
 		User friend = server.State.AddUser("100000000000101");
 		friend.FacebookId = friend.Id;
 		friend.Name = "Alice";
@@ -161,8 +167,8 @@ public class RemoteTests : IDisposable
 		Boot();
 		Assert.Equal(new[] { "MobileService.createUser", "UserService.fbMerge", "InitService.initGame", "InitService.setup" }, Calls());
 		// fbMerge: the mobile account is the Facebook account now, and the client signs in with it
-		User account = server.State.Users["100000000000001"];
-		Assert.Same(account, server.State.Users[(string)cookie.GetProperty("mobile_id")]);
+		Assert.Same(account, server.State.Users["100000000000001"]);
+		Assert.Equal(account.Id, cookie.GetProperty("mobile_id"));
 		Assert.Equal(new[] { "100000000000101" }, account.FriendIds);
 		Assert.Equal("100000000000001", cookie.GetProperty("facebook_id"));
 		Assert.Equal(("100000000000001" + "YOUR_PASSWORD_SALT").toMD5(), cookie.GetProperty("facebook_pass"));
@@ -176,11 +182,13 @@ public class RemoteTests : IDisposable
 		Assert.Equal(new[] { "900000000000001", "life", "100000000000101" }, new[] { gift.requestId, gift.label, gift.senderId });
 		Assert.Equal(new[] { "Alice", "Bob", "Carol" }, game.RandomFriends.Select(f => f.name));
 
+		// GiftMessageSlot accepts it: the request is used up and the gift's cooldown starts
 		AcceptGiftRemote accept = Remote<AcceptGiftRemote>();
-		accept.giftName = "paint";
+		accept.giftName = gift.label;
 		accept.Execute();
-		Until(() => account.Item("paint") == 1);
-		Assert.Equal(1e9, account.GiftTimes["paint"]);
+		Until(() => OnServer(() => server.State.AppRequests.Count == 0));
+		Assert.Equal(1e9, account.GiftTimes["life"]);
+		Assert.Equal(new[] { "GiftsService.acceptGift" }, Calls());
 
 		// a session open again later: the merge is found done and nothing is sent
 		Assert.True(Run(Remote<CheckFacebook>()));
@@ -229,7 +237,7 @@ public class RemoteTests : IDisposable
 		currency.coins = 50;
 		currency.cash = -3;
 		currency.Execute();
-		Until(() => account.Cash == 17);
+		Until(() => OnServer(() => account.Cash == 17));
 		Assert.Equal(1070, account.Coins);
 	}
 
@@ -250,8 +258,8 @@ public class RemoteTests : IDisposable
 		RemoveItemRemote remove = Remote<RemoveItemRemote>();
 		remove.powerupToRemove = Items("precision", -1);
 		remove.Execute();
-		Until(() => account.Item("groundhog") == 2 && account.Item("precision") == 0);
-		Assert.Equal(900, account.Coins);
+		Until(() => preLevel == null && remove == null); // each removes itself on the reply
+		Assert.Equal(new[] { 2, 0, 900 }, new[] { account.Item("groundhog"), account.Item("precision"), account.Coins });
 		// in a level: owned stock used, and a booster bought for cash and used at once (its backend popup shows)
 		Assert.True(Answer(done => { UpdatePowerUpInGame r = Remote<UpdatePowerUpInGame>(); r.powerUp = Items("choice", -1); r.onComplete = done; r.Execute(); }));
 		Assert.Equal(0, account.Item("choice"));
@@ -267,7 +275,7 @@ public class RemoteTests : IDisposable
 		buy.powerupToSend = Items("paint", 0);
 		buy.Execute();
 		Assert.True(data.backendDelayPopup.activeSelf);
-		Until(() => account.Cash == 13);
+		Until(() => OnServer(() => account.Cash == 13));
 		// MapSetup's chest: its booster added
 		Assert.True(Answer(done => { AddItemRemote r = Remote<AddItemRemote>(); r.itemsDataToSend = new Dictionary<string, int> { { "meteor", 1 } }; r.onComplete = done; r.Execute(); }));
 		Assert.Equal(1, account.Item("meteor"));
