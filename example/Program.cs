@@ -9,29 +9,9 @@ public static class Program {
 
 	public static int Main()
 	{
-		// The boot scene's camera. Loaded levels have no content in this stand-in, so it is kept as the
-		// camera the Loader scene would bring.
-		GameObject camera = new GameObject("Main Camera", typeof(Camera));
-		camera.tag = "MainCamera";
-		UnityEngine.Object.DontDestroyOnLoad(camera);
+		GameObject main = BootScene.Build();
 
-		// The main object; BubbleAgeManager registers the managers added before it, and SoundKeeper
-		// reads the PersistentData it adds. apiConfig is not serialized, so the scene leaves it null.
-		GameObject main = new GameObject("Main", typeof(RemoteManager), typeof(SceneManager), typeof(TaskManager),
-			typeof(PopupManager), typeof(AtlasManager), typeof(EventManager), typeof(ButtonManager));
-		main.tag = "GameController";
-		main.AddComponent<BubbleAgeManager>();
-		main.AddComponent<SoundKeeper>();
-
-		// The popups the boot chain creates (CheckFacebook, SetupGameRemote) are prefabs on the PopupManager.
-		PopupManager popupManager = main.GetComponent<PopupManager>();
-		foreach(string name in new[] { "Facebook_Connection_popup", "DailyBonus_popup" }){
-			GameObject prefab = new GameObject(name);
-			prefab.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(prefab); // a prefab is an asset: loading a level does not remove it
-			popupManager.popups.Add(new NamePrefabPair { name = name, prefab = prefab });
-		}
-		popupManager.popups[1].prefab.AddComponent<DailyBonusPopup>();
+		BootScene.AddBootPopups(main);
 
 		string problem = null;
 		main.GetComponent<EventManager>().AddHandler(BubbleConsts.CONNECTION_PROBLEM_EVENT, e => problem = ((ConnectionProblemEvent)e).messageToSend);

@@ -49,13 +49,7 @@ public class RemoteTests : IDisposable
 	void Boot(string dataPath = null)
 	{
 		main = Scene.Main(dataPath);
-		foreach (string name in new[] { "Facebook_Connection_popup", "DailyBonus_popup" }) {
-			GameObject prefab = new GameObject(name);
-			prefab.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(prefab);
-			main.GetComponent<PopupManager>().popups.Add(new NamePrefabPair { name = name, prefab = prefab });
-		}
-		main.GetComponent<PopupManager>().popups[1].prefab.AddComponent<DailyBonusPopup>();
+		BootScene.AddBootPopups(main);
 		problem = null;
 		main.GetComponent<EventManager>().AddHandler("ConnectionProblemEvent", e => problem = ((ConnectionProblemEvent)e).messageToSend);
 		new GameObject("Bootstrap").AddComponent<Bootstrap>().loadLevel = "Loader";

@@ -36,18 +36,11 @@ public static class Scene {
 		EngineHost.PersistentDataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "bubbles-test-" + Guid.NewGuid().ToString("N"));
 	}
 
-	// The boot scene: its camera (kept, as loaded levels have no content) and the main object.
+	// The boot scene (example/BootScene.cs) on a fresh engine.
 	public static GameObject Main(string dataPath = null)
 	{
 		Reset(dataPath);
-		GameObject camera = new GameObject("Main Camera", typeof(Camera));
-		camera.tag = "MainCamera";
-		UnityEngine.Object.DontDestroyOnLoad(camera);
-		GameObject main = new GameObject("Main", typeof(RemoteManager), typeof(SceneManager), typeof(TaskManager),
-			typeof(PopupManager), typeof(AtlasManager), typeof(EventManager), typeof(ButtonManager));
-		main.tag = "GameController";
-		main.AddComponent<BubbleAgeManager>();
-		main.AddComponent<SoundKeeper>();
+		GameObject main = BootScene.Build();
 		return main;
 	}
 
