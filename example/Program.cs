@@ -10,7 +10,6 @@ public static class Program {
 	public static int Main()
 	{
 		GameObject main = BootScene.Build();
-
 		BootScene.AddBootPopups(main);
 
 		string problem = null;
