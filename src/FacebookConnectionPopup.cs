@@ -80,7 +80,7 @@ public class FacebookConnectionPopup : BaseBehaviour
 		// would be missed.
 		_isConnecting = true;
 		_loader.Show();
-		string [] permissions = {"public_profile, email, user_friends"};
+		string [] permissions = {"public_profile", "email", "user_friends"};
 		FacebookAndroid.loginWithReadPermissions(permissions);
 		
 		FacebookManager.sessionOpenedEvent += loginSuccess;

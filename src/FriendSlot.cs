@@ -39,6 +39,7 @@ public class FriendSlot : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		FacebookManager.dialogCompletedWithUrlEvent -= onComplete;
 		photoFrame = null;
 		
 		inviteBtn = null;
@@ -175,8 +176,8 @@ public class FriendSlot : MonoBehaviour
 
 	private void inviteFriend(GameObject button)
 	{
-		// The handler is added on each invite and never removed, so every completed dialog hides
-		// this row's invite button.
+		// The handler is added on each invite and removed when the row goes, so while the row lives
+		// every completed dialog hides its invite button.
 		FacebookManager.dialogCompletedWithUrlEvent += onComplete;
 		FacebookSendRequest request = gameObject.AddComponent<FacebookSendRequest>();
 		request.title = _gameModel.GetText(GameTextConsts.FACEBOOK_INVITE_FRIEND_POPUP_TITTLE);

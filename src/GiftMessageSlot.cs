@@ -207,8 +207,8 @@ public class GiftMessageSlot : BaseBehaviour
     }
 	#endregion
     /// <summary>
-    /// Accept path: add the item (lives are added after the request is deleted), start the shared
-    /// gift cooldown, tell the server, delete the social request, then turn the slot into a resend
+    /// Accept path: add the item (lives are added after the request is deleted), start the cooldown
+    /// of that gift type, tell the server, delete the social request, then turn the slot into a resend
     /// button. Resend path: send the same gift back to the sender and drop the row.
     /// </summary>
     private void onAcceptButtonTouch(GameObject button)
@@ -224,11 +224,9 @@ public class GiftMessageSlot : BaseBehaviour
 				   _gameModel.getItem(giftName).quantity++;
             }
 
-            // giftTime is moved forward by the current play time, and the gift's timestamp is
-            // stored as giftTime minus that time, so giftDelayTime can later rebuild the time left
-            // from both values.
-            _gameModel.giftTime = (int)(_gameModel.giftTime + Time.time);
-            currentGift.timestamp = _gameModel.giftTime - Time.time;
+            // The gift's timestamp becomes the server time of this accept (giftTime is the server
+            // time at Time.time 0), from which giftDelayTime rebuilds the time left.
+            currentGift.timestamp = _gameModel.giftTime + Time.time;
             remote.giftName = giftName;
             remote.Execute();
 			

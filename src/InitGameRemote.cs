@@ -140,8 +140,8 @@ public class InitGameRemote : BaseBehaviour, ITask
         _gameModel.Items = parseCollectionToList(items.DenseArray);
         _gameModel.Gifts = parseCollectionToList(gifts.DenseArray);
 
-        _gameModel.giftTime =
         _gameModel.timestamp = (double)Resolver.Resolve(temp, "timestamp");
+        _gameModel.giftTime = _gameModel.timestamp - Time.time; // the server time at Time.time 0, for the gift cooldowns
         _gameModel.lives = (double)Resolver.Resolve(lives, "lives");
         _gameModel.maxLives = (int)Resolver.Resolve(lives, "lifeSlots");
         _gameModel.freeLives = userLives is int ? (int)userLives : (double)userLives;

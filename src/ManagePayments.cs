@@ -191,6 +191,13 @@ public class ManagePayments : BaseBehaviour
 		
 		verifyRemote = null;
 		
+		// A purchase the server did not verify is not consumed: it stays in the store's inventory and is verified again.
+		if(status != 1) {
+			Debug.LogError("Purchase verification for productId='" + productId + "' fail with status=" + status + ".");
+			boughtFail("Verification fail.");
+			return;
+		}
+		
 		if(CheckPayments.purchasedItems != null)
 		{
 			int i = 0;
@@ -208,13 +215,7 @@ public class ManagePayments : BaseBehaviour
 		SaveConsumedProductsCache();
 		
         GoogleIAB.consumeProduct(productId);
-		
-		if(status == 1) {
-			AddProduct(productId);
-		} else {
-			Debug.LogError("Purchase verification for productId='" + productId + "' fail with status=" + status + ".");
-			boughtFail("Verification fail.");
-		}
+		AddProduct(productId);
 	}
 
 	private void OnAndroidVerifyStatusFail(VerifyProductRemote remote)

@@ -277,6 +277,7 @@ public class UnlockAreaPopup : ABasePopup {
 		if (status) {
 			HideBusyView();
 			_userModel.SocialValue += _configModel.appConfig.FriendValue;
+			_userModel.Cash -= singleSlotPrice;
 			Close();
 			// The popup closes and a new one opens, so the slot layout is rebuilt from the new
 			// social value in Start.

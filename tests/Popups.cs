@@ -76,21 +76,39 @@ public sealed class Game : IDisposable
 		return u;
 	}
 
-	// A Facebook session for this player, whose friend Alice plays too.
-	public void OpenSession()
+	// A Facebook account for this player, whose friend Alice plays too: its session is open, or a login opens it.
+	public void OpenSession(bool open = true)
 	{
 		BubblesServer.User alice = server.State.AddUser(AliceId);
 		alice.FacebookId = AliceId;
 		alice.Name = "Alice Friend";
 		alice.Scores[1] = 5000;
 		alice.Stars[1] = 3;
-		FacebookStandIn.OpenSession("token-1", new FacebookMeResult { id = MyFbId, name = "Test Player" },
-			new Dictionary<string, object> { { "me/friends?fields=id", "{\"data\":[{\"id\":\"" + AliceId + "\"}]}" } });
+		FacebookMeResult me = new FacebookMeResult { id = MyFbId, name = "Test Player" };
+		Dictionary<string, object> graph = new Dictionary<string, object> { { "me/friends?fields=id", "{\"data\":[{\"id\":\"" + AliceId + "\"}]}" } };
+		if (open) FacebookStandIn.OpenSession("token-1", me, graph);
+		else FacebookStandIn.AllowLogin("token-1", me, graph);
 	}
 
 	// ---- client side
 	// Runs these start-up tasks as Bootstrap does (in this order, one after another) until each has removed itself.
 	public void Run(params Type[] tasks)
+	{
+		List<Component> added = Queue(tasks);
+		Assert.True(Until(() => added.TrueForAll(c => c == null)), "start-up tasks did not end");
+		Scene.Frames(1);
+	}
+
+	// The config and the user's sign-in, then these tasks.
+	public void Boot(params Type[] more)
+	{
+		List<Type> all = new List<Type>(Login);
+		all.AddRange(more);
+		Run(all.ToArray());
+	}
+
+	// Queues and starts the tasks without waiting (a task may wait for the player).
+	public List<Component> Queue(params Type[] tasks)
 	{
 		TaskManager manager = main.GetComponent<TaskManager>();
 		List<Component> added = new List<Component>();
@@ -99,14 +117,17 @@ public sealed class Game : IDisposable
 			manager.AddTask((ITask)added[i], i, -1);
 		}
 		manager.StartTasks();
-		Assert.True(Until(() => added.TrueForAll(c => c == null)), "start-up tasks did not end");
+		return added;
 	}
 
-	public void Boot(params Type[] more)
+	// The gift counter of the HUD (GiftHUDSetup on its button).
+	public GameObject GiftCounter()
 	{
-		List<Type> all = new List<Type>(Login);
-		all.AddRange(more);
-		Run(all.ToArray());
+		GameObject hud = Make("HUD", "giftHudButton/value", null);
+		GiftHUDSetup counter = Child(hud, "giftHudButton").AddComponent<GiftHUDSetup>();
+		counter.giftValue = Child(hud, "giftHudButton/value").AddComponent<GarraVel.TextSetter>();
+		Scene.Frames(1);
+		return counter.gameObject;
 	}
 
 	// Steps frames until the condition holds (at most cap frames), giving HTTP replies time between frames.
@@ -127,7 +148,7 @@ public sealed class Game : IDisposable
 		Input.SetTouches(new Touch(p, TouchPhase.Began));
 		Scene.Frames(1);
 		Input.SetTouches(new Touch(p, TouchPhase.Ended));
-		Scene.Frames(1);
+		Scene.Frames(2); // the second frame starts what the tap has shown
 	}
 
 	public void Tap(Component popup, string path) { Tap(Child(popup, path)); }
@@ -136,13 +157,13 @@ public sealed class Game : IDisposable
 	// A level node of the map (MapLevelSetup); its own Button sits in the middle of the screen.
 	public MapLevelSetup Node(int level, Transform map = null)
 	{
-		GameObject n = Make("Level " + level, "levelId,stars,activeAnimation,icon,photoFrame/getLive,photoFrame/name,photoFrame/photo,photoFrame/blank", typeof(Button));
+		GameObject n = Make("Level " + level, "levelId,stars,activeAnimation,icon,photoFrame/getLive,photoFrame/name,photoFrame/photo,photoFrame/blank", map, typeof(Button));
 		n.SetActive(false);
-		n.transform.parent = map;
 		Child(n, "activeAnimation").AddComponent<Animation>();
 		Child(n, "photoFrame/name").AddComponent<GarraVel.TextSetter>();
 		MapLevelSetup node = n.AddComponent<MapLevelSetup>();
 		node.level = level;
+		node.starPrototype = Child(n, "icon");
 		n.SetActive(true);
 		return node;
 	}
@@ -156,13 +177,15 @@ public sealed class Game : IDisposable
 	public static GameObject Child(Component o, string path) { return o.transform.Find(path).gameObject; }
 	public static GameObject Child(GameObject o, string path) { return o.transform.Find(path).gameObject; }
 	public static string Text(Component o, string path) { return o.transform.Find(path).GetComponent<TextMesh>().text; }
+	public static string Text(GameObject o, string path) { return Text(o.transform, path); }
 
 	// ---- prefabs
 	// Children from comma-separated paths, each with a renderer and a text; buttons get a Button, other touchable
 	// objects a BoxCollider, each at its own place on the screen. A prefab sits under the inactive holder.
-	public GameObject Make(string name, string paths, params Type[] components)
+	public GameObject Make(string name, string paths, Transform parent, params Type[] components)
 	{
 		GameObject root = Scene.Build(name, paths.Split(','));
+		root.SetActive(false);
 		foreach (Transform t in root.GetComponentsInChildren<Transform>(true)) {
 			if (t == root.transform) continue;
 			t.gameObject.AddComponent<MeshRenderer>();
@@ -174,13 +197,14 @@ public sealed class Game : IDisposable
 			places++;
 		}
 		foreach (Type type in components) root.AddComponent(type);
+		root.transform.parent = parent;
+		root.SetActive(true);
 		return root;
 	}
 
 	public GameObject Prefab(string name, string paths, params Type[] components)
 	{
-		GameObject p = Make(name, paths, components);
-		p.transform.parent = prefabs.transform;
+		GameObject p = Make(name, paths, prefabs.transform, components);
 		popups.popups.Add(new NamePrefabPair { name = name, prefab = p });
 		return p;
 	}
@@ -224,8 +248,7 @@ public sealed class Game : IDisposable
 
 	void BuildPopups()
 	{
-		loader = Make("loader", "Squirell_Animation,loaderText");
-		loader.transform.parent = prefabs.transform;
+		loader = Make("loader", "Squirell_Animation,loaderText", prefabs.transform);
 		Child(loader, "Squirell_Animation").AddComponent<Animation>();
 
 		GameObject p = Prefab("Info_popup", "closeBtn,title,description", typeof(InfoPopup));
