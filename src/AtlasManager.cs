@@ -24,9 +24,10 @@ public class AtlasManager : Singleton<AtlasManager>
             IDictionary frames = (IDictionary)textures["frames"];
             IDictionary meta = (IDictionary)textures["meta"];
 
-            // Texture width
+            // Texture width and height
             var size = (IDictionary)meta["size"];
             float width = float.Parse(size["w"].ToString());
+            float height = float.Parse(size["h"].ToString());
 
 			foreach (System.Collections.DictionaryEntry iterator in frames)
             {
@@ -37,8 +38,8 @@ public class AtlasManager : Singleton<AtlasManager>
 				float w = float.Parse(frame["w"].ToString());
 				float h = float.Parse(frame["h"].ToString());
                 textureInfo.atlasName = atlasPath;
-                textureInfo.position = new Vector2(x / width, y / width);
-				textureInfo.size = new Vector2(w / width, h / width);
+                textureInfo.position = new Vector2(x / width, y / height);
+				textureInfo.size = new Vector2(w / width, h / height);
                 textureInfo.rotated = (bool)(((IDictionary)iterator.Value)["rotated"]);
 				textureInfo.trimmed = (bool)(((IDictionary)iterator.Value)["trimmed"]);
 				_texturesDetails.Add(iterator.Key.ToString(), textureInfo);

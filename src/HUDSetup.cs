@@ -103,10 +103,6 @@ public class HUDSetup : BaseBehaviour {
 		lifeBtn.onTapEnd += buyLife;
 		settingsBtn.onTapEnd += showSettings;
 
-		// Seeds the refill step count, so the first updateLives sees no difference and grants no
-		// life. Example: 700 s left, 300 s refill gives step 2.
-		_lastLeftlive = (int)(_toFullRefill/_refillTime);
-
 		updateLives(Time.deltaTime);
     }
 	
@@ -200,15 +196,18 @@ public class HUDSetup : BaseBehaviour {
 
     protected virtual void lifeUpdate(IEvent evt) {
         _toFullRefill = _gameModel.TimeToFullRefill(_refillTime);
+        // Reseeds the count of refill steps left, so lives set from outside are not granted
+        // again. Example: 700 s left, 300 s refill gives 3 steps.
+        _lastLeftlive = Mathf.CeilToInt(_toFullRefill/_refillTime);
     }
 
     /// <summary>
     /// Counts down unlimited lives, or else the time to full refill; a life is granted each time
-    /// the whole-refill step count drops.
+    /// the count of refill steps left (rounded up) drops.
     /// </summary>
     private void updateLives(float deltaTime) {
         int lives = (int)_gameModel.lives;
-        int currentLeftlive = (int)(_toFullRefill/_refillTime);
+        int currentLeftlive = Mathf.CeilToInt(_toFullRefill/_refillTime);
 
         // While unlimited lives remain, only that timer runs; the normal refill countdown is
         // frozen.
@@ -236,7 +235,7 @@ public class HUDSetup : BaseBehaviour {
             if (lives >= _gameModel.maxLives) {
                 lifeCounterText.text = "-";
             } else {
-                // Example: refill 300 s, last step 2, now 1 (599 s down to 599-300) gives one
+                // Example: refill 300 s, last step 2, now 1 (301 s down to 300 s) gives one
                 // life; a long pause can drop several steps and grant several, capped at maxLives.
                 int dLeftLife = _lastLeftlive - currentLeftlive;
                 if (dLeftLife > 0) {
@@ -245,9 +244,9 @@ public class HUDSetup : BaseBehaviour {
                         _gameModel.lives = _gameModel.maxLives;
                     }
                 } else {
-                    // Seconds into the current refill step. Example: 700 s left, 300 s refill,
-                    // step 2, shows 100 s.
-                    int seconds = (int)(_toFullRefill-(currentLeftlive*_refillTime));
+                    // Seconds left of the current refill step. Example: 700 s left, 300 s
+                    // refill, 3 steps, shows 100 s.
+                    int seconds = (int)(_toFullRefill-((currentLeftlive-1)*_refillTime));
 				
                     lifeCounterText.text = ConversionUtils.parseTime(Convert.ToDouble(seconds), false, true);
                 }

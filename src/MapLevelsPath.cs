@@ -54,18 +54,14 @@ public class MapLevelsPath : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Draws the dots from the previous node to "Level level" over time seconds, then shows it.
+	/// Shows node "Level level" and draws the dots to it from the previous node over time seconds.
 	/// </summary>
 	public void UnlockPath(int level, float time) {
 		_maxLevel = level;
-		StartCoroutine(unlockPath(level, time));
-	}
-
-	private System.Collections.IEnumerator unlockPath(int level, float time) {
 		Transform start = gameObject.transform.FindChild("Level " + (level - 1));
 		Transform end = gameObject.transform.FindChild("Level " + level);
 		if (start && end) {
-			yield return StartCoroutine(animateDots(start.localPosition, end.localPosition, time));
+			StartCoroutine(animateDots(start.localPosition, end.localPosition, time));
 		}
 		showLevel();
 	}

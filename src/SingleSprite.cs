@@ -39,11 +39,11 @@ public class SingleSprite : MonoBehaviour
         {
             return;
         }
-        wasApplied = true;
         if(string.IsNullOrEmpty(DeviceSupportInfo.GraphicPrefix))
         {
             return;
         }
+        wasApplied = true;
         string assetFullPath;
         TPMeshTexture spriteMeshTexture = gameObject.GetComponent<TPMeshTexture>();
         if(spriteMeshTexture)

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One frame of a TexturePacker atlas as AtlasManager keeps it: position and size divided by the
-/// atlas width.
+/// One frame of a TexturePacker atlas as AtlasManager keeps it: position and size as fractions of
+/// the atlas size.
 /// </summary>
 public class TextureInfo
 {

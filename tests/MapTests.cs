@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -37,7 +38,7 @@ public class MapTests
 		Assert.True(map.transform.Find("Level 3").gameObject.activeSelf);
 		Assert.True(map.transform.Find("Level 3/activeAnimation").gameObject.activeSelf);
 		Assert.False(level2.Find("activeAnimation").gameObject.activeSelf);
-		// the path to level 2 at once, the one to level 3 drawn over 0.75 s
+		// the path to level 2 at once, the one to level 3 drawn dot by dot (at least 0.75 s)
 		Assert.InRange(Dots(map), DotsBetween(map, 1, 2) + 1, DotsBetween(map, 1, 2) + 5);
 
 		UIScene.Seconds(2f);
@@ -124,5 +125,101 @@ public class MapTests
 		Touches(moved, -600, moved, 900);
 		Touches(moved, 240, moved, 240);
 		Assert.Equal(19f, Camera.main.orthographicSize, 3);
+	}
+
+	[Fact]
+	public void AChestOpensWhenItsRewardPopupIsCollected()
+	{
+		using UIScene s = UIScene.Start(s => { for (int l = 1; l <= 2; l++) { s.account.Scores[l] = 500; s.account.Stars[l] = 1; } });
+		GameObject popup = s.Popup("StarsReward_popup", "closeBtn/idle/collectText", "closeBtn/end/collectText", "cashText", "coinsText",
+			"bubbleText", "bubble_icon", "background_bubble", "description");
+		UIScene.Add<TPMeshTexture>(popup, "bubble_icon");
+		popup.AddComponent<StarsRewardsPopup>();
+		int paint = s.game.getItem("paint").quantity;
+		s.user.UpdateLevelStar(1, 3);
+		GameObject map = s.Map();
+		Assert.Equal("3/3", UIScene.TextOf(map, "treasure_1/chestText"));
+		Assert.True(map.transform.Find("treasure_1/closed").gameObject.activeSelf);
+
+		s.Run(s.main.AddComponent<CheckTreasures>());
+		popup = s.Shown("StarsReward_popup");
+		Scene.Frames(1);
+		Assert.Equal(new[] { "2", "100", "1" }, new[] { UIScene.TextOf(popup, "cashText"), UIScene.TextOf(popup, "coinsText"), UIScene.TextOf(popup, "bubbleText") });
+		UIScene.Tap(popup, "closeBtn");
+		Assert.True(map.transform.Find("treasure_1/open").gameObject.activeSelf);
+		Assert.Equal(new[] { 22, 1100, paint + 1, 1 }, new[] { s.user.Cash, s.user.Coins, s.game.getItem("paint").quantity, s.user.Treasuers });
+		UIScene.Until(() => s.account.Cash == 22 && s.account.Coins == 1100 && s.account.Item("paint") == paint + 1);
+	}
+
+	[Fact]
+	public void PermanentBoostersShowTheirStateOpenTheirPopupAndExplainThemselves()
+	{
+		using UIScene s = UIScene.Start(s => {
+			for (int l = 1; l <= 3; l++) { s.account.Scores[l] = 500; s.account.Stars[l] = 1; }
+			s.account.OwnedAreas.Add(2);
+		});
+		s.Popup("BuyBooster_popup");
+		GameObject tip = s.Prefab("tip", "title", "titleBooster", "description", "priceContainer/priceText");
+		foreach (string t in new[] { "title", "titleBooster", "description" }) UIScene.Text(tip, t).gameObject.AddComponent<MeshRenderer>();
+		Shader normal = Shader.Find("normal"), gray = Shader.Find("gray");
+		GameObject boosters = UIScene.Build("boosters", "booster_coins/button", "booster_chestnut/button", "booster_meteor/button");
+		MapBoostersSetup setup = boosters.AddComponent<MapBoostersSetup>();
+		setup.boosters = boosters.transform.Cast<Transform>().Select(t => t.gameObject).ToArray();
+		foreach (GameObject b in setup.boosters) {
+			b.AddComponent<MeshRenderer>();
+			b.transform.Find("button").gameObject.AddComponent<MeshRenderer>();
+			b.AddComponent<Button>();
+			HUDBooster hud = b.AddComponent<HUDBooster>();
+			hud.normalShader = normal;
+			hud.grayShader = gray;
+			b.AddComponent<HUDTooltip>().toolTipPrefab = tip;
+		}
+		GameObject coins = setup.boosters[0], chestnut = setup.boosters[1], meteor = setup.boosters[2];
+		s.user.UpdateLevelScore(500, 4);
+		s.user.UpdateLevelStar(1, 4);
+		s.Map();
+
+		Assert.Equal(new[] { true, false }, new[] { coins.transform.Find("button").gameObject.activeSelf, meteor.transform.Find("button").gameObject.activeSelf });
+		Assert.Equal(new[] { normal, gray }, new[] { coins.renderer.material.shader, meteor.renderer.material.shader });
+		// level 5 unlocked by this visit brings the chestnut booster and offers it
+		Assert.Equal(5, s.user.MaxLevel);
+		Assert.False(chestnut.GetComponent<HUDBooster>().Lock);
+		Assert.Equal("chestnut", ((Hashtable)s.Shown("BuyBooster_popup").GetComponent<PopupData>().data)["booster"]);
+		s.main.GetComponent<PopupManager>().HideLastPopup();
+
+		UIScene.Tap(meteor, 0.3f);
+		Assert.Equal("Unlocks at level 6", UIScene.TextOf(meteor, "tip(Clone)/description"));
+		UIScene.Seconds(0.5f);
+		Assert.Null(meteor.transform.Find("tip(Clone)"));
+
+		UIScene.Tap(coins);
+		Hashtable data = (Hashtable)s.Shown("BuyBooster_popup").GetComponent<PopupData>().data;
+		Assert.Equal(new object[] { "coins", false }, new[] { data["booster"], data["bought"] });
+		s.main.GetComponent<PopupManager>().HideLastPopup();
+		s.main.GetComponent<EventManager>().DispatchEvent(new PernamentBoosterEvent("coins"));
+		Assert.False(coins.transform.Find("button").gameObject.activeSelf);
+		UIScene.Tap(coins);
+		Assert.Equal(true, ((Hashtable)s.Shown("BuyBooster_popup").GetComponent<PopupData>().data)["bought"]);
+	}
+
+	[Fact]
+	public void TheStoryButtonShowsTheStoryWrapped()
+	{
+		using UIScene s = UIScene.Start(s => s.server.State.Data.Locale["en"]["story_board_2"] = "The squirrel lost all her acorns in the bubble forest");
+		GameObject popup = s.Popup("Story_popup", "closeBtn", "text1", "text2", "text3", "text1Shadow", "text2Shadow", "text3Shadow");
+		foreach (string t in new[] { "text1", "text2", "text3" }) UIScene.Text(popup, t);
+		popup.AddComponent<StoryPopup>();
+		GameObject story = UIScene.Build("story");
+		story.AddComponent<Button>();
+		story.AddComponent<StoryHUD>();
+		Scene.Frames(1);
+
+		UIScene.Tap(story);
+		popup = s.Shown("Story_popup");
+		Assert.Equal("The squirrel lost all \nher acorns in the bubble \nforest", UIScene.TextOf(popup, "text2"));
+		Assert.Equal(UIScene.TextOf(popup, "text2"), UIScene.TextOf(popup, "text2Shadow"));
+		Assert.Equal("[story_board_1]", UIScene.TextOf(popup, "text1"));
+		UIScene.Tap(popup, "closeBtn");
+		Assert.Null(s.Shown("Story_popup"));
 	}
 }

@@ -2,6 +2,7 @@
 // on top of Scene.Main(), with the models filled by InitGameRemote from an in-process game server.
 // Every built object gets its own spot under the orthographic camera, so a tap hits one collider.
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using Amf;
 using GarraVel;
@@ -22,20 +23,19 @@ public class UIScene : IDisposable
 	// setup changes the server's data and user (account) before the game reads them.
 	public static UIScene Start(Action<UIScene> setup = null)
 	{
+		UIScene s = Serve(setup);
+		s.Boot(null);
+		return s;
+	}
+
+	// The server with this device's account, for a game whose main object comes later (Use).
+	public static UIScene Serve(Action<UIScene> setup = null)
+	{
 		UIScene s = new UIScene();
-		s.main = Scene.Main();
+		FacebookStandIn.Reset();
 		spot = 0;
-		LanguageSettings.CURRENT_LANGUAGE = "en";
-		Camera camera = Camera.main;
-		camera.orthographic = true;
-		camera.orthographicSize = 20;
-		camera.transform.position = new Vector3(0, 0, -10);
-		s.prefabs = new GameObject("prefabs");
-		s.prefabs.SetActive(false);
-		UnityEngine.Object.DontDestroyOnLoad(s.prefabs);
 		s.server = new GameServer(0);
 		s.server.State.Clock = () => 1e9;
-		WWW.BaseAddress = s.server.BaseAddress;
 		s.account = s.server.State.AddUser(null);
 		if (setup != null) setup(s);
 		Amf3Object credentials = new Amf3Object();
@@ -43,26 +43,52 @@ public class UIScene : IDisposable
 		credentials["password"] = (s.account.Id + "PASSWORD_SALT_PLACEHOLDER").toMD5();
 		AMFRequest.ClearGlobalHeaders();
 		AMFRequest.addGlobalHeader("data", false, credentials);
-		s.main.GetComponent<RemoteManager>().url = "http://api.example" + GameServer.MobileGateway;
-		BubbleAgeManager app = s.main.GetComponent<BubbleAgeManager>();
-		s.user = (UserModel)app.GetModel("User");
-		s.game = (GameModel)app.GetModel("Game");
-		s.config = (ConfigModel)app.GetModel("Config");
-		s.Run(s.main.AddComponent<InitGameRemote>());
 		return s;
+	}
+
+	// The game started again on the same device: a fresh engine, the saved data kept.
+	public void Relaunch() { Boot(EngineHost.PersistentDataPath); }
+
+	// The boot scene (Scene.Main), its camera orthographic over the spots.
+	void Boot(string dataPath)
+	{
+		LanguageSettings.CURRENT_LANGUAGE = "en";
+		GameObject boot = Scene.Main(dataPath);
+		Camera camera = Camera.main;
+		camera.orthographic = true;
+		camera.orthographicSize = 20;
+		camera.transform.position = new Vector3(0, 0, -10);
+		Use(boot);
+	}
+
+	// This main object talks to the server; its models are filled by InitGameRemote.
+	public void Use(GameObject main)
+	{
+		this.main = main;
+		WWW.BaseAddress = server.BaseAddress;
+		prefabs = new GameObject("prefabs");
+		prefabs.SetActive(false);
+		UnityEngine.Object.DontDestroyOnLoad(prefabs);
+		main.GetComponent<RemoteManager>().url = "http://api.example" + GameServer.MobileGateway;
+		BubbleAgeManager app = main.GetComponent<BubbleAgeManager>();
+		user = (UserModel)app.GetModel("User");
+		game = (GameModel)app.GetModel("Game");
+		config = (ConfigModel)app.GetModel("Config");
+		Run(main.AddComponent<InitGameRemote>());
 	}
 
 	public void Dispose() { server.Dispose(); }
 
-	// Runs one task through the TaskManager and waits for it to end.
+	// Runs one task through the TaskManager and waits for it to complete.
 	public void Run(ITask task)
 	{
-		bool done = false;
+		bool done = false, failed = false;
 		task.complete += t => done = true;
-		task.fail += t => done = true;
+		task.fail += t => failed = true;
 		main.GetComponent<TaskManager>().AddTask(task, 0, -1);
 		main.GetComponent<TaskManager>().StartTasks();
-		Until(() => done);
+		Until(() => done || failed);
+		Assert.False(failed, task + " failed");
 	}
 
 	// Steps frames, giving the server time to answer, until the condition holds.
@@ -108,7 +134,8 @@ public class UIScene : IDisposable
 		return go;
 	}
 
-	// A popup prefab registered by name with the PopupManager, its buttons (names ending in "Btn") wired.
+	// A popup prefab registered by name with the PopupManager; children named "...Btn" get a
+	// Button, "...Text", "...Shadow" and "description..." a TextMesh.
 	public GameObject Popup(string name, params string[] paths)
 	{
 		GameObject go = Build(name, paths);
@@ -116,6 +143,7 @@ public class UIScene : IDisposable
 		UnityEngine.Object.DontDestroyOnLoad(go);
 		foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) {
 			if (t.name.EndsWith("Btn")) t.gameObject.AddComponent<Button>();
+			if (t.name.EndsWith("Text") || t.name.EndsWith("Shadow") || t.name.StartsWith("description")) t.gameObject.AddComponent<TextMesh>();
 		}
 		main.GetComponent<PopupManager>().popups.Add(new NamePrefabPair { name = name, prefab = go });
 		return go;
@@ -127,7 +155,8 @@ public class UIScene : IDisposable
 		return t != null && t.gameObject.activeSelf ? t.gameObject : null;
 	}
 
-	// A finger put down and lifted over the object: ButtonManager and the mouse messages see it.
+	// A finger put down and lifted over the object (ButtonManager and the mouse messages see it),
+	// then one more frame for what it opened to start.
 	public static void Tap(GameObject target, float hold = 0f)
 	{
 		Vector2 screen = Camera.main.WorldToScreenPoint(target.transform.position);
@@ -135,7 +164,7 @@ public class UIScene : IDisposable
 		Scene.Frames(1);
 		Seconds(hold);
 		Input.SetTouches(new Touch(screen, TouchPhase.Ended));
-		Scene.Frames(1);
+		Scene.Frames(2);
 		if (EngineHost.LastException != null) throw EngineHost.LastException;
 	}
 
@@ -143,7 +172,7 @@ public class UIScene : IDisposable
 
 	// The map scene (ui.txt J3, Appendix A "MapSetup children"): levels 1-6, padlocks and areas 2-3,
 	// chests 1-3, the path, gestures and constraints; built inactive, then woken.
-	public GameObject Map(Action<GameObject> more = null)
+	public GameObject Map(Action<GameObject> more = null, bool step = true)
 	{
 		GameObject dot = Prefab("dot"), star = Prefab("star");
 		GameObject map = Build("Map", "decorator/coins", "decorator/cash", "decorator/special", "tutorial/text", "locationClick", "locationUnlock");
@@ -205,7 +234,58 @@ public class UIScene : IDisposable
 		sounds.sounds = new[] { Add<AudioSource>(map, "locationClick"), Add<AudioSource>(map, "locationUnlock") };
 		if (more != null) more(map);
 		map.SetActive(true);
-		Scene.Frames(1);
+		if (step) Scene.Frames(1);
 		return map;
+	}
+
+	// The HUD (ui.txt J13, Appendix A "HUDSetup") under a parent holding the sounds and the music.
+	public T Hud<T>() where T : HUDSetup
+	{
+		GameObject holder = new GameObject("hudHolder", typeof(SoundsArray), typeof(AudioSource));
+		GameObject hud = Build("HUD", "lifeBtn", "unlimitedIcon", "nextLife/nextText", "nextLifeInfinite", "coinsBtn", "cashBtn",
+			"settingsBtn", "soundBtn/idle", "soundBtn/end", "musicBtn/idle", "musicBtn/end", "totalText", "coinsText", "cashText",
+			"lifeText", "lifeCounterText", "scoreText");
+		hud.SetActive(false);
+		hud.transform.parent = holder.transform;
+		foreach (Transform t in hud.GetComponentsInChildren<Transform>(true)) {
+			if (t.name.EndsWith("Btn")) t.gameObject.AddComponent<Button>();
+			if (t.name.EndsWith("Text")) t.gameObject.AddComponent<TextMesh>();
+		}
+		T setup = hud.AddComponent<T>();
+		setup.coinsText = Text(hud, "coinsText");
+		setup.cashText = Text(hud, "cashText");
+		Add<CounterUpdate>(hud, "coinsText").currentText = setup.coinsText;
+		Add<CounterUpdate>(hud, "cashText").currentText = setup.cashText;
+		setup.lifeText = Text(hud, "lifeText");
+		setup.lifeCounterText = Text(hud, "lifeCounterText");
+		setup.scoreText = Text(hud, "scoreText");
+		setup.nextLifeNormalContainer = hud.transform.Find("nextLife");
+		setup.nextLifeInfiniteContainer = hud.transform.Find("nextLifeInfinite");
+		hud.SetActive(true);
+		Scene.Frames(1);
+		return setup;
+	}
+}
+
+// Plays the loaded levels' part: records every level loaded (additively or not) and builds the
+// content a test gives for it.
+public class Levels : MonoBehaviour
+{
+	public static readonly List<string> Loaded = new List<string>();
+	public static readonly Dictionary<string, Action> Content = new Dictionary<string, Action>();
+
+	public static void Watch()
+	{
+		if (EngineHost.LevelNames.Count == 0) EngineHost.LevelNames.AddRange(new[] { "Boot", "Loader", "Map", "Game", "Promo" });
+		Loaded.Clear();
+		Content.Clear();
+		DontDestroyOnLoad(new GameObject("levels", typeof(Levels)));
+	}
+
+	void OnLevelWasLoaded(int index)
+	{
+		Action content;
+		Loaded.Add(EngineHost.LevelNames[index]);
+		if (Content.TryGetValue(EngineHost.LevelNames[index], out content)) content();
 	}
 }

@@ -30,16 +30,25 @@ namespace UnityEngine
             set { _material = value; _instanced = true; }
         }
 
-        // A unit box (-0.5..0.5) through the transform: a quad or cube mesh scaled by the object.
+        // A unit box (-0.5..0.5) through the transform: a quad or cube mesh scaled by the object. A text's box is its
+        // longest line by its lines, a character 0.05 x 0.1 units per font size point (0: 13) at characterSize 1.
         public Bounds bounds
         {
             get
             {
                 var m = transform.localToWorldMatrix;
+                var s = Vector3.one;
+                var text = GetComponent<TextMesh>();
+                if (text != null)
+                {
+                    string[] lines = text.text.Split('\n');
+                    float point = text.characterSize * (text.fontSize == 0 ? 13 : System.Math.Max(0, text.fontSize));
+                    s = new Vector3(0.05f * point * System.Linq.Enumerable.Max(lines, l => l.Length), 0.1f * point * lines.Length, 0f);
+                }
                 var e = new Vector3(
-                    0.5f * (System.Math.Abs(m.m00) + System.Math.Abs(m.m01) + System.Math.Abs(m.m02)),
-                    0.5f * (System.Math.Abs(m.m10) + System.Math.Abs(m.m11) + System.Math.Abs(m.m12)),
-                    0.5f * (System.Math.Abs(m.m20) + System.Math.Abs(m.m21) + System.Math.Abs(m.m22)));
+                    0.5f * (System.Math.Abs(m.m00) * s.x + System.Math.Abs(m.m01) * s.y + System.Math.Abs(m.m02) * s.z),
+                    0.5f * (System.Math.Abs(m.m10) * s.x + System.Math.Abs(m.m11) * s.y + System.Math.Abs(m.m12) * s.z),
+                    0.5f * (System.Math.Abs(m.m20) * s.x + System.Math.Abs(m.m21) * s.y + System.Math.Abs(m.m22) * s.z));
                 return new Bounds(m.MultiplyPoint3x4(Vector3.zero), e * 2f);
             }
         }
