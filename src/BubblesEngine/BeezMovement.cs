@@ -1,0 +1,65 @@
+// Missing from the project, written from its callers (BubbleBeehive.FireDisaster, LosePopup's
+// LOSE_POPUP_BEEZE flag): one bee of a hive. It flies to the swarm ("beezAnimation"); the first
+// bee then shows the swarm and ends the level in the lose popup, as the hawk does.
+namespace BubblesEngine
+{
+    using System.Collections;
+    using UnityEngine;
+
+    public class BeezMovement : MonoBehaviour
+    {
+        /// <summary>
+        /// Index of the bee in its hive; bee 0 opens the lose popup.
+        /// </summary>
+        public int animationId;
+
+        private static readonly float FLIGHT_TIME = 1.0f;
+        private static readonly float SWARM_TIME = 1.0f;
+
+        public void startMoveBeez()
+        {
+            StartCoroutine(MoveBeez());
+        }
+
+        private IEnumerator MoveBeez()
+        {
+            GameObject swarm = GamePlayUserData.beezAnimationContainer;
+            Vector3 start = transform.position;
+            Vector3 target = swarm != null ? swarm.transform.position : start;
+
+            for (float time = 0; time < FLIGHT_TIME; time += Time.deltaTime)
+            {
+                transform.position = Vector3.Lerp(start, target, time / FLIGHT_TIME);
+                yield return null;
+            }
+            transform.position = target;
+
+            if (animationId != 0)
+            {
+                gameObject.SetActive(false);
+                yield break;
+            }
+
+            if (swarm != null)
+            {
+                swarm.SetActive(true);
+                if (swarm.animation != null)
+                {
+                    swarm.animation.Play();
+                }
+            }
+            yield return new WaitForSeconds(SWARM_TIME);
+            if (swarm != null)
+            {
+                swarm.SetActive(false);
+            }
+
+            // Shooting is unfrozen before the popup, so a repair plays on.
+            PlayerControler.freezeShootForBubblesLogic = false;
+            BubbleConsts.LOSE_POPUP_BEEZE = true;
+            PopupManager popupManager = GameObject.FindWithTag("GameController").GetComponent<PopupManager>();
+            popupManager.ShowPopup(popupManager.CreatePopup("Lose_popup"));
+            gameObject.SetActive(false);
+        }
+    }
+}
