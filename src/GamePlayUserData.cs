@@ -216,8 +216,8 @@ public class GamePlayUserData : BaseBehaviour {
 		AddPlayerCoins(0);
 		AddPlayerCash(0);
 		
-		// These items, apart from rotate and snail, are dereferenced without a null check, so they
-		// must exist in the game model.
+		// These items, apart from rotate, infect and snail, are dereferenced without a null check, so
+		// they must exist in the game model.
 		ItemData choice = _gameModel.getItem("choice");
 		ItemData hatcher = _gameModel.getItem(23);
 		ItemData iceDelay = _gameModel.getItem(26);
@@ -239,6 +239,7 @@ public class GamePlayUserData : BaseBehaviour {
 		stoneOfIceDelay = iceDelay.quantity;
 		DisasterHitLimit = dinoSizer.quantity;
         stoneOfRotate = rotate != null ? rotate.quantity : 0;
+        stoneOfFungus = infect != null ? infect.quantity : 0;
 
 		// Each single-use booster stores the owned count in a static field, then consumes one for
 		// this level.

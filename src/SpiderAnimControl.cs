@@ -45,9 +45,6 @@ public class SpiderAnimControl : MonoBehaviour
 		
 		SpiderAnchor = null;
 		
-		// Unfreezing uses up one of the player's bubbles.
-		_userData.DecreasePlayerBubbles();
-		
 		_player.UpdateSwitchPlane();
 	}
 	

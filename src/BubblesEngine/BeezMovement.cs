@@ -1,6 +1,6 @@
 // Missing from the project, written from its callers (BubbleBeehive.FireDisaster, LosePopup's
 // LOSE_POPUP_BEEZE flag): one bee of a hive. It flies to the swarm ("beezAnimation"); the first
-// bee then shows the swarm and ends the level in the lose popup, as the hawk does.
+// bee then shows the swarm for a while and ends the level in the lose popup, as the hawk does.
 namespace BubblesEngine
 {
     using System.Collections;
@@ -24,19 +24,19 @@ namespace BubblesEngine
         private IEnumerator MoveBeez()
         {
             GameObject swarm = GamePlayUserData.beezAnimationContainer;
-            Vector3 start = transform.position;
-            Vector3 target = swarm != null ? swarm.transform.position : start;
+            Vector3 home = transform.position;
+            Vector3 target = swarm != null ? swarm.transform.position : home;
 
             for (float time = 0; time < FLIGHT_TIME; time += Time.deltaTime)
             {
-                transform.position = Vector3.Lerp(start, target, time / FLIGHT_TIME);
+                transform.position = Vector3.Lerp(home, target, time / FLIGHT_TIME);
                 yield return null;
             }
-            transform.position = target;
+            // The bee joins the swarm and is back in its hive for a later attack.
+            transform.position = home;
 
             if (animationId != 0)
             {
-                gameObject.SetActive(false);
                 yield break;
             }
 
@@ -59,7 +59,6 @@ namespace BubblesEngine
             BubbleConsts.LOSE_POPUP_BEEZE = true;
             PopupManager popupManager = GameObject.FindWithTag("GameController").GetComponent<PopupManager>();
             popupManager.ShowPopup(popupManager.CreatePopup("Lose_popup"));
-            gameObject.SetActive(false);
         }
     }
 }

@@ -63,6 +63,17 @@ namespace BubblesEngine
             }
         }
 
+        public override void Disarm()
+        {
+            RegisterUndoStep();
+            disarmed = true;
+            if (disarmedDecoration != null)
+            {
+                disarmedDecoration.SetActive(true);
+            }
+            UpdateSubscriptions();
+        }
+
         public override bool ReactWithHit(Bubble hittedBubble)
         {
             return false;

@@ -39,6 +39,7 @@ namespace BubblesEngine
 					if (!bubblesToDestroy.Contains(neighbour))
 					{
 						bubblesToDestroy.Add(neighbour);
+					}
 						
 						// for all two line neighbours
 						for (int j = 0; j < Bubble.NEIGHBOURS_COUNT; j++)
@@ -51,7 +52,6 @@ namespace BubblesEngine
 								bubblesToDestroy.Add(neighbour2);
 							}						
 						}
-					}
 				}
 				
 				// bubbles to disarm
