@@ -158,6 +158,21 @@ public static class ObstacleScene
 		s.game.Items = items;
 	}
 
+	// A level with the obstacle and special prefabs and the booster buttons, where the player owns one
+	// booster and taps its button.
+	public static LevelScene WithOwnedBooster(string layout, string item, Func<PlayerControler, GameObject> button)
+	{
+		LevelScene s = LevelScene.Load(layout, 30, null, scene => {
+			Obstacles(scene);
+			Specials(scene);
+		});
+		Boosters(s);
+		s.game.getItem(item).quantity = 1;
+		LevelScene.Frames(2);
+		LevelScene.Tap(button(s.controler).transform.position);
+		return s;
+	}
+
 	// The bubble pack slots (BuyExtraColorBubble): one per colour, each a button with its
 	// purchase of the "pack" item.
 	public static GameObject[] ColourSlots(LevelScene s, int count)

@@ -225,15 +225,8 @@ public class ObstacleTests {
 	[Fact]
 	public void ASmallCageHitByAShotFallsOpensAndWinsTheLevelWhereALeftSpecialBursts()
 	{
-		LevelScene s = LevelScene.Load("- - - - - 33,", 30, null, scene => {
-			ObstacleScene.Obstacles(scene);
-			ObstacleScene.Specials(scene);
-		});
-		ObstacleScene.Boosters(s);
-		s.game.getItem("shock").quantity = 1;
-		LevelScene.Frames(2);
+		LevelScene s = ObstacleScene.WithOwnedBooster("- - - - - 33,", "shock", c => c.shockButton);
 		Bubble cage = s.At(0, 5);
-		LevelScene.Tap(s.controler.shockButton.transform.position);
 		Bubble shock = s.controler.actualBall.GetComponent<Bubble>();
 		LevelScene.Tap(s.controler.SwithPlane.transform.position);
 		LevelScene.Seconds(0.3f);

@@ -63,14 +63,7 @@ public class SpecialTests {
 	[Fact]
 	public void AMeteorFliesThroughWhatItTouchesAndDropsTheBigCageWhole()
 	{
-		LevelScene s = LevelScene.Load("- - - - - - - - - - 30 - - - - - - - - - 33,\n- - - - - - - - - 31 31,\n- - - - - - - - - 1 2,", 30, null, scene => {
-			ObstacleScene.Obstacles(scene);
-			ObstacleScene.Specials(scene);
-		});
-		ObstacleScene.Boosters(s);
-		s.game.getItem("meteor").quantity = 1;
-		LevelScene.Frames(2);
-		LevelScene.Tap(s.controler.meteorButton.transform.position);
+		LevelScene s = ObstacleScene.WithOwnedBooster("- - - - - - - - - - 30 - - - - - - - - - 33,\n- - - - - - - - - 31 31,\n- - - - - - - - - 1 2,", "meteor", c => c.meteorButton);
 		Assert.Equal(ObstacleScene.Meteor, s.ActualType);
 
 		s.ShootUpAt(5.0f);
@@ -83,14 +76,7 @@ public class SpecialTests {
 	[Fact]
 	public void ALavaChestnutBurnsTwoRingsAroundItsCellButNotWhatALockHolds()
 	{
-		LevelScene s = LevelScene.Load("1 2 3o 1 2 - - - - - - - - - - - - - - - 33,\n3 1 2 3,", 30, null, scene => {
-			ObstacleScene.Obstacles(scene);
-			ObstacleScene.Specials(scene);
-		});
-		ObstacleScene.Boosters(s);
-		s.game.getItem("chestnut").quantity = 1;
-		LevelScene.Frames(2);
-		LevelScene.Tap(s.controler.lavaButton.transform.position);
+		LevelScene s = ObstacleScene.WithOwnedBooster("1 2 3o 1 2 - - - - - - - - - - - - - - - 33,\n3 1 2 3,", "chestnut", c => c.lavaButton);
 		Assert.Equal(ObstacleScene.Lava, s.ActualType);
 
 		s.ShootInto(2, 2);
