@@ -34,7 +34,7 @@ public class BoosterTests {
 			LevelScene.Seconds(1.8f);
 			Assert.Equal(colours[1], s.ActualType);
 			Assert.Equal(33, s.data.playerBubbles);
-			ObstacleScene.Until(() => account.Cash == 50);
+			UIScene.Until(() => account.Cash == 50);
 		}
 		Assert.Null(EngineHost.LastException);
 	}
@@ -59,7 +59,7 @@ public class BoosterTests {
 			Assert.Equal(9, s.data.playerBubbles);
 			Assert.Equal(8, s.user.Cash);
 			Assert.NotNull(s.controler.firstBall);
-			ObstacleScene.Until(() => account.Cash == 8);
+			UIScene.Until(() => account.Cash == 8);
 		}
 		Assert.Null(EngineHost.LastException);
 	}

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Amf;
 using BubblesEngine;
 using BubblesServer;
@@ -254,16 +253,6 @@ public static class ObstacleScene
 		tutorial.Collid = collid;
 		tutorial.Tooltips = tips;
 		return tutorial;
-	}
-
-	// Steps frames, giving the server time to answer, until the condition holds.
-	public static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 2000 && !done(); i++) {
-			LevelScene.Frames(1);
-			Thread.Sleep(1);
-		}
-		Assert.True(done());
 	}
 
 	// The centre of a grid cell in collision-manager space (x is also the world x).

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Prime31;
 using UnityEngine;
 using Xunit;
@@ -95,7 +94,7 @@ public sealed class Game : IDisposable
 	public void Run(params Type[] tasks)
 	{
 		List<Component> added = Queue(tasks);
-		Assert.True(Until(() => added.TrueForAll(c => c == null)), "start-up tasks did not end");
+		Assert.True(Scene.Until(() => added.TrueForAll(c => c == null)), "start-up tasks did not end");
 		Scene.Frames(1);
 	}
 
@@ -130,25 +129,11 @@ public sealed class Game : IDisposable
 		return counter.gameObject;
 	}
 
-	// Steps frames until the condition holds (at most cap frames), giving HTTP replies time between frames.
-	public bool Until(Func<bool> condition, int cap = 1500)
-	{
-		for (int i = 0; i < cap && !condition(); i++) {
-			Scene.Frames(1);
-			Thread.Sleep(5);
-		}
-		return condition();
-	}
-
 	// A finger down and up on the object: ButtonManager turns it into onTapEnd, the engine into OnMouseDown/Up.
 	public void Tap(GameObject target)
 	{
 		Assert.True(target.activeInHierarchy, target.name + " is not shown");
-		Vector3 p = Camera.main.WorldToScreenPoint(target.transform.position);
-		Input.SetTouches(new Touch(p, TouchPhase.Began));
-		Scene.Frames(1);
-		Input.SetTouches(new Touch(p, TouchPhase.Ended));
-		Scene.Frames(2); // the second frame starts what the tap has shown
+		UIScene.Tap(target);
 	}
 
 	public void Tap(Component popup, string path) { Tap(Child(popup, path)); }

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Amf;
 using BubblesServer;
 using Prime31;
@@ -53,7 +52,7 @@ public class RemoteTests : IDisposable
 		problem = null;
 		main.GetComponent<EventManager>().AddHandler("ConnectionProblemEvent", e => problem = ((ConnectionProblemEvent)e).messageToSend);
 		new GameObject("Bootstrap").AddComponent<Bootstrap>().loadLevel = "Loader";
-		Until(() => problem != null || main.GetComponent<StartPopups>() == null);
+		UIScene.Until(() => problem != null || main.GetComponent<StartPopups>() == null);
 		Assert.Null(problem);
 		BubbleAgeManager app = main.GetComponent<BubbleAgeManager>();
 		user = (UserModel)app.GetModel("User");
@@ -62,17 +61,6 @@ public class RemoteTests : IDisposable
 		cookie = app.dataSaver;
 	}
 
-	// Steps frames (at least one), giving the server time to answer, until the condition holds.
-	static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 6000; i++) {
-			Scene.Frames(1);
-			if (done()) break;
-			Thread.Sleep(5);
-		}
-		if (EngineHost.LastException != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(EngineHost.LastException);
-		Assert.True(done(), "not reached within the frame cap");
-	}
 
 	// Runs a task through the TaskManager as the task queues do; true when it completed, false when it failed.
 	bool Run(ITask task)
@@ -82,7 +70,7 @@ public class RemoteTests : IDisposable
 		task.fail += t => completed = false;
 		main.GetComponent<TaskManager>().AddTask(task, 0, -1);
 		main.GetComponent<TaskManager>().StartTasks();
-		Until(() => completed != null);
+		UIScene.Until(() => completed != null);
 		return completed.Value;
 	}
 
@@ -103,7 +91,7 @@ public class RemoteTests : IDisposable
 	{
 		bool? answer = null;
 		execute(b => answer = b);
-		Until(() => answer != null);
+		UIScene.Until(() => answer != null);
 		return answer.Value;
 	}
 
@@ -171,7 +159,7 @@ public class RemoteTests : IDisposable
 		Assert.Equal("100000000000001", user.Id);
 		Assert.Equal("Alice", user.GetFriend("100000000000101").username);
 		// the two XML helpers answer after the chain has gone on
-		Until(() => game.GiftsRecived != null && game.RandomFriends != null);
+		UIScene.Until(() => game.GiftsRecived != null && game.RandomFriends != null);
 		GiftRecived gift = game.GiftsRecived.Single();
 		Assert.Equal(new[] { "900000000000001", "life", "100000000000101" }, new[] { gift.requestId, gift.label, gift.senderId });
 		Assert.Equal(new[] { "Alice", "Bob", "Carol" }, game.RandomFriends.Select(f => f.name));
@@ -180,7 +168,7 @@ public class RemoteTests : IDisposable
 		AcceptGiftRemote accept = Remote<AcceptGiftRemote>();
 		accept.giftName = gift.label;
 		accept.Execute();
-		Until(() => OnServer(() => server.State.AppRequests.Count == 0));
+		UIScene.Until(() => OnServer(() => server.State.AppRequests.Count == 0));
 		Assert.Equal(1e9, account.GiftTimes["life"]);
 		Assert.Equal(new[] { "GiftsService.acceptGift" }, Calls());
 
@@ -219,7 +207,7 @@ public class RemoteTests : IDisposable
 		Hashtable result = null;
 		save.onComplete = r => result = r;
 		save.Execute();
-		Until(() => result != null);
+		UIScene.Until(() => result != null);
 		Assert.Equal(20, result["goldWon"]);
 		Assert.Equal(20, coinsEvent);
 		Assert.Equal(1020, user.Coins);
@@ -231,7 +219,7 @@ public class RemoteTests : IDisposable
 		currency.coins = 50;
 		currency.cash = -3;
 		currency.Execute();
-		Until(() => OnServer(() => account.Cash == 17));
+		UIScene.Until(() => OnServer(() => account.Cash == 17));
 		Assert.Equal(1070, account.Coins);
 	}
 
@@ -252,7 +240,7 @@ public class RemoteTests : IDisposable
 		RemoveItemRemote remove = Remote<RemoveItemRemote>();
 		remove.powerupToRemove = Items("precision", -1);
 		remove.Execute();
-		Until(() => preLevel == null && remove == null); // each removes itself on the reply
+		UIScene.Until(() => preLevel == null && remove == null); // each removes itself on the reply
 		Assert.Equal(new[] { 2, 0, 900 }, new[] { account.Item("groundhog"), account.Item("precision"), account.Coins });
 		// in a level: owned stock used, and a booster bought for cash and used at once (its backend popup shows)
 		Assert.True(Answer(done => { UpdatePowerUpInGame r = Remote<UpdatePowerUpInGame>(); r.powerUp = Items("choice", -1); r.onComplete = done; r.Execute(); }));
@@ -269,7 +257,7 @@ public class RemoteTests : IDisposable
 		buy.powerupToSend = Items("paint", 0);
 		buy.Execute();
 		Assert.True(data.backendDelayPopup.activeSelf);
-		Until(() => OnServer(() => account.Cash == 13));
+		UIScene.Until(() => OnServer(() => account.Cash == 13));
 		// MapSetup's chest: its booster added
 		Assert.True(Answer(done => { AddItemRemote r = Remote<AddItemRemote>(); r.itemsDataToSend = new Dictionary<string, int> { { "meteor", 1 } }; r.onComplete = done; r.Execute(); }));
 		Assert.Equal(1, account.Item("meteor"));
@@ -305,7 +293,7 @@ public class RemoteTests : IDisposable
 			r.signature = "";
 			r.onResponseStatus = (remote, s, product) => { Assert.Equal(r.produtId, product); status = s; };
 			r.Execute();
-			Until(() => status != null);
+			UIScene.Until(() => status != null);
 			return status.Value;
 		};
 		Assert.Equal(1, verify("t1", 0));
@@ -332,7 +320,7 @@ public class RemoteTests : IDisposable
 		buy.areaId = 2;
 		buy.onFail = () => failed = true;
 		buy.Execute();
-		Until(() => failed);
+		UIScene.Until(() => failed);
 		Assert.NotNull(problem);
 	}
 }

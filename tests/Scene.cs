@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -49,5 +50,19 @@ public static class Scene {
 		for(int i = 0; i < count; i++){
 			EngineHost.Step(1 / 30f);
 		}
+	}
+
+	// Steps frames (at least one), giving the server time to answer, until the condition holds (at
+	// most cap frames); false if it never did.
+	public static bool Until(Func<bool> done, int cap = 3000)
+	{
+		for(int i = 0; i < cap; i++){
+			Frames(1);
+			if(done()){
+				return true;
+			}
+			Thread.Sleep(5);
+		}
+		return false;
 	}
 }

@@ -13,7 +13,7 @@ public class SceneChangeTests
 		Levels.Watch();
 		g.Tap(g.Node(2).gameObject);
 		g.Tap(g.Shown<PreLevelPopup>(), "playBtn");
-		Assert.True(g.Until(() => Levels.Loaded.Count == 2 && g.main.GetComponent<SceneChange>() == null));
+		Assert.True(Scene.Until(() => Levels.Loaded.Count == 2 && g.main.GetComponent<SceneChange>() == null));
 		Assert.Equal(new[] { "Loader", "Game" }, Levels.Loaded);
 		Assert.Equal("Loader", Application.loadedLevelName);
 		Assert.Equal(new[] { 4.0, 4.0 }, new[] { g.game.lives, g.Account.Lives(1e9, 1800) });
@@ -29,7 +29,7 @@ public class SceneChangeTests
 			Scene.Frames(2);
 			g.Tap(result, "mainBtn");
 			if (retry == 0) {
-				Assert.True(g.Until(() => Levels.Loaded.Count == 4 && g.main.GetComponent<SceneChange>() == null));
+				Assert.True(Scene.Until(() => Levels.Loaded.Count == 4 && g.main.GetComponent<SceneChange>() == null));
 				Assert.Equal(new[] { "Loader", "Game" }, Levels.Loaded.Skip(2));
 				Assert.Equal(3.0, g.Account.Lives(1e9, 1800));
 				g.game.lives = 0.5;

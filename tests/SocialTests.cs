@@ -21,7 +21,7 @@ public class SocialTests
 		choice.AddComponent<UserTypeChoose>();
 		List<Component> tasks = g.Queue(typeof(APIConfigRemote), typeof(FacebookInitalization), typeof(CheckUserRemote), typeof(CheckFacebook),
 			typeof(UpdateRandomFriends), typeof(CheckGifts), typeof(InitGameRemote));
-		Assert.True(g.Until(() => choice.activeSelf));
+		Assert.True(Scene.Until(() => choice.activeSelf));
 		Scene.Frames(1);
 
 		g.Tap(choice, "facebookBtn");
@@ -31,7 +31,7 @@ public class SocialTests
 
 		g.OpenSession(false);
 		g.Tap(choice, "facebookBtn");
-		Assert.True(g.Until(() => tasks.TrueForAll(t => t == null)));
+		Assert.True(Scene.Until(() => tasks.TrueForAll(t => t == null)));
 		Assert.Equal(Game.MyFbId, g.data.GetProperty("facebook_id"));
 		Assert.Equal(true, g.data.GetProperty("merge"));
 		Assert.EndsWith(GameServer.FacebookGateway, g.main.GetComponent<RemoteManager>().url);
@@ -58,8 +58,8 @@ public class SocialTests
 		g.OpenSession(false);
 		g.Tap(connect, "connectBtn");
 		Assert.Equal(Permissions, FacebookStandIn.LastPermissions);
-		Assert.True(g.Until(() => g.data.GetProperty("merge") is true));
-		Assert.True(g.Until(() => g.main.GetComponent<StartPopups>() == null && g.main.GetComponent<SceneChange>() == null));
+		Assert.True(Scene.Until(() => g.data.GetProperty("merge") is true));
+		Assert.True(Scene.Until(() => g.main.GetComponent<StartPopups>() == null && g.main.GetComponent<SceneChange>() == null));
 		Assert.Equal("Map", Application.loadedLevelName);
 		Assert.Same(mobile, g.server.State.Users[Game.MyFbId]);
 		Assert.Equal(Game.MyFbId, g.data.GetProperty("facebook_id"));
@@ -102,7 +102,7 @@ public class SocialTests
 		connect = g.Shown<FacebookConnectionPopup>();
 		Assert.Null(FacebookStandIn.LastDialogType);
 		g.Tap(connect, "connectBtn");
-		Assert.True(g.Until(() => g.Shown<InfoPopup>() != null));
+		Assert.True(Scene.Until(() => g.Shown<InfoPopup>() != null));
 		Assert.Equal("no Facebook on this machine", Game.Text(g.Shown<InfoPopup>(), "description"));
 		Assert.False(FacebookStandIn.SessionOpen);
 		g.Tap(g.Shown<InfoPopup>(), "closeBtn");
@@ -210,7 +210,7 @@ public class SocialTests
 		Assert.Contains("\"paint\"", FacebookStandIn.LastDialogOptions["data"]);
 		Assert.Equal(new[] { "life", "paint", "shock" }, g.game.GiftsRecived.Select(r => r.label));
 		Assert.Equal("3", Game.Text(counter, "value"));
-		Assert.True(g.Until(() => g.Account.Item("paint") == 1 && g.Account.GiftTimes.ContainsKey("paint")));
+		Assert.True(Scene.Until(() => g.Account.Item("paint") == 1 && g.Account.GiftTimes.ContainsKey("paint")));
 		Assert.Equal(5, g.Account.Lives(1e9, 1800));
 		Assert.Equal(new[] { "900000000000003", "900000000000004" }, g.server.State.AppRequests.Select(r => r.Id));
 		Assert.Null(EngineHost.LastException);

@@ -21,7 +21,7 @@ public class SpecialTests {
 			Assert.Equal(ObstacleScene.Paint, s.ActualType);
 			Assert.Equal(31, s.data.playerBubbles);
 			Assert.Equal(0, s.game.getItem("paint").quantity);
-			ObstacleScene.Until(() => account.Item("paint") == 0);
+			UIScene.Until(() => account.Item("paint") == 0);
 			Assert.Equal(10, account.Cash);
 
 			s.ShootInto(0, 2);
@@ -45,7 +45,7 @@ public class SpecialTests {
 			LevelScene.Tap(s.controler.shockButton.transform.position);
 			Assert.Equal(ObstacleScene.Shock, s.ActualType);
 			Assert.Equal(8, s.user.Cash);
-			ObstacleScene.Until(() => account.Cash == 8);
+			UIScene.Until(() => account.Cash == 8);
 
 			Bubble cage = s.At(1, 1);
 			s.ShootInto(1, 1);

@@ -39,7 +39,7 @@ public class StoreTests
 
 		GoogleIABStandIn.AllowNextPurchase("order-1", "token-1");
 		g.Tap(shop, "buyBtn");
-		Assert.True(g.Until(() => g.game.lives == 5));
+		Assert.True(Scene.Until(() => g.game.lives == 5));
 		Assert.Equal(new[] { Game.Prefix + "life3" }, GoogleIABStandIn.Consumed);
 		Assert.Contains("token-1", g.Account.Purchases);
 		Assert.Equal("disabled", Game.Child(shop, "slot_4").renderer.material.shader.name);
@@ -72,7 +72,7 @@ public class StoreTests
 		Assert.Empty(GoogleIABStandIn.Owned);
 		GoogleIABStandIn.AllowNextPurchase("order-2", "token-2");
 		g.Tap(shop, "buyBtn");
-		Assert.True(g.Until(() => !Game.Busy(shop)));
+		Assert.True(Scene.Until(() => !Game.Busy(shop)));
 		Assert.Single(GoogleIABStandIn.Owned);
 		Assert.Empty(GoogleIABStandIn.Consumed);
 		Assert.Equal(50, g.user.Coins);
@@ -86,7 +86,7 @@ public class StoreTests
 		shop = g.Shown<BuyCoinsPopup>();
 		g.Tap(shop, "slot_2");
 		g.Tap(shop, "buyBtn");
-		Assert.True(g.Until(() => g.user.Coins == 2550));
+		Assert.True(Scene.Until(() => g.user.Coins == 2550));
 		Assert.Equal(new[] { Game.Prefix + "coins1" }, GoogleIABStandIn.Consumed);
 		Assert.Empty(GoogleIABStandIn.Owned);
 		Assert.Equal(2550, g.Account.Coins);
@@ -102,7 +102,7 @@ public class StoreTests
 		g.Tap(pre, "powerUp_2");
 		Assert.Equal(2450, g.user.Coins);
 		g.Tap(pre, "playBtn");
-		Assert.True(g.Until(() => g.Account.Item("pack") == 2 && g.Account.Lives(1e9, 1800) == 4));
+		Assert.True(Scene.Until(() => g.Account.Item("pack") == 2 && g.Account.Lives(1e9, 1800) == 4));
 		Assert.Equal(2450, g.Account.Coins);
 		Assert.Equal(0, g.Account.Item("groundhog"));
 		Assert.Null(EngineHost.LastException);
@@ -118,7 +118,7 @@ public class StoreTests
 		Assert.Equal("150", Game.Text(bonus, "collectBtn/idle/bonusText"));
 		// Buying the coins booster collects the day's bonus first.
 		g.Tap(bonus, "buyBtn");
-		Assert.True(g.Until(() => g.Account.Coins == 1150));
+		Assert.True(Scene.Until(() => g.Account.Coins == 1150));
 		Assert.Equal(1150, g.user.Coins);
 		BuyBoosterPopup booster = g.Shown<BuyBoosterPopup>();
 		Assert.Equal("10", Game.Text(booster, "boosterPrizeText"));
@@ -130,7 +130,7 @@ public class StoreTests
 		g.Tap(shop, "slot_3");
 		GoogleIABStandIn.AllowNextPurchase("order-3", "token-3");
 		g.Tap(shop, "buyBtn");
-		Assert.True(g.Until(() => g.user.Cash == 65));
+		Assert.True(Scene.Until(() => g.user.Cash == 65));
 		Assert.Equal(65, g.Account.Cash);
 		Assert.Equal(new[] { Game.Prefix + "cash2" }, GoogleIABStandIn.Consumed);
 		g.Tap(shop, "closeBtn");
@@ -145,7 +145,7 @@ public class StoreTests
 		Assert.Equal("350", Game.Text(bonus, "collectBtn/idle/bonusText"));
 		g.Tap(bonus, "buyBtn");
 		g.Tap(g.Shown<BuyBoosterPopup>(), "buyBtn");
-		Assert.True(g.Until(() => g.user.Cash == 55));
+		Assert.True(Scene.Until(() => g.user.Cash == 55));
 		Assert.Equal(1, g.game.getItem("coins").quantity);
 		Assert.Equal("coins", bought);
 		Assert.Null(g.Shown<BuyBoosterPopup>());
@@ -193,18 +193,18 @@ public class StoreTests
 		Assert.False(FacebookStandIn.LastDialogOptions.ContainsKey("to"));
 
 		g.Tap(area, "invite_2/button buy");
-		Assert.True(g.Until(() => g.user.SocialValue == 10));
+		Assert.True(Scene.Until(() => g.user.SocialValue == 10));
 		Scene.Frames(1);
 		Assert.Equal(18, g.user.Cash);
 		area = g.Shown<UnlockAreaPopup>();
 		Assert.Equal("2", Game.Text(area, "price"));
 		Assert.True(Game.Child(area, "invite_2/enabled mark").activeSelf);
 		g.Tap(area, "buyAllBtn");
-		Assert.True(g.Until(() => g.user.MaxLevel == 4));
+		Assert.True(Scene.Until(() => g.user.MaxLevel == 4));
 		Assert.Null(g.Shown<UnlockAreaPopup>());
 		Assert.False(Game.Child(map, "padLock_2").activeSelf);
 		Assert.True(Game.Child(map, "Level 4").activeSelf);
-		Assert.True(g.Until(() => g.Account.OwnedAreas.Contains(2)));
+		Assert.True(Scene.Until(() => g.Account.OwnedAreas.Contains(2)));
 		Assert.Equal(20, g.Account.Value);
 		Assert.Equal(new[] { 18, 1100 }, new[] { g.Account.Cash, g.Account.Coins });
 		Assert.Equal(new[] { 18, 1100 }, new[] { g.user.Cash, g.user.Coins });
@@ -230,7 +230,7 @@ public class StoreTests
 		GoogleIABStandIn.AllowNextPurchase("order-4", "token-4");
 		g.server.Dispose();
 		g.Tap(shop, "buyBtn");
-		Assert.True(g.Until(() => error.activeSelf));
+		Assert.True(Scene.Until(() => error.activeSelf));
 		Assert.Single(g.problems);
 		Assert.Equal("Connection Error", popup.titleText.text);
 		Assert.False(Game.Busy(shop));

@@ -3,7 +3,6 @@
 // Every built object gets its own spot under the orthographic camera, so a tap hits one collider.
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using Amf;
 using GarraVel;
 using BubblesServer;
@@ -94,12 +93,9 @@ public class UIScene : IDisposable
 	// Steps frames, giving the server time to answer, until the condition holds.
 	public static void Until(Func<bool> done)
 	{
-		for (int i = 0; i < 3000 && !done(); i++) {
-			Scene.Frames(1);
-			Thread.Sleep(1);
-		}
+		bool reached = Scene.Until(done);
 		if (EngineHost.LastException != null) throw EngineHost.LastException;
-		Assert.True(done());
+		Assert.True(reached);
 	}
 
 	public static void Seconds(float seconds) { Scene.Frames(Mathf.CeilToInt(seconds * 30f)); }
