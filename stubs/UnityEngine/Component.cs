@@ -12,38 +12,23 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go != null ? go.tr : null; } }
         public string tag { get { return go.tag; } set { go.tag = value; } }
-        public bool CompareTag(string tag) { return go.tag == tag; }
         internal override string GetName() { return go != null ? go.name : base.GetName(); }
         internal override void SetName(string value) { if (go != null) go.name = value; else base.SetName(value); }
 
         public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public Component GetComponent(string type) { return go.GetComponent(type); }
         public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return go.GetComponents(type); }
         public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
-        public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }
 
         public Renderer renderer { get { return go.renderer; } }
         public Collider collider { get { return go.collider; } }
         public Animation animation { get { return go.animation; } }
         public AudioSource audio { get { return go.audio; } }
-        public Camera camera { get { return go.camera; } }
         public ParticleEmitter particleEmitter { get { return go.particleEmitter; } }
-        public ParticleSystem particleSystem { get { return go.particleSystem; } }
 
-        public void SendMessage(string methodName) { go.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName) { go.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object parameter) { go.BroadcastMessage(methodName, parameter); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, options); }
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { go.BroadcastMessage(methodName, parameter, options); }
-        public void SendMessageUpwards(string methodName) { go.SendMessageUpwards(methodName); }
-        public void SendMessageUpwards(string methodName, object value) { go.SendMessageUpwards(methodName, value); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { go.SendMessageUpwards(methodName, options); }
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { go.SendMessageUpwards(methodName, value, options); }
     }
 
@@ -63,8 +48,6 @@ namespace UnityEngine
                 if (mb != null && mb.awoken && !destroyed && go.activeInHierarchy) EngineHost.Call(mb, value ? "OnEnable" : "OnDisable");
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledFlag && go != null && go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -93,16 +76,10 @@ namespace UnityEngine
 
         // Stops the coroutines this behaviour started by that method name.
         public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, c => c.method == methodName); }
-        public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, c => c.routine == routine); }
         public void StopAllCoroutines() { EngineHost.StopCoroutines(this, c => true); }
 
         // Calls the method by name after time seconds of game time.
         public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time); }
-        public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => i.owner == this); }
-        public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return EngineHost.invokes.Exists(i => i.owner == this && i.method == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -126,7 +103,4 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 }

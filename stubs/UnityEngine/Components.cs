@@ -2,7 +2,6 @@
 // (engine not available here): they hold their values and do nothing else; nothing is drawn or played.
 using System.Collections;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -12,7 +11,6 @@ namespace UnityEngine
         bool _instanced;
 
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
         public Material sharedMaterial { get { return _material; } set { _material = value; _instanced = false; } }
 
         // Like Unity, the first read makes this renderer's own copy of the shared material.
@@ -61,11 +59,8 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] _positions = new Vector3[0];
-        public bool useWorldSpace { get; set; } = true;
         public void SetVertexCount(int count) { System.Array.Resize(ref _positions, count); }
         public void SetPosition(int index, Vector3 position) { _positions[index] = position; }
-        public void SetWidth(float start, float end) { }
-        public void SetColors(Color start, Color end) { }
         internal override void AfterClone() { base.AfterClone(); _positions = (Vector3[])_positions.Clone(); }
     }
 
@@ -90,19 +85,15 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; props = new Dictionary<string, object>(source.props); name = source.name; }
 
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = -1;
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureScale { get { return Get("_MainTex_Scale", Vector2.one); } set { props["_MainTex_Scale"] = value; } }
-        public Vector2 mainTextureOffset { get { return Get("_MainTex_Offset", Vector2.zero); } set { props["_MainTex_Offset"] = value; } }
 
         public bool HasProperty(string propertyName) { return propertyName == "_Color" || propertyName == "_MainTex" || props.ContainsKey(propertyName); }
         public void SetColor(string propertyName, Color color) { props[propertyName] = color; }
         public Color GetColor(string propertyName) { return Get(propertyName, new Color(1f, 1f, 1f, 1f)); }
         public void SetTexture(string propertyName, Texture texture) { props[propertyName] = texture; }
         public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
-        public void SetFloat(string propertyName, float value) { props[propertyName] = value; }
-        public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
 
         T Get<T>(string key, T fallback) { object v; return props.TryGetValue(key, out v) && v is T ? (T)v : fallback; }
         internal override void AfterClone() { props = new Dictionary<string, object>(props); }
@@ -117,15 +108,12 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public void Apply() { }
     }
 
     public class TextAsset : Object
     {
-        public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text ?? ""; }
         public string text { get; private set; }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(text); } }
         public override string ToString() { return text; }
     }
 
@@ -149,20 +137,15 @@ namespace UnityEngine
                 if (!_own) { _mesh = _mesh == null ? new Mesh() : (Mesh)_mesh.CloneShallow(); _own = true; }
                 return _mesh;
             }
-            set { _mesh = value; _own = true; }
         }
         internal override void AfterClone() { _own = false; }
     }
 
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
+    public class Font : Object { }
 
-    public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
-    public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
-    public enum TextAnchor { UpperLeft = 0, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum FontStyle { }
+    public enum TextAlignment { }
+    public enum TextAnchor { }
 
     public class TextMesh : Component
     {
@@ -173,33 +156,24 @@ namespace UnityEngine
         public FontStyle fontStyle { get; set; }
         public TextAlignment alignment { get; set; }
         public TextAnchor anchor { get; set; }
-        public float characterSize { get; set; } = 1f;
-        public float lineSpacing { get; set; } = 1f;
-        public float offsetZ { get; set; }
+        public float characterSize { get; } = 1f;
     }
 
     public class AnimationState
     {
         public string name { get; set; }
-        public bool enabled { get; set; }
         public float speed { get; set; } = 1f;
         public float normalizedSpeed { get; set; } = 1f;
         public float time { get; set; }
         public float normalizedTime { get; set; }
-        public float length { get; set; }
-        public float weight { get; set; }
         internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
     }
 
-    // Legacy animation: states are made on demand by name; playing ends at once (there are no clips),
-    // so isPlaying stays false. Play marks the state enabled, Stop clears it.
+    // Legacy animation: states are made on demand by name (Play makes one); playing ends at once
+    // (there are no clips).
     public class Animation : Behaviour, IEnumerable
     {
         List<AnimationState> states = new List<AnimationState>();
-
-        public bool playAutomatically { get; set; } = true;
-        public bool isPlaying { get { return false; } }
-        public bool IsPlaying(string name) { return false; }
 
         public AnimationState this[string name]
         {
@@ -212,53 +186,32 @@ namespace UnityEngine
         }
 
         public bool Play() { return true; }
-        public bool Play(string animation) { this[animation].enabled = true; return true; }
+        public bool Play(string animation) { _ = this[animation]; return true; }
         public void CrossFade(string animation) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
         public void Rewind() { foreach (var s in states) s.time = 0f; }
-        public void Rewind(string name) { this[name].time = 0f; }
-        public void Stop() { foreach (var s in states) s.enabled = false; }
-        public void Stop(string name) { this[name].enabled = false; }
-        public void Sample() { }
+        public void Stop() { }
         public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
         internal override void AfterClone() { states = states.ConvertAll(s => s.Copy()); }
     }
 
-    public class AudioClip : Object
-    {
-        public float length { get; set; }
-    }
+    public class AudioClip : Object { }
 
     // Nothing is played: isPlaying stays false.
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool isPlaying { get { return false; } }
         public void Play() { }
         public void Stop() { }
-        public void Pause() { }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
+    public class AudioListener : Behaviour { }
 
     public class ParticleEmitter : Component
     {
-        public bool enabled { get; set; } = true;
         public bool emit { get; set; } = true;
-        public int particleCount { get { return 0; } }
         public void Emit() { }
-        public void Emit(int count) { }
         public void ClearParticles() { }
     }
 
@@ -266,21 +219,15 @@ namespace UnityEngine
     {
         public int uvAnimationXTile { get; set; } = 1;
         public int uvAnimationYTile { get; set; } = 1;
-        public float uvAnimationCycles { get; set; } = 1f;
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get { return false; } }
         public void Play() { }
-        public void Stop() { }
-        public void Clear() { }
-        public void Emit(int count) { }
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
         public static ScriptableObject CreateInstance(System.Type type) { return (ScriptableObject)System.Activator.CreateInstance(type, true); }
     }
 }

@@ -26,8 +26,13 @@ namespace UnityEngine
         public static bool QuitRequested { get; set; }
         public static Exception LastException { get; set; }
         public static List<string> LevelNames { get; } = new List<string>();
-        public static SystemLanguage SystemLanguage { get; set; } = SystemLanguage.English;
-        public static string DeviceUniqueIdentifier { get; set; } = "stand-in-device-0001";
+        public static SystemLanguage SystemLanguage { get; } = SystemLanguage.English;
+        public static string DeviceUniqueIdentifier { get; } = "stand-in-device-0001";
+
+        // What the device's system sends to every behaviour: pause, focus and quit.
+        public static void ApplicationPause(bool paused) { SendToAll("OnApplicationPause", true, paused); }
+        public static void ApplicationFocus(bool focused) { SendToAll("OnApplicationFocus", true, focused); }
+        public static void ApplicationQuit() { SendToAll("OnApplicationQuit", false, null); }
 
         public static string PersistentDataPath
         {
@@ -79,12 +84,8 @@ namespace UnityEngine
             time = fixedTime = 0; hovered = pressed = null;
             Time.Reset(); Input.Reset(); Resources.Reset(); PlayerPrefs.ResetCache();
             QuitRequested = false; LastException = null;
-            Application.loadedLevel = 0; Application.loadedLevelName = "";
+            Application.loadedLevelName = "";
         }
-
-        public static void ApplicationPause(bool paused) { SendToAll("OnApplicationPause", true, paused); }
-        public static void ApplicationFocus(bool focused) { SendToAll("OnApplicationFocus", true, focused); }
-        public static void ApplicationQuit() { SendToAll("OnApplicationQuit", false, null); }
 
         static void SendToAll(string message, bool hasArg, object arg)
         {
@@ -376,7 +377,6 @@ namespace UnityEngine
             if (!additive)
             {
                 foreach (var go in objects.ToArray()) if (!go.destroyed && go.tr.parentT == null && !go.keepOnLoad) DestroyNow(go);
-                Application.loadedLevel = index;
                 Application.loadedLevelName = name;
             }
             SendToAll("OnLevelWasLoaded", true, index);

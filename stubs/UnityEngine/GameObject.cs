@@ -30,7 +30,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public bool activeSelf { get { return activeSelfFlag; } }
         public bool activeInHierarchy { get { return !destroyed && activeSelfFlag && (tr.parentT == null || tr.parentT.go.activeInHierarchy); } }
@@ -56,9 +55,8 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null)
-                        AddComponent(req == typeof(Collider) ? typeof(BoxCollider) : req == typeof(Renderer) ? typeof(MeshRenderer) : req);
+                if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null)
+                    AddComponent(rc.m_Type0 == typeof(Collider) ? typeof(BoxCollider) : rc.m_Type0 == typeof(Renderer) ? typeof(MeshRenderer) : rc.m_Type0);
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.go = this;
             comps.Add(c);
@@ -115,22 +113,15 @@ namespace UnityEngine
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
         public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
         // ---- messages (by reflection, private methods included; disabled behaviours receive them too)
         public void SendMessage(string methodName) { EngineHost.Send(this, 0, methodName, false, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { EngineHost.Send(this, 0, methodName, true, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { EngineHost.Send(this, 0, methodName, false, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { EngineHost.Send(this, 0, methodName, true, value, options); }
-        public void BroadcastMessage(string methodName) { EngineHost.Send(this, 1, methodName, false, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { EngineHost.Send(this, 1, methodName, true, parameter, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { EngineHost.Send(this, 1, methodName, false, null, options); }
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { EngineHost.Send(this, 1, methodName, true, parameter, options); }
-        public void SendMessageUpwards(string methodName) { EngineHost.Send(this, 2, methodName, false, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { EngineHost.Send(this, 2, methodName, true, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { EngineHost.Send(this, 2, methodName, false, null, options); }
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { EngineHost.Send(this, 2, methodName, true, value, options); }
 
         // ---- scene queries (active objects only)
@@ -151,7 +142,6 @@ namespace UnityEngine
         }
 
         public static GameObject FindWithTag(string tag) { var all = FindGameObjectsWithTag(tag); return all.Length > 0 ? all[0] : null; }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return EngineHost.objects.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
     }
 }

@@ -6,18 +6,12 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         public static bool Raycast(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         { RaycastHit hit; return Cast(ray, 0f, distance, layerMask, out hit); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         { return Cast(ray, 0f, distance, layerMask, out hitInfo); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        { RaycastHit hit; return Cast(new Ray(origin, direction), 0f, distance, layerMask, out hit); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        { return Cast(new Ray(origin, direction), 0f, distance, layerMask, out hitInfo); }
 
         // The ray's boxes grown by the radius: close enough to a swept sphere for the game's uses.
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -62,7 +56,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
@@ -137,30 +130,20 @@ namespace UnityEngine
 
     public class Collision
     {
-        public Collision() { }
-        public Collision(Collider collider) { this.collider = collider; }  // stand-in only: for tests that send OnCollisionEnter
-        public Collider collider { get; internal set; }
+        public Collider collider { get; }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     // Screen <-> world for a camera at its transform looking along its forward (+z unrotated); the
     // viewport is the whole Screen.
     public class Camera : Behaviour
     {
-        float? _aspect;
-
         public bool orthographic { get; set; }
-        public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
+        public bool isOrthoGraphic { get { return orthographic; } }
         public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; }
-        public float aspect { get { return _aspect ?? (float)Screen.width / Screen.height; } set { _aspect = value; } }
-        public void ResetAspect() { _aspect = null; }
+        public float fieldOfView { get; } = 60f;
+        public float nearClipPlane { get; } = 0.3f;
+        public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         // The first enabled camera of an active object tagged "MainCamera", else the first one.
         public static Camera main

@@ -52,16 +52,10 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
         public static int GetInt(string key) { return Get(key, 0); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-        public static float GetFloat(string key) { return Get(key, 0f); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
-        public static string GetString(string key) { return Get(key, ""); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
-        public static bool HasKey(string key) { lock (_lock) return Prefs.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (_lock) Prefs.Remove(key); }
-        public static void DeleteAll() { lock (_lock) Prefs.Clear(); }
 
         public static void Save()
         {

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float time { get { return (float)EngineHost.time; } }
-        public static float realtimeSinceStartup { get { return (float)EngineHost.time; } }
 
         internal static void Advance(float step)
         {
@@ -30,16 +29,12 @@ namespace UnityEngine
     public static class Application
     {
         public static string loadedLevelName { get; internal set; } = "";
-        public static int loadedLevel { get; internal set; }
-        public static int levelCount { get { return EngineHost.LevelNames.Count; } }
-        public static bool isLoadingLevel { get { return false; } }
 
         // Takes effect at once: every object not kept by DontDestroyOnLoad is destroyed, then the
         // survivors get OnLevelWasLoaded(index). Index <-> name through EngineHost.LevelNames.
         public static void LoadLevel(string name) { EngineHost.LoadLevel(EngineHost.LevelNames.IndexOf(name), name, false); }
         public static void LoadLevel(int index) { EngineHost.LoadLevel(index, LevelName(index), false); }
         public static void LoadLevelAdditive(string name) { EngineHost.LoadLevel(EngineHost.LevelNames.IndexOf(name), name, true); }
-        public static void LoadLevelAdditive(int index) { EngineHost.LoadLevel(index, LevelName(index), true); }
 
         static string LevelName(int index)
         {
@@ -50,9 +45,6 @@ namespace UnityEngine
         public static void Quit() { EngineHost.QuitRequested = true; }
         public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
         public static bool genuine { get { return true; } }
-        public static bool genuineCheckAvailable { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static SystemLanguage systemLanguage { get { return EngineHost.SystemLanguage; } }
         public static int targetFrameRate { get; set; } = -1;
     }
@@ -61,17 +53,9 @@ namespace UnityEngine
     {
         public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { Write("LOG: ", message); }
-        public static void Log(object message, Object context) { Write("LOG: ", message); }
         public static void LogWarning(object message) { Write("WARNING: ", message); }
-        public static void LogWarning(object message, Object context) { Write("WARNING: ", message); }
         public static void LogError(object message) { Write("ERROR: ", message); }
-        public static void LogError(object message, Object context) { Write("ERROR: ", message); }
-        public static void LogException(Exception exception) { Write("ERROR: ", exception); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         static void Write(string prefix, object message) { Console.WriteLine(prefix + (message == null ? "Null" : message.ToString())); }
     }
 
@@ -80,34 +64,24 @@ namespace UnityEngine
         public static Color color { get; set; }
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 
-    // The host sets the screen; Reset keeps it.
+    // A fixed portrait phone screen.
     public static class Screen
     {
-        public static int width { get; set; } = 480;
-        public static int height { get; set; } = 800;
-        public static float dpi { get; set; } = 240f;
+        public static int width { get; } = 480;
+        public static int height { get; } = 800;
+        public static float dpi { get; } = 240f;
     }
 
     public static class SystemInfo
     {
         public static string deviceModel { get { return "Stand-in device"; } }
-        public static string deviceName { get { return "stand-in"; } }
         public static string deviceUniqueIdentifier { get { return EngineHost.DeviceUniqueIdentifier; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
         public static int graphicsMemorySize { get { return 256; } }
-        public static int systemMemorySize { get { return 1024; } }
     }
 
-    public enum SystemLanguage
-    {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown = 42,
-    }
+    public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Portuguese = 28, Spanish = 34, Turkish = 37 }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
 
@@ -116,28 +90,17 @@ namespace UnityEngine
         public Touch(Vector2 position, TouchPhase phase) : this(position, phase, Vector2.zero, 0) { }
         public Touch(Vector2 position, TouchPhase phase, Vector2 deltaPosition, int fingerId)
         {
-            this.position = position; this.phase = phase; this.deltaPosition = deltaPosition; this.fingerId = fingerId;
-            tapCount = 1;
+            this.position = position; this.phase = phase; this.deltaPosition = deltaPosition;
         }
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     // Unity's key codes (subset).
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
-        Menu = 319, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
-    }
+    public enum KeyCode { Space = 32, LeftAlt = 308 }
 
-    // The host or a test sets the input for the next frame (EngineHost.Step applies it). Touches last
+    // The host or a test sets the touches for the next frame (EngineHost.Step applies it); they last
     // one frame; mouse and keys stay as set. As on a device, touches also drive the mouse (button 0 and
     // position follow the first touch). Down/Up come from the change since the previous frame.
     public static class Input
@@ -148,14 +111,12 @@ namespace UnityEngine
         static HashSet<KeyCode> nextKeys = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>(), previousKeys = new HashSet<KeyCode>();
 
         public static void SetTouches(params Touch[] touches) { nextTouches = touches ?? new Touch[0]; }
-        public static void SetMouse(Vector3 position, bool button) { SetMouse(position, button, 0); }
-        public static void SetMouse(Vector3 position, bool button, int buttonIndex) { nextMouse = position; nextButtons[buttonIndex] = button; }
+        public static void SetMouse(Vector3 position, bool button) { nextMouse = position; nextButtons[0] = button; }
         public static void SetKey(KeyCode key, bool down) { if (down) nextKeys.Add(key); else nextKeys.Remove(key); }
 
         public static Touch[] touches { get { return (Touch[])current.Clone(); } }
         public static int touchCount { get { return current.Length; } }
         public static Touch GetTouch(int index) { return current[index]; }
-        public static bool multiTouchEnabled { get; set; } = true;
 
         public static Vector3 mousePosition { get { return mouse; } }
         public static bool GetMouseButton(int button) { return buttons[button]; }
@@ -164,7 +125,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !previousKeys.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && previousKeys.Contains(key); }
 
         internal static void NextFrame()
         {
@@ -203,7 +163,6 @@ namespace UnityEngine
 
         // Untyped loads in the game are all textures.
         public static Object Load(string path) { return Load(path, typeof(Texture2D)); }
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
         public static Object Load(string path, Type systemTypeInstance)
         {

@@ -17,7 +17,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
         public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value.normalized; } }
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-        public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value.x, value.y, value.z); } }
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -51,24 +50,12 @@ namespace UnityEngine
 
         public Vector3 forward { get { return rotation * new Vector3(0f, 0f, 1f); } }
         public Vector3 up { get { return rotation * new Vector3(0f, 1f, 0f); } }
-        public Vector3 right { get { return rotation * new Vector3(1f, 0f, 0f); } }
-
-        public Vector3 TransformPoint(Vector3 position) { return localToWorldMatrix.MultiplyPoint3x4(position); }
-        public Vector3 InverseTransformPoint(Vector3 position) { return worldToLocalMatrix.MultiplyPoint3x4(position); }
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
         // Rotates about the local axes (Space.Self), z then x then y as Unity's Euler.
         public void Rotate(float xAngle, float yAngle, float zAngle) { _localRotation = _localRotation * Quaternion.Euler(xAngle, yAngle, zAngle); }
-        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles.x, eulerAngles.y, eulerAngles.z); }
-        public void Translate(Vector3 translation) { position = position + rotation * translation; }
 
         // ---- hierarchy
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-
-        public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
-
-        public void SetParent(Transform parent) { SetParent(parent, true); }
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
@@ -91,9 +78,6 @@ namespace UnityEngine
         }
 
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
-
-        public bool IsChildOf(Transform parent) { for (var t = this; t != null; t = t.parentT) if (t == parent) return true; return false; }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.parent = null; }
 
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }

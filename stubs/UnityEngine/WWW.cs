@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -23,7 +22,6 @@ namespace UnityEngine
             if (_data.Length > 0) _data.Append('&');
             _data.Append(WebUtility.UrlEncode(fieldName)).Append('=').Append(WebUtility.UrlEncode(value ?? ""));
         }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
         public Hashtable headers
         {
@@ -41,7 +39,6 @@ namespace UnityEngine
             string.IsNullOrEmpty(Environment.GetEnvironmentVariable("BUBBLES_BASE_URL"))
                 ? "http://127.0.0.1:8765" : Environment.GetEnvironmentVariable("BUBBLES_BASE_URL");
 
-        readonly string _url;
         readonly CancellationTokenSource _cts = new CancellationTokenSource();
         volatile bool _done;
         string _error;
@@ -50,14 +47,11 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, HttpMethod.Get, null, null) { }
         public WWW(string url, WWWForm form) : this(url, HttpMethod.Post, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, HttpMethod.Post, postData, null) { }
-        public WWW(string url, byte[] postData, Hashtable headers) : this(url, HttpMethod.Post, postData, headers) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
             : this(url, HttpMethod.Post, postData, headers == null ? null : new Hashtable(headers)) { }
 
         WWW(string url, HttpMethod method, byte[] body, Hashtable headers)
         {
-            _url = url;
             HttpRequestMessage request;
             try { request = BuildRequest(url, method, body, headers); }
             catch (Exception e) { _error = e.Message; _done = true; return; }
@@ -123,9 +117,7 @@ namespace UnityEngine
             finally { _done = true; }
         }
 
-        public string url { get { return _url; } }
         public bool isDone { get { return _done; } }
-        public float progress { get { return _done ? 1f : 0f; } }
         public string error { get { return _done ? _error : null; } }
         public byte[] bytes { get { return _done && _bytes != null ? _bytes : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }

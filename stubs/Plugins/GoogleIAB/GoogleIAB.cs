@@ -23,10 +23,7 @@ public class GooglePurchase
 public class GoogleSkuInfo
 {
     public string productId;
-    public string title;
     public string price;
-    public string description;
-    public string type;
 }
 
 public static class GoogleIABManager
@@ -53,14 +50,10 @@ public static class GoogleIAB
     // Raises billingSupportedEvent on the next frame.
     public static void init(string publicKey)
     {
-        GoogleIABStandIn.PublicKey = publicKey;
         PluginCallbacks.Later(GoogleIABManager.RaiseBillingSupported);
     }
 
-    public static void setAutoVerifySignatures(bool shouldVerify)
-    {
-        GoogleIABStandIn.AutoVerifySignatures = shouldVerify;
-    }
+    public static void setAutoVerifySignatures(bool shouldVerify) { }
 
     // Raises queryInventorySucceededEvent with the owned purchases and one GoogleSkuInfo per asked SKU.
     public static void queryInventory(string[] skus)
@@ -70,7 +63,7 @@ public static class GoogleIAB
         {
             string price;
             if (!GoogleIABStandIn.Prices.TryGetValue(sku, out price)) price = "-";
-            infos.Add(new GoogleSkuInfo { productId = sku, title = sku, price = price, description = sku, type = "inapp" });
+            infos.Add(new GoogleSkuInfo { productId = sku, price = price });
         }
         GoogleIABManager.RaiseInventory(new List<GooglePurchase>(GoogleIABStandIn.Owned), infos);
     }

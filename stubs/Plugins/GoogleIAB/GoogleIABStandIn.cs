@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 public static class GoogleIABStandIn
 {
-    public static string PublicKey;             // key given to GoogleIAB.init
-    public static bool AutoVerifySignatures;    // last setAutoVerifySignatures
     public static List<string> Consumed = new List<string>();              // SKUs consumed, in order
     public static List<GooglePurchase> Owned = new List<GooglePurchase>(); // purchases not yet consumed
     public static Dictionary<string, string> Prices = new Dictionary<string, string>(); // SKU -> price text ("-" if absent)
@@ -41,8 +39,6 @@ public static class GoogleIABStandIn
     public static void Reset()
     {
         armedOrderId = armedToken = null;
-        PublicKey = null;
-        AutoVerifySignatures = false;
         Consumed.Clear();
         Owned.Clear();
         Prices.Clear();

@@ -1,11 +1,10 @@
 // Stand-in for Prime31's Facebook graph client (namespace Prime31): there is no Facebook here, so it answers
 // from what a test gave FacebookStandIn (the profile and the graph results) and fails without an open session.
 using System;
-using System.Collections.Generic;
 
 namespace Prime31
 {
-    public enum HTTPVerb { GET, POST, PUT, DELETE }
+    public enum HTTPVerb { DELETE }
 
     public class FacebookMeResult
     {

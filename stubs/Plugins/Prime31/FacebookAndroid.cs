@@ -17,10 +17,7 @@ public static class FacebookManager
 
 public static class FacebookAndroid
 {
-    public static void init(bool printDebugOutput)
-    {
-        FacebookStandIn.Initialized = true;
-    }
+    public static void init(bool printDebugOutput) { }
 
     public static bool isSessionValid()
     {

@@ -5,7 +5,6 @@ using Prime31;
 
 public static class FacebookStandIn
 {
-    public static bool Initialized;                       // FacebookAndroid.init was called
     public static bool AccountAvailable { get; private set; } // a login would succeed
     public static bool SessionOpen { get; internal set; }     // what isSessionValid() answers
     public static string AccessToken { get; private set; }
@@ -48,7 +47,6 @@ public static class FacebookStandIn
     public static void Reset()
     {
         CloseSession();
-        Initialized = false;
         LastPermissions = null;
         Deleted.Clear();
         LastDialogType = null;

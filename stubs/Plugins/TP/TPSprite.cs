@@ -6,11 +6,9 @@ using UnityEngine;
 public class TPSprite : MonoBehaviour
 {
     public List<string> frames = new List<string>();
-    public int currentFrame;
 
     public void showFrame(int index)
     {
-        currentFrame = index;
         if (index < 0 || index >= frames.Count) return;
         TPMeshTexture mesh = GetComponent<TPMeshTexture>();
         if (mesh == null) return;

@@ -9,7 +9,7 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-    public enum EaseType { linear, easeInCubic, easeOutQuint, easeOutExpo } // easeOutExpo is iTween's default
+    public enum EaseType { easeInCubic, easeOutQuint, easeOutExpo } // easeOutExpo is iTween's default
 
     enum Kind { Move, Fade }
 
@@ -33,7 +33,7 @@ public class iTween : MonoBehaviour
     public static void FadeFrom(GameObject target, float alpha, float time) { Launch(target, Hash("alpha", alpha, "time", time), Kind.Fade, false, true); }
 
     Kind kind;
-    bool relative, from, isChild, begun, done;
+    bool relative, isChild, begun, done;
     Hashtable args;
     float time = 1f, delay, elapsed;
     EaseType ease = EaseType.easeOutExpo;
@@ -57,7 +57,6 @@ public class iTween : MonoBehaviour
         iTween tween = target.AddComponent<iTween>();
         tween.kind = kind;
         tween.relative = relative;
-        tween.from = from;
         tween.args = args;
         tween.isChild = args.ContainsKey("ischild");
         if (args.ContainsKey("time")) tween.time = Convert.ToSingle(args["time"]);
