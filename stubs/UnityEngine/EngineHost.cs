@@ -62,8 +62,8 @@ namespace UnityEngine
                 fixedTime -= Time.fixedDeltaTime;
                 foreach (var b in bs) if (Runs(b) && b.started) Call(b, "FixedUpdate");
             }
-            foreach (var b in bs) if (Runs(b) && b.started) Call(b, "Update");
             MouseMessages();
+            foreach (var b in bs) if (Runs(b) && b.started) Call(b, "Update");
             StepCoroutines();
             StepInvokes();
             foreach (var b in bs) if (Runs(b) && b.started) Call(b, "LateUpdate");
@@ -151,7 +151,7 @@ namespace UnityEngine
         {
             bool received = false;
             var targets = new List<GameObject>();
-            if (mode == 1) Collect(go, targets);
+            if (mode == 1) Tree(go, true, targets);
             else for (var t = go.tr; t != null; t = mode == 2 ? t.parentT : null) if (t.go.activeInHierarchy) targets.Add(t.go);
             foreach (var g in targets)
                 foreach (var c in g.comps.ToArray())
@@ -161,13 +161,6 @@ namespace UnityEngine
                 }
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + name + " has no receiver! (" + go.name + ")");
-        }
-
-        static void Collect(GameObject g, List<GameObject> into)
-        {
-            if (!g.activeInHierarchy) return;
-            into.Add(g);
-            foreach (var c in g.tr.children.ToArray()) Collect(c.go, into);
         }
 
         // ---- activation
@@ -276,12 +269,8 @@ namespace UnityEngine
         {
             if (Time.frameCount <= c.frame || c.wait is Coroutine) return false;
             if (c.wait is WaitForSeconds) return time + 1e-6 >= c.resumeAt;
-            if (c.wait != null)
-            {
-                var isDone = c.wait.GetType().GetProperty("isDone", typeof(bool));  // WWW and the like
-                if (isDone != null) return (bool)isDone.GetValue(c.wait);
-            }
-            return true;
+            var www = c.wait as WWW;
+            return www == null || www.isDone;
         }
 
         static void StepCoroutines()
@@ -326,15 +315,8 @@ namespace UnityEngine
             var comp = obj as Component;
             if (go != null)
             {
-                var all = new List<GameObject>();
-                AddTree(go, all);
-                foreach (var g in all)
-                    if (g.activeInHierarchy)
-                        foreach (var c in g.comps.ToArray())
-                        {
-                            var b = c as MonoBehaviour;
-                            if (b != null && b.awoken && b.enabledFlag && !b.destroyed) Call(b, "OnDisable");
-                        }
+                if (go.activeInHierarchy) ActivationChanged(go, false);  // OnDisable through the tree first
+                var all = Tree(go, false);
                 foreach (var g in all)
                     foreach (var c in g.comps.ToArray())
                     {
@@ -365,10 +347,14 @@ namespace UnityEngine
             else obj.destroyed = true;
         }
 
-        static void AddTree(GameObject g, List<GameObject> into)
+        // The object and its descendants, depth first; with activeOnly, inactive branches are left out.
+        internal static List<GameObject> Tree(GameObject g, bool activeOnly, List<GameObject> into = null)
         {
+            into = into ?? new List<GameObject>();
+            if (activeOnly && !g.activeInHierarchy) return into;
             into.Add(g);
-            foreach (var c in g.tr.children.ToArray()) AddTree(c.go, into);
+            foreach (var c in g.tr.children) Tree(c.go, activeOnly, into);
+            return into;
         }
 
         // ---- levels: engine scenes are not written, so a loaded level has no content of its own
@@ -399,11 +385,11 @@ namespace UnityEngine
             root.tr.localPosition = place ? position : srcGo.tr.position;
             root.tr.localRotation = place ? rotation : srcGo.tr.rotation;
             foreach (var pair in new List<KeyValuePair<object, object>>(map))
-                if (pair.Value is MonoBehaviour) CopyFields(pair.Key, pair.Value, typeof(MonoBehaviour), map);
-            foreach (var value in map.Values)
             {
-                var b = value as MonoBehaviour;
-                if (b != null) behaviours.Add(b);
+                var b = pair.Value as MonoBehaviour;
+                if (b == null) continue;
+                CopyFields(pair.Key, b, typeof(MonoBehaviour), map);
+                behaviours.Add(b);
             }
             if (root.activeSelfFlag) ActivationChanged(root, true);
             return (Object)map[original];

@@ -97,15 +97,8 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             var found = new List<Component>();
-            Collect(this, type, includeInactive, found);
+            foreach (var g in EngineHost.Tree(this, !includeInactive)) found.AddRange(g.comps.FindAll(type.IsInstanceOfType));
             return found.ToArray();
-        }
-
-        static void Collect(GameObject g, Type type, bool includeInactive, List<Component> found)
-        {
-            if (!includeInactive && !g.activeInHierarchy) return;
-            found.AddRange(g.comps.FindAll(type.IsInstanceOfType));
-            foreach (var child in g.tr.children) Collect(child.go, type, includeInactive, found);
         }
 
         // ---- legacy shortcut properties (Unity 4)

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.PlayerPrefs (engine not available here): kept in <persistentDataPath>/playerprefs.json,
-// a flat map from key to {"type": "int"|"float"|"string", "value": ...}. Loaded lazily, written on Save.
+// a flat map from key to {"type": "int"|"string", "value": ...}. Loaded lazily, written on Save.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,10 +10,9 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        static readonly object _lock = new object();
         static Dictionary<string, object> _prefs;
 
-        static string FilePath { get { return Path.Combine(Application.persistentDataPath ?? "", "playerprefs.json"); } }
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); } }
 
         static Dictionary<string, object> Prefs
         {
@@ -32,7 +31,6 @@ namespace UnityEngine
                                 switch (p.Value.GetProperty("type").GetString())
                                 {
                                     case "int": _prefs[p.Name] = v.GetInt32(); break;
-                                    case "float": _prefs[p.Name] = (float)v.GetDouble(); break;
                                     case "string": _prefs[p.Name] = v.GetString(); break;
                                 }
                             }
@@ -43,11 +41,8 @@ namespace UnityEngine
             }
         }
 
-        static T Get<T>(string key, T defaultValue)
-        {
-            lock (_lock) { object v; return Prefs.TryGetValue(key, out v) && v is T t ? t : defaultValue; }
-        }
-        static void Set(string key, object value) { lock (_lock) Prefs[key] = value; }
+        static T Get<T>(string key, T defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is T t ? t : defaultValue; }
+        static void Set(string key, object value) { Prefs[key] = value; }
 
         public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
         public static int GetInt(string key) { return Get(key, 0); }
@@ -55,38 +50,32 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
-        public static void DeleteKey(string key) { lock (_lock) Prefs.Remove(key); }
+        public static void DeleteKey(string key) { Prefs.Remove(key); }
 
         public static void Save()
         {
-            lock (_lock)
+            string path = FilePath;  // persistentDataPath makes its directory
+            using (MemoryStream ms = new MemoryStream())
             {
-                string path = FilePath;
-                string dir = Path.GetDirectoryName(Path.GetFullPath(path));
-                Directory.CreateDirectory(dir);
-                using (MemoryStream ms = new MemoryStream())
+                using (Utf8JsonWriter w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
                 {
-                    using (Utf8JsonWriter w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
+                    w.WriteStartObject();
+                    foreach (KeyValuePair<string, object> kv in Prefs)
                     {
-                        w.WriteStartObject();
-                        foreach (KeyValuePair<string, object> kv in Prefs)
-                        {
-                            w.WriteStartObject(kv.Key);
-                            if (kv.Value is int i) { w.WriteString("type", "int"); w.WriteNumber("value", i); }
-                            else if (kv.Value is float f) { w.WriteString("type", "float"); w.WriteNumber("value", f); }
-                            else { w.WriteString("type", "string"); w.WriteString("value", (string)kv.Value); }
-                            w.WriteEndObject();
-                        }
+                        w.WriteStartObject(kv.Key);
+                        if (kv.Value is int i) { w.WriteString("type", "int"); w.WriteNumber("value", i); }
+                        else { w.WriteString("type", "string"); w.WriteString("value", (string)kv.Value); }
                         w.WriteEndObject();
                     }
-                    string tmp = path + ".tmp";
-                    File.WriteAllBytes(tmp, ms.ToArray());
-                    File.Move(tmp, path, true);
+                    w.WriteEndObject();
                 }
+                string tmp = path + ".tmp";
+                File.WriteAllBytes(tmp, ms.ToArray());
+                File.Move(tmp, path, true);
             }
         }
 
         // Drops the in-memory copy; the next access reads the file again (the engine host calls this on reset).
-        public static void ResetCache() { lock (_lock) _prefs = null; }
+        public static void ResetCache() { _prefs = null; }
     }
 }

@@ -5,19 +5,18 @@ namespace UnityEngine
     {
         static int _seed = 0;
         static System.Random _rng = new System.Random(0);
-        static readonly object _lock = new object();
 
         // Setting the seed starts the sequence again, so runs repeat exactly.
         public static int seed
         {
             get { return _seed; }
-            set { lock (_lock) { _seed = value; _rng = new System.Random(value); } }
+            set { _seed = value; _rng = new System.Random(value); }
         }
 
         // A float in [0, 1], both ends included.
         public static float value
         {
-            get { lock (_lock) return (float)(_rng.Next() / (double)(int.MaxValue - 1)); }
+            get { return (float)(_rng.Next() / (double)(int.MaxValue - 1)); }
         }
 
         // min and max both included.
@@ -27,7 +26,7 @@ namespace UnityEngine
         public static int Range(int min, int max)
         {
             if (max <= min) return min;
-            lock (_lock) return _rng.Next(min, max);
+            return _rng.Next(min, max);
         }
     }
 }

@@ -65,22 +65,18 @@ namespace Amf
             var r = new AmfReader(data);
             var m = new AMFMessage { Version = (ushort)r.U16() };
             for (int i = 0, n = r.U16(); i < n; i++)
-            {
-                var h = new AMFHeader { Name = r.ShortString(), MustUnderstand = r.U8() != 0 };
-                r.U32();
-                r.ResetTables();
-                h.Content = r.ReadAmf0();
-                m.Headers.Add(h);
-            }
+                m.Headers.Add(new AMFHeader { Name = r.ShortString(), MustUnderstand = r.U8() != 0, Content = ReadValue(r) });
             for (int i = 0, n = r.U16(); i < n; i++)
-            {
-                var b = new AMFBody { Target = r.ShortString(), Response = r.ShortString() };
-                r.U32();
-                r.ResetTables();
-                b.Content = r.ReadAmf0();
-                m.Bodies.Add(b);
-            }
+                m.Bodies.Add(new AMFBody { Target = r.ShortString(), Response = r.ShortString(), Content = ReadValue(r) });
             return m;
+        }
+
+        // WriteValue's twin: the length is skipped (the value says where it ends), the tables start fresh.
+        static object ReadValue(AmfReader r)
+        {
+            r.U32();
+            r.ResetTables();
+            return r.ReadAmf0();
         }
     }
 }

@@ -27,21 +27,17 @@ namespace Amf
         /// <summary>Sets a header sent with every later request, replacing one of the same name.</summary>
         public static void addGlobalHeader(string name, bool mustUnderstand, object content)
         {
-            lock (globalHeaders)
-            {
-                globalHeaders.RemoveAll(h => h.Name == name);
-                globalHeaders.Add(new AMFHeader(name, mustUnderstand, content));
-            }
+            globalHeaders.RemoveAll(h => h.Name == name);
+            globalHeaders.Add(new AMFHeader(name, mustUnderstand, content));
         }
 
-        public static void ClearGlobalHeaders() { lock (globalHeaders) globalHeaders.Clear(); }
+        public static void ClearGlobalHeaders() { globalHeaders.Clear(); }
 
         /// <summary>The current global headers and one body: Target "Service.Method", Content = Arguments.</summary>
         public AMFMessage CreateMessage(string responseUri)
         {
             var m = new AMFMessage();
-            lock (globalHeaders)
-                foreach (var h in globalHeaders) m.Headers.Add(new AMFHeader(h.Name, h.MustUnderstand, h.Content));
+            foreach (var h in globalHeaders) m.Headers.Add(new AMFHeader(h.Name, h.MustUnderstand, h.Content));
             m.Bodies.Add(new AMFBody(Service + "." + Method, responseUri, Arguments));
             return m;
         }

@@ -33,7 +33,7 @@ public class iTween : MonoBehaviour
     public static void FadeFrom(GameObject target, float alpha, float time) { Launch(target, Hash("alpha", alpha, "time", time), Kind.Fade, false, true); }
 
     Kind kind;
-    bool relative, isChild, begun, done;
+    bool relative, isChild, begun;
     Hashtable args;
     float time = 1f, delay, elapsed;
     EaseType ease = EaseType.easeOutExpo;
@@ -77,7 +77,6 @@ public class iTween : MonoBehaviour
 
     void Update()
     {
-        if (done) return;
         if (args == null) { Destroy(this); return; } // a copy made by Instantiate carries no tween
         elapsed += Time.deltaTime;
         if (elapsed < delay) return;
@@ -85,7 +84,6 @@ public class iTween : MonoBehaviour
         float t = time > 0f ? Mathf.Clamp01((elapsed - delay) / time) : 1f;
         Apply(Ease(ease, t));
         if (t < 1f) return;
-        done = true;
         Complete();
         Destroy(this);
     }
