@@ -2,9 +2,7 @@
 // change effect that SceneManager runs in, then out.
 public interface ITransition {
 	
-	event OnTrasitionDelegate startInHandler;
 	event OnTrasitionDelegate finishInHandler;
-	event OnTrasitionDelegate startOutHandler;
 	event OnTrasitionDelegate finishOutHandler;
 	
 	void TransitionIn();

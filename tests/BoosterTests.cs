@@ -43,9 +43,7 @@ public class BoosterTests {
 	public void UnderFiveShotsThePanelSellsMoreShots()
 	{
 		LevelScene s = LevelScene.Load(Pairs, 5, null, scene => {
-			AppConfigData app = ((ConfigModel)scene.main.GetComponent<BubbleAgeManager>().GetModel("Config")).appConfig;
-			ObstacleScene.Set(app, "_extraBubblesPriceInLevel", 2);
-			ObstacleScene.Set(app, "_extraBubblesQuantityInLevel", 5);
+			LevelScene.Set(scene.config.appConfig, "_extraBubblesPriceInLevel", 2, "_extraBubblesQuantityInLevel", 5);
 		});
 		User account;
 		using (GameServer server = ObstacleScene.Server(s, 10, out account)) {

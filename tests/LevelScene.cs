@@ -18,6 +18,7 @@ public class LevelScene
 	public StarsControler stars;
 	public UserModel user;
 	public GameModel game;
+	public ConfigModel config;
 	readonly Bubble[] colours = new Bubble[6];
 	readonly List<GameObject> roots = new List<GameObject>();
 
@@ -39,10 +40,7 @@ public class LevelScene
 
 	void Models(string layout, int shots, int[] starValues)
 	{
-		BubbleAgeManager app = main.GetComponent<BubbleAgeManager>();
-		ConfigModel config = (ConfigModel)app.GetModel("Config");
-		user = (UserModel)app.GetModel("User");
-		game = (GameModel)app.GetModel("Game");
+		Scene.Models(main, out user, out game, out config);
 		config.Levels = new Dictionary<int, BaseData> { { 0, new LevelData { number = 1, bubblesNum = shots, stars = new List<int>(starValues), layout = layout } } };
 		config.gameConfig = Set(new GameConfigData(), "_goodDrop", 5, "_greatDrop", 10, "_goodPop", 5, "_greatPop", 10, "_manualCollect", 10, "_manualCollectSmallCage", 50, "_extraBubblePriceEnd", 10, "_extraBubbleNumberEnd", 5);
 		config.appConfig = Set(new AppConfigData(), "_tutorials", new Dictionary<int, int>());
@@ -245,7 +243,7 @@ public class LevelScene
 		return button;
 	}
 
-	T Prefab<T>(string name, int type) where T : Bubble
+	public T Prefab<T>(string name, int type) where T : Bubble
 	{
 		GameObject go = Child(prefabs, name);
 		go.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
@@ -275,7 +273,8 @@ public class LevelScene
 		return go;
 	}
 
-	static T Set<T>(T target, params object[] fieldsAndValues)
+	// Sets private fields, as the data parsers do.
+	public static T Set<T>(T target, params object[] fieldsAndValues)
 	{
 		for (int i = 0; i < fieldsAndValues.Length; i += 2) {
 			typeof(T).GetField((string)fieldsAndValues[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, fieldsAndValues[i + 1]);
@@ -351,12 +350,13 @@ public class LevelScene
 		return level.GetBubble(line, column);
 	}
 
-	public int Count()
+	// The bubbles on the grid (those that match, if given).
+	public int Count(Func<Bubble, bool> match = null)
 	{
 		int count = 0;
 		for (int line = 0; line < 30; line++)
 			for (int column = 0; column < 21; column++)
-				if (At(line, column) != null) count++;
+				if (At(line, column) != null && (match == null || match(At(line, column)))) count++;
 		return count;
 	}
 }

@@ -5,8 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using Amf;
 using BubblesEngine;
 using BubblesServer;
 using UnityEngine;
@@ -20,13 +18,7 @@ public static class ObstacleScene
 	// A bubble prefab under the scene's prefab holder; placed ones go into the loader's list.
 	public static T Prefab<T>(LevelScene s, string name, int type, bool placed = true) where T : Bubble
 	{
-		GameObject go = LevelScene.Child(s.prefabs, name);
-		go.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-		T bubble = go.AddComponent<T>();
-		bubble.type = type;
-		bubble.manualCollectReward = 10;
-		bubble.scoreText = LevelScene.Child(go, "score", typeof(TextMesh)).GetComponent<TextMesh>();
-		bubble.mainBubbleGraph = LevelScene.Child(go, "graph");
+		T bubble = s.Prefab<T>(name, type);
 		if (placed) s.loader.bubbles = s.loader.bubbles.Concat(new Bubble[] { bubble }).ToArray();
 		return bubble;
 	}
@@ -205,35 +197,20 @@ public static class ObstacleScene
 		return panel;
 	}
 
-	// Sets private fields, as the data parsers do.
-	public static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-	}
-
 	// A game server with a signed-in player holding that cash; the level's remote calls reach it.
 	public static GameServer Server(LevelScene s, int cash, out User account)
 	{
-		GameServer server = new GameServer(0);
-		server.State.Clock = () => 1e9;
-		account = server.State.AddUser(null);
+		GameServer server = Scene.Server(out account);
 		account.Cash = cash;
 		s.user.Cash = cash;
-		WWW.BaseAddress = server.BaseAddress;
-		Amf3Object credentials = new Amf3Object();
-		credentials["fbId"] = account.Id;
-		credentials["password"] = (account.Id + "PASSWORD_SALT_PLACEHOLDER").toMD5();
-		AMFRequest.ClearGlobalHeaders();
-		AMFRequest.addGlobalHeader("data", false, credentials);
-		s.main.GetComponent<RemoteManager>().url = "http://api.example" + GameServer.MobileGateway;
+		Scene.Connect(s.main, server);
 		return server;
 	}
 
 	// The level plays as level number n (tutorials and items go by it). Use in the scene step.
 	public static void Level(LevelScene s, int n)
 	{
-		ConfigModel config = (ConfigModel)s.main.GetComponent<BubbleAgeManager>().GetModel("Config");
-		config.Levels[n - 1] = config.Levels[0];
+		s.config.Levels[n - 1] = s.config.Levels[0];
 		s.user.CurrentLevel = n;
 	}
 
@@ -271,11 +248,7 @@ public static class ObstacleScene
 
 	public static int CountType(LevelScene s, int type)
 	{
-		int count = 0;
-		for (int line = 0; line < 30; line++)
-			for (int column = 0; column < 21; column++)
-				if (s.At(line, column) != null && s.At(line, column).type == type) count++;
-		return count;
+		return s.Count(b => b.type == type);
 	}
 
 	// The popup on show, if it is of that kind.

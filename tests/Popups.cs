@@ -41,19 +41,13 @@ public sealed class Game : IDisposable
 	// a second start, the server keeps its state.
 	public void Start(bool again)
 	{
-		main = Scene.Main(again ? EngineHost.PersistentDataPath : null);
+		main = UIScene.Main(again ? EngineHost.PersistentDataPath : null);
 		Amf.AMFRequest.ClearGlobalHeaders();
 		CheckPayments.purchasedItems = null;
 		typeof(ManagePayments).GetField("consumedProductsCache", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		WWW.BaseAddress = server.BaseAddress;
-		Camera.main.orthographic = true;
-		Camera.main.orthographicSize = 20;
-		Camera.main.transform.position = new Vector3(0, 0, -10);
 		popups = main.GetComponent<PopupManager>();
-		BubbleAgeManager app = main.GetComponent<BubbleAgeManager>();
-		user = (UserModel)app.GetModel("User");
-		game = (GameModel)app.GetModel("Game");
-		config = (ConfigModel)app.GetModel("Config");
+		Scene.Models(main, out user, out game, out config);
 		data = main.GetComponent<PersistentData>();
 		main.GetComponent<EventManager>().AddHandler("ConnectionProblemEvent", e => problems.Add(((ConnectionProblemEvent)e).messageToSend));
 		places = 0;

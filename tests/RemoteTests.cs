@@ -54,25 +54,10 @@ public class RemoteTests : IDisposable
 		new GameObject("Bootstrap").AddComponent<Bootstrap>().loadLevel = "Loader";
 		UIScene.Until(() => problem != null || main.GetComponent<StartPopups>() == null);
 		Assert.Null(problem);
-		BubbleAgeManager app = main.GetComponent<BubbleAgeManager>();
-		user = (UserModel)app.GetModel("User");
-		game = (GameModel)app.GetModel("Game");
-		config = (ConfigModel)app.GetModel("Config");
-		cookie = app.dataSaver;
+		Scene.Models(main, out user, out game, out config);
+		cookie = main.GetComponent<BubbleAgeManager>().dataSaver;
 	}
 
-
-	// Runs a task through the TaskManager as the task queues do; true when it completed, false when it failed.
-	bool Run(ITask task)
-	{
-		bool? completed = null;
-		task.complete += t => completed = true;
-		task.fail += t => completed = false;
-		main.GetComponent<TaskManager>().AddTask(task, 0, -1);
-		main.GetComponent<TaskManager>().StartTasks();
-		UIScene.Until(() => completed != null);
-		return completed.Value;
-	}
 
 	T Remote<T>() where T : Component { return main.AddComponent<T>(); }
 
@@ -173,11 +158,11 @@ public class RemoteTests : IDisposable
 		Assert.Equal(new[] { "GiftsService.acceptGift" }, Calls());
 
 		// a session open again later: the merge is found done and nothing is sent
-		Assert.True(Run(Remote<CheckFacebook>()));
+		Assert.True(UIScene.Run(main, Remote<CheckFacebook>()));
 		Assert.Empty(Calls());
 		// a session whose profile cannot be read (getMe answers an error) still ends the task
 		FacebookStandIn.OpenSession("token", null, null);
-		Assert.True(Run(Remote<CheckFacebook>()));
+		Assert.True(UIScene.Run(main, Remote<CheckFacebook>()));
 	}
 
 	[Fact]
@@ -185,11 +170,11 @@ public class RemoteTests : IDisposable
 	{
 		Boot();
 		server.State.Clock = () => 1e9 + 100;
-		Assert.True(Run(Remote<RemoveLifeRemote>()));
+		Assert.True(UIScene.Run(main, Remote<RemoveLifeRemote>()));
 		Assert.Equal(new[] { 4.0, 5.0, 1e9 + 100 }, new[] { game.lives, game.maxLives, game.timestamp });
 		// half of free_life_time later
 		server.State.Clock = () => 1e9 + 1000;
-		Assert.True(Run(Remote<GetLivesRemote>()));
+		Assert.True(UIScene.Run(main, Remote<GetLivesRemote>()));
 		Assert.Equal(new[] { 4.5, 5.0, 0.0 }, new[] { game.lives, game.maxLives, game.freeLives });
 	}
 
@@ -276,7 +261,7 @@ public class RemoteTests : IDisposable
 		Assert.True(Answer(done => { ClaimAreaRemote r = Remote<ClaimAreaRemote>(); r.areaId = 2; r.onComplete = done; r.Execute(); }));
 		Assert.Contains(2, account.OwnedAreas);
 		// the next initGame brings the area and its prize to the models
-		Assert.True(Run(Remote<InitGameRemote>()));
+		Assert.True(UIScene.Run(main, Remote<InitGameRemote>()));
 		Assert.True(config.GetArea(1).owned);
 		Assert.Equal(new[] { 1100, 18, 20 }, new[] { user.Coins, user.Cash, user.SocialValue });
 	}
@@ -310,7 +295,7 @@ public class RemoteTests : IDisposable
 		wrong["fbId"] = Account.Id;
 		wrong["password"] = "wrong";
 		AMFRequest.addGlobalHeader("data", false, wrong);
-		Assert.False(Run(Remote<GetLivesRemote>()));
+		Assert.False(UIScene.Run(main, Remote<GetLivesRemote>()));
 		Assert.Contains("Wrong password", problem);
 
 		problem = null;

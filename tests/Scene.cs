@@ -3,6 +3,8 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using Amf;
+using BubblesServer;
 using UnityEngine;
 using Xunit;
 
@@ -15,15 +17,7 @@ public static class Scene {
 	{
 		GameObject rootObject = new GameObject(root);
 		foreach(string path in paths){
-			Transform parent = rootObject.transform;
-			foreach(string name in path.Split('/')){
-				Transform child = parent.Find(name);
-				if(child == null){
-					child = new GameObject(name).transform;
-					child.parent = parent;
-				}
-				parent = child;
-			}
+			LevelScene.Path(rootObject, path);
 		}
 		return rootObject;
 	}
@@ -43,6 +37,36 @@ public static class Scene {
 		Reset(dataPath);
 		GameObject main = BootScene.Build();
 		return main;
+	}
+
+	// The models of the boot scene's main object.
+	public static void Models(GameObject main, out UserModel user, out GameModel game, out ConfigModel config)
+	{
+		BubbleAgeManager app = main.GetComponent<BubbleAgeManager>();
+		user = (UserModel)app.GetModel("User");
+		game = (GameModel)app.GetModel("Game");
+		config = (ConfigModel)app.GetModel("Config");
+	}
+
+	// A game server on a fixed clock with a new account, as whom every AMF call signs in.
+	public static GameServer Server(out User account)
+	{
+		GameServer server = new GameServer(0);
+		server.State.Clock = () => 1e9;
+		account = server.State.AddUser(null);
+		Amf3Object credentials = new Amf3Object();
+		credentials["fbId"] = account.Id;
+		credentials["password"] = (account.Id + "PASSWORD_SALT_PLACEHOLDER").toMD5();
+		AMFRequest.ClearGlobalHeaders();
+		AMFRequest.addGlobalHeader("data", false, credentials);
+		return server;
+	}
+
+	// The main object's remote calls reach the server.
+	public static void Connect(GameObject main, GameServer server)
+	{
+		WWW.BaseAddress = server.BaseAddress;
+		main.GetComponent<RemoteManager>().url = "http://api.example" + GameServer.MobileGateway;
 	}
 
 	public static void Frames(int count)

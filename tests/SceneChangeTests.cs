@@ -45,7 +45,7 @@ public class SceneChangeTests
 	public void LeavingALevelPastLevel11ShowsThePromoOnceADayAndThePromoLeadsBackToTheMap()
 	{
 		using UIScene s = UIScene.Serve(s => { s.account.Scores[1] = 500; s.account.Stars[1] = 1; s.account.SetLives(3, 1e9); });
-		LevelScene level = LevelScene.Load("1 1 2 2 - - 33,", scene: l => ((ConfigModel)l.main.GetComponent<BubbleAgeManager>().GetModel("Config")).GetLevel(1).number = 12);
+		LevelScene level = LevelScene.Load("1 1 2 2 - - 33,", scene: l => l.config.GetLevel(1).number = 12);
 		s.Use(level.main);
 		s.Popup("ExitLevel_popup", "exitBtn/idle/exitButtonText", "exitBtn/end/exitButtonText", "resumeBtn/idle/resumeButtonText",
 			"resumeBtn/end/resumeButtonText", "closeBtn", "popupNameText", "popupNameTextShadow", "descriptionText").AddComponent<ExitLevelPopup>();

@@ -3,7 +3,6 @@
 // Every built object gets its own spot under the orthographic camera, so a tap hits one collider.
 using System;
 using System.Collections.Generic;
-using Amf;
 using GarraVel;
 using BubblesServer;
 using UnityEngine;
@@ -33,46 +32,40 @@ public class UIScene : IDisposable
 		UIScene s = new UIScene();
 		FacebookStandIn.Reset();
 		spot = 0;
-		s.server = new GameServer(0);
-		s.server.State.Clock = () => 1e9;
-		s.account = s.server.State.AddUser(null);
+		s.server = Scene.Server(out s.account);
 		if (setup != null) setup(s);
-		Amf3Object credentials = new Amf3Object();
-		credentials["fbId"] = s.account.Id;
-		credentials["password"] = (s.account.Id + "PASSWORD_SALT_PLACEHOLDER").toMD5();
-		AMFRequest.ClearGlobalHeaders();
-		AMFRequest.addGlobalHeader("data", false, credentials);
 		return s;
 	}
 
 	// The game started again on the same device: a fresh engine, the saved data kept.
 	public void Relaunch() { Boot(EngineHost.PersistentDataPath); }
 
-	// The boot scene (Scene.Main), its camera orthographic over the spots.
 	void Boot(string dataPath)
 	{
 		LanguageSettings.CURRENT_LANGUAGE = "en";
+		Use(Main(dataPath));
+	}
+
+	// The boot scene (Scene.Main), its camera orthographic over the spots.
+	public static GameObject Main(string dataPath)
+	{
 		GameObject boot = Scene.Main(dataPath);
 		Camera camera = Camera.main;
 		camera.orthographic = true;
 		camera.orthographicSize = 20;
 		camera.transform.position = new Vector3(0, 0, -10);
-		Use(boot);
+		return boot;
 	}
 
 	// This main object talks to the server; its models are filled by InitGameRemote.
 	public void Use(GameObject main)
 	{
 		this.main = main;
-		WWW.BaseAddress = server.BaseAddress;
+		Scene.Connect(main, server);
 		prefabs = new GameObject("prefabs");
 		prefabs.SetActive(false);
 		UnityEngine.Object.DontDestroyOnLoad(prefabs);
-		main.GetComponent<RemoteManager>().url = "http://api.example" + GameServer.MobileGateway;
-		BubbleAgeManager app = main.GetComponent<BubbleAgeManager>();
-		user = (UserModel)app.GetModel("User");
-		game = (GameModel)app.GetModel("Game");
-		config = (ConfigModel)app.GetModel("Config");
+		Scene.Models(main, out user, out game, out config);
 		Run(main.AddComponent<InitGameRemote>());
 	}
 
@@ -81,13 +74,19 @@ public class UIScene : IDisposable
 	// Runs one task through the TaskManager and waits for it to complete.
 	public void Run(ITask task)
 	{
-		bool done = false, failed = false;
-		task.complete += t => done = true;
-		task.fail += t => failed = true;
+		Assert.True(Run(main, task), task + " failed");
+	}
+
+	// Runs a task through the main object's TaskManager as the task queues do; true when it completed, false when it failed.
+	public static bool Run(GameObject main, ITask task)
+	{
+		bool? completed = null;
+		task.complete += t => completed = true;
+		task.fail += t => completed = false;
 		main.GetComponent<TaskManager>().AddTask(task, 0, -1);
 		main.GetComponent<TaskManager>().StartTasks();
-		Until(() => done || failed);
-		Assert.False(failed, task + " failed");
+		Until(() => completed != null);
+		return completed.Value;
 	}
 
 	// Steps frames, giving the server time to answer, until the condition holds.

@@ -57,7 +57,7 @@ namespace BubblesEngine
             // Shooting is unfrozen before the popup, so a repair plays on.
             PlayerControler.freezeShootForBubblesLogic = false;
             BubbleConsts.LOSE_POPUP_BEEZE = true;
-            PopupManager popupManager = GameObject.FindWithTag("GameController").GetComponent<PopupManager>();
+            PopupManager popupManager = BubbleLand.GameHelpers.GetPopupManager();
             popupManager.ShowPopup(popupManager.CreatePopup("Lose_popup"));
         }
     }

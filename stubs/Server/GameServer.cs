@@ -22,7 +22,6 @@ namespace BubblesServer
         readonly HttpListener _listener;
         readonly GameService _service;
 
-        public int Port { get; }
         /// <summary>"http://127.0.0.1:PORT"</summary>
         public string BaseAddress { get; }
         public ServerState State { get; }
@@ -43,10 +42,9 @@ namespace BubblesServer
                 try { listener.Start(); }
                 catch (HttpListenerException) when (port == 0 && attempt < 5) { listener.Close(); continue; }
                 _listener = listener;
-                Port = p;
+                BaseAddress = "http://127.0.0.1:" + p;
                 break;
             }
-            BaseAddress = "http://127.0.0.1:" + Port;
             Task.Run(Serve);
         }
 

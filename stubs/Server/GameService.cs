@@ -28,6 +28,8 @@ namespace BubblesServer
 
         GameData D { get { return _s.Data; } }
         int LifeTime { get { return D.ConfigInt("free_life_time"); } }
+        /// <summary>Cash for one friend slot of social value, floor(friend_value/cash_value).</summary>
+        int SlotPrice { get { return D.ConfigInt("friend_value") / D.ConfigInt("cash_value"); } }
 
         public static string Md5(string s)
         {
@@ -65,9 +67,8 @@ namespace BubblesServer
                 case "StoreService.purchaseArea": return PurchaseArea(u, Int(args, 0));
                 case "StoreService.claimArea": return ClaimArea(u, Int(args, 0));
                 case "StoreService.purchaseValue":
-                    int slotPrice = D.ConfigInt("friend_value") / D.ConfigInt("cash_value");
-                    if (u.Cash < slotPrice) return false;
-                    u.Cash -= slotPrice;
+                    if (u.Cash < SlotPrice) return false;
+                    u.Cash -= SlotPrice;
                     u.Value += D.ConfigInt("friend_value");
                     return true;
                 case "GiftsService.acceptGift": return AcceptGift(u, Arg(args, 0) as string, now);
@@ -167,7 +168,7 @@ namespace BubblesServer
         /// the client opens maxLevel+1 itself only when maxLevel has stars (MapSetup.cs:83-95).</summary>
         int MaxLevel(User u)
         {
-            int won = u.Scores.Count == 0 ? 0 : u.Scores.Keys.Max(), n = D.Levels.Count;
+            int won = u.HighestWon, n = D.Levels.Count;
             if (won == 0) return 1;
             if (won >= n) return n;
             var next = D.Levels[won];
@@ -177,8 +178,7 @@ namespace BubblesServer
         /// <summary>"score-stars" for levels 1..highest won, in order (UserModel.InitUser indexes them by position).</summary>
         static string HighScores(User u)
         {
-            int won = u.Scores.Count == 0 ? 0 : u.Scores.Keys.Max();
-            return string.Join(",", Enumerable.Range(1, won).Select(l => u.Scores.TryGetValue(l, out int s) ? s + "-" + u.Stars[l] : "0-0"));
+            return string.Join(",", Enumerable.Range(1, u.HighestWon).Select(l => u.Scores.TryGetValue(l, out int s) ? s + "-" + u.Stars[l] : "0-0"));
         }
 
         // (5) consecutive login days, 0 when already counted today (ReInitGame calls setup again)
@@ -244,14 +244,14 @@ namespace BubblesServer
             return true;
         }
 
-        // (13) buys the missing social value, ceil(missing/friend_value) slots at floor(friend_value/cash_value) cash;
+        // (13) buys the missing social value, ceil(missing/friend_value) slots at SlotPrice cash;
         // claimArea then opens the area
         object PurchaseArea(User u, int areaId)
         {
             if (areaId < 1 || areaId > D.Areas.Count) return false;
             if (u.OwnedAreas.Contains(areaId)) return true;
             int fv = D.ConfigInt("friend_value"), slots = Math.Max(0, (D.Areas[areaId - 1].Value - u.Value + fv - 1) / fv);
-            int price = slots * (fv / D.ConfigInt("cash_value"));
+            int price = slots * SlotPrice;
             if (u.Cash < price) return false;
             u.Cash -= price;
             u.Value += slots * fv;

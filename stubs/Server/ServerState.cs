@@ -40,6 +40,9 @@ namespace BubblesServer
         public void SetLives(double lives, double now) { StoredLives = Math.Max(0, lives); LivesUpdated = now; }
 
         public int Item(string name) { int q; return Items.TryGetValue(name, out q) ? q : 0; }
+
+        /// <summary>The highest level won, 0 before the first win.</summary>
+        public int HighestWon { get { return Scores.Count == 0 ? 0 : Scores.Keys.Max(); } }
     }
 
     public sealed class ServerState
