@@ -118,6 +118,9 @@ public class FrenzyModeController : BaseBehaviour
 			Singleton<BubblesEngine.UndoManager>.Instance.AddStep(new BubblesEngine.SimpleUndoStep(delegate
 			{
 				stopFrenzyMode();
+				if(chipmunkGlass != null)
+					chipmunkGlass.SetActive (false);
+				endFrenzyMode();
 				dropCount = oldDropCount;
 			}));
 			

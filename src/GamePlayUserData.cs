@@ -362,6 +362,7 @@ public class GamePlayUserData : BaseBehaviour {
 			_popupManager.RemoveAll();
 		}
 		isLevelCompeed = false;
+		Clean();
 	}
 
 	public int GetCurrentPlayerScore() {

@@ -26,6 +26,7 @@ public class GameToMap : BaseBehaviour {
 		_taskManager.AddTask(mapScene, 2, -1);
 		_taskManager.AddTask(treasureHunt, 3, -1);
 		_taskManager.AddTask(checkInvitesFriends, 4, -1);
+		_taskManager.AddTask(startPopups, 5, -1);
 		
 		_taskManager.StartTasks();
 		

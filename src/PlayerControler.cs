@@ -803,6 +803,9 @@ public class PlayerControler : BaseBehaviour {
 	{
 		_spiderPositions[_spiderSlot].gameObject.animation.Play();
 		yield return new WaitForSeconds(0.35f);
+		if(!actualBall) {
+			yield break;
+		}
 		// The spider takes the current front bubble and the count drops as it would for a shot.
 		// The bubble is destroyed after STEAL_TOTAL_TIME, during which Update moves it toward the
 		// spider.

@@ -142,6 +142,7 @@ public class StarsControler : MonoBehaviour {
             if (!activeStars[1])
             {
                 GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
+                stars[0].OnTextureChange(goldStar);
                 stars[1].OnTextureChange(goldStar);
                 Instantiate(starEffect, stars[1].transform.position + new Vector3(0.2f, 0, -0.2f), stars[1].transform.rotation);
                 activeStars[1] = true;
@@ -159,11 +160,12 @@ public class StarsControler : MonoBehaviour {
         }
         else
         {
-            // Above star_3 the bar is full, and the third star lights along with the second.
+            // Above star_3 the bar is full, and the third star lights along with the lower two.
             setProgressBar(actualScore, 2);
             if (!activeStars[2])
             {
                 GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
+                stars[0].OnTextureChange(goldStar);
                 stars[1].OnTextureChange(goldStar);
                 stars[2].OnTextureChange(goldStar);                
                 Instantiate(starEffect, stars[2].transform.position + new Vector3(0.2f, 0, -0.2f), stars[2].transform.rotation);

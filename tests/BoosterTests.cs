@@ -81,4 +81,27 @@ public class BoosterTests {
 		Assert.True(tutorial.Tooltips[3].activeSelf);
 		Assert.Null(EngineHost.LastException);
 	}
+
+	[Fact]
+	public void WithTheGroundhogFrenzyStartsAgainAfterItsStartingShotIsUndone()
+	{
+		LevelScene s = LevelScene.Load("33 - 33 - 33 - 33 - 1 2 3 1 2 3 1 2 3,", 30, null, scene => {
+			ObstacleScene.Specials(scene);
+			scene.game.getItem("groundhog").quantity = 1;
+		});
+		FrenzyModeController frenzy = s.level.gebrilCharacter.GetComponent<FrenzyModeController>();
+		LevelScene.Frames(2);
+		// A shot straight into a cage drops the cage.
+		s.ShootInto(0, 0);
+		s.ShootInto(0, 2);
+		s.ShootInto(0, 4);
+		LevelScene.Tap(s.undoButton.transform.position);
+		LevelScene.Frames(2);
+		Assert.False(frenzy.chipmunkGlass.activeSelf);
+
+		s.ShootInto(0, 4);
+		Assert.True(frenzy.chipmunkGlass.activeSelf);
+		Assert.True(frenzy.throwAnimation.activeSelf);
+		Assert.Null(EngineHost.LastException);
+	}
 }

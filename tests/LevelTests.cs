@@ -256,6 +256,49 @@ public class LevelTests {
 	}
 
 	[Fact]
+	public void AnUndoneDropKeepsTheLevelsCollectReward()
+	{
+		LevelScene s = LevelScene.Load("- - - - 1 1 - - 2 2 - - 3 3 - - 4 4 - - 33,\n- - - 2 - - - 3 - - - 4 - - - 1,", 30, null,
+			scene => LevelScene.Set(scene.config.gameConfig, "_manualCollect", 12));
+		LevelScene.Frames(2);
+		s.ShootAtPair();
+		LevelScene.Tap(s.undoButton.transform.position);
+		LevelScene.Frames(2);
+
+		s.ShootAtPair();
+		LevelScene.Seconds(5);
+		Assert.Equal(15 + 12, s.data.playerScore);
+	}
+
+	[Fact]
+	public void APopThatJumpsABandLightsTheStarsBelowIt()
+	{
+		LevelScene s = LevelScene.Load(Pairs, 30, new[] { 5, 10, 100 });
+		LevelScene.Frames(2);
+		s.ShootAtPair();
+		Assert.Equal("ScoreBar_Star_Lit", s.stars.stars[0].currentTexture);
+		Assert.Equal("ScoreBar_Star_Lit", s.stars.stars[1].currentTexture);
+		Assert.NotEqual("ScoreBar_Star_Lit", s.stars.stars[2].currentTexture);
+	}
+
+	[Fact]
+	public void ALeftLevelNoLongerAnswersTheEndOfTheNextOne()
+	{
+		LevelScene s = LevelScene.Load(Pairs);
+		Object.DontDestroyOnLoad(ResultPrefab(s).gameObject);  // a prefab outlives the scene
+		LevelScene.Frames(2);
+		Application.LoadLevel("Map");
+		LevelScene.Frames(1);
+		Assert.True(s.data == null);
+
+		// A later level is lost: its lose popup on show ends it.
+		s.main.GetComponent<PopupManager>().ShowPopup(new GameObject("Lose_popup"));
+		s.main.GetComponent<EventManager>().DispatchEvent(new EndLevelEvent(0, false));
+		LevelScene.Frames(1);
+		Assert.Null(s.main.GetComponentInChildren<ResultPopup>());
+	}
+
+	[Fact]
 	public void PopsInARowScoreMoreAndLightTheStars()
 	{
 		LevelScene s = LevelScene.Load(Pairs, 30, new[] { 10, 40, 70 });
@@ -343,7 +386,7 @@ public class LevelTests {
 		Assert.True(s.level == null && result == null);
 	}
 
-	static NoBubblesPopup NoBubblesPrefab(LevelScene s)
+	internal static NoBubblesPopup NoBubblesPrefab(LevelScene s)
 	{
 		GameObject p = s.Popup("NoBubbles_popup", "finish/idle/exitButtonText", "finish/end/exitButtonText", "buy/idle/price", "buy/end/price",
 			"buy/idle/buyBubblesText", "buy/end/buyBubblesText", "description");

@@ -200,6 +200,19 @@ public class ObstacleTests {
 	}
 
 	[Fact]
+	public void UndoBringsBackTheMysteryBubble()
+	{
+		LevelScene s = LevelScene.Load("- - - 37 - - - - - - - - - - - - - - - - 33,", 30, null, ObstacleScene.Obstacles);
+		LevelScene.Frames(2);
+		s.ShootInto(0, 3);
+		LevelScene.Tap(s.undoButton.transform.position);
+		LevelScene.Frames(2);
+
+		Assert.IsType<BubbleMystery>(s.At(0, 3));
+		Assert.Equal(2, s.Count());
+	}
+
+	[Fact]
 	public void FungusSpreadsSidewaysAndDownEverySecondShotWithTheStone()
 	{
 		LevelScene s = LevelScene.Load("1 2 3 - - - - - - - - - - - - - - - - - 33,\n2 36 3,\n- 1 2,", 30, null, scene => {
@@ -265,6 +278,22 @@ public class ObstacleTests {
 		spider.UnfreezeShoot();
 		Assert.Equal(28, s.data.playerBubbles);
 		Assert.IsType<BubbleSpider>(s.At(0, 4));
+		Assert.Null(EngineHost.LastException);
+	}
+
+	[Fact]
+	public void ASpiderNestHitWithTheLastShotStealsNothing()
+	{
+		LevelScene s = LevelScene.Load("- - - - 41 - - - - - - - - - - - - - - - 33,\n- - - 42 42,", 1, null, scene => {
+			ObstacleScene.Obstacles(scene);
+			LevelTests.NoBubblesPrefab(scene);
+		});
+		LevelScene.Frames(2);
+		s.ShootInto(1, 3);
+		LevelScene.Seconds(1);
+
+		Assert.Equal(0, s.data.playerBubbles);
+		Assert.NotNull(ObstacleScene.Shown<NoBubblesPopup>(s));
 		Assert.Null(EngineHost.LastException);
 	}
 }

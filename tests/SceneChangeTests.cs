@@ -46,14 +46,7 @@ public class SceneChangeTests
 	{
 		using UIScene s = UIScene.Serve(s => { s.account.Scores[1] = 500; s.account.Stars[1] = 1; s.account.SetLives(3, 1e9); });
 		LevelScene level = LevelScene.Load("1 1 2 2 - - 33,", scene: l => l.config.GetLevel(1).number = 12);
-		s.Use(level.main);
-		s.Popup("ExitLevel_popup", "exitBtn/idle/exitButtonText", "exitBtn/end/exitButtonText", "resumeBtn/idle/resumeButtonText",
-			"resumeBtn/end/resumeButtonText", "closeBtn", "popupNameText", "popupNameTextShadow", "descriptionText").AddComponent<ExitLevelPopup>();
-		Levels.Watch();
-		Levels.Content["Map"] = () => s.Map(step: false);
-		PopupManager popups = s.main.GetComponent<PopupManager>();
-		popups.ShowPopup(popups.CreatePopup("ExitLevel_popup"));
-		Scene.Frames(2);
+		ShowExitPopup(s, level);
 
 		UIScene.Tap(s.Shown("ExitLevel_popup"), "exitBtn");
 		UIScene.Until(() => Application.loadedLevelName == "Promo" && s.main.GetComponent<SceneChange>() == null);
@@ -67,5 +60,35 @@ public class SceneChangeTests
 		Assert.Equal(new[] { "Promo", "Loader", "Map" }, Levels.Loaded);
 		Assert.Equal(2.0, s.game.lives);
 		Assert.True(MapSetup.Instance.transform.Find("Level 2/activeAnimation").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void LeavingALevelForTheMapShowsThePopupsWaitingThere()
+	{
+		using UIScene s = UIScene.Serve(s => s.account.SetLives(3, 1e9));
+		LevelScene level = LevelScene.Load("1 1 2 2 - - 33,");
+		PopupManager popups = ShowExitPopup(s, level);
+		// a popup queued while the map loads waits for the chain's StartPopups
+		s.Popup("Notice_popup");
+		Levels.Content["Map"] += () => popups.AddPopup(popups.CreatePopup("Notice_popup"));
+
+		UIScene.Tap(s.Shown("ExitLevel_popup"), "exitBtn");
+		UIScene.Until(() => MapSetup.Instance != null && s.main.GetComponent<CheckInvites>() == null);
+		Assert.NotNull(s.Shown("Notice_popup"));
+		Assert.Null(s.main.GetComponent<StartPopups>());
+	}
+
+	// The level's exit popup on show, the Map level built when it loads.
+	static PopupManager ShowExitPopup(UIScene s, LevelScene level)
+	{
+		s.Use(level.main);
+		s.Popup("ExitLevel_popup", "exitBtn/idle/exitButtonText", "exitBtn/end/exitButtonText", "resumeBtn/idle/resumeButtonText",
+			"resumeBtn/end/resumeButtonText", "closeBtn", "popupNameText", "popupNameTextShadow", "descriptionText").AddComponent<ExitLevelPopup>();
+		Levels.Watch();
+		Levels.Content["Map"] = () => s.Map(step: false);
+		PopupManager popups = s.main.GetComponent<PopupManager>();
+		popups.ShowPopup(popups.CreatePopup("ExitLevel_popup"));
+		Scene.Frames(2);
+		return popups;
 	}
 }

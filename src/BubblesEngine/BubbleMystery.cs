@@ -58,6 +58,7 @@ namespace BubblesEngine
                 count += rewards[i].probability[rewardPropabilityIndex];
             }
             
+            RegisterUndoStep();
             IsStatic = false;
             FireDestroyAnimation(0.0f);
             

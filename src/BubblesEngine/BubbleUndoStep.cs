@@ -15,6 +15,8 @@ namespace BubblesEngine
             this.collisionManager = oldBubble.collisionManager;
             this.line = oldBubble.line;
             this.column = oldBubble.column;
+            this.manualCollectReward = oldBubble.manualCollectReward;
+            this.autoCollectReward = oldBubble.autoCollectReward;
         }
         public virtual void Execute()
         {
@@ -33,14 +35,16 @@ namespace BubblesEngine
                 bubble.IsStatic = false;
                 UnityEngine.Object.Destroy(bubble.gameObject);
             }
-            // The new object gets a copy of prefab, manager and cell so it can be undone again
-            // later.
+            // The new object gets a copy of prefab, manager, cell and collect rewards so it can be
+            // undone again later.
             this.newBubble = (UnityEngine.Object.Instantiate(this.prefab.gameObject) as GameObject).GetComponent<Bubble>();
             this.newBubble.prefab = this.prefab;
             this.newBubble.collisionManager = this.collisionManager;
             this.newBubble.transform.parent = this.collisionManager.transform;
             this.newBubble.line = this.line;
             this.newBubble.column = this.column;
+            this.newBubble.manualCollectReward = this.manualCollectReward;
+            this.newBubble.autoCollectReward = this.autoCollectReward;
             this.newBubble.SetPositionToGrid();
             this.newBubble.IsStatic = true;
         }
@@ -49,6 +53,8 @@ namespace BubblesEngine
         protected CollisionsManager collisionManager;
         protected int line;
         protected int column;
+        protected int manualCollectReward;
+        protected int autoCollectReward;
         protected Bubble newBubble;
     }
 }
