@@ -11,7 +11,7 @@ using Xunit;
 
 public sealed class Game : IDisposable
 {
-	public const string MyFbId = "100000000000001", AliceId = "100000000000101", Prefix = "com.norsalin.bubbleland.";
+	public const string MyFbId = "100000000000001", AliceId = "100000000000101", Prefix = BubbleConsts.ANDROID_PRODUCT_EXTENSION + ".";
 	public static readonly Type[] Login = { typeof(APIConfigRemote), typeof(CheckUserRemote) };
 	public static readonly Type[] Social = { typeof(APIConfigRemote), typeof(CheckUserRemote), typeof(CheckFacebook),
 		typeof(UpdateRandomFriends), typeof(CheckGifts), typeof(InitGameRemote) };

@@ -273,8 +273,8 @@ public class RemoteTests : IDisposable
 		Func<string, int, int> verify = (token, state) => {
 			int? status = null;
 			VerifyProductRemote r = Remote<VerifyProductRemote>();
-			r.produtId = "com.norsalin.bubbleland.coins1";
-			r.receiptData = "{\"orderId\":\"o-" + token + "\",\"productId\":\"com.norsalin.bubbleland.coins1\",\"purchaseState\":" + state + ",\"purchaseToken\":\"" + token + "\"}";
+			r.produtId = Game.Prefix + "coins1";
+			r.receiptData = "{\"orderId\":\"o-" + token + "\",\"productId\":\"" + r.produtId + "\",\"purchaseState\":" + state + ",\"purchaseToken\":\"" + token + "\"}";
 			r.signature = "";
 			r.onResponseStatus = (remote, s, product) => { Assert.Equal(r.produtId, product); status = s; };
 			r.Execute();

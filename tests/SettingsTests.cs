@@ -43,7 +43,7 @@ public class SettingsTests
 
 		UIScene.Tap(popup, "feedbackBtn");
 		Assert.Equal("feedback@support.example", EtceteraAndroid.LastEmailTo);
-		Assert.Equal("Feedback - Bubble Land - Android - Mobile - Stand-in device - " + s.account.Id, EtceteraAndroid.LastEmailSubject);
+		Assert.Equal("Feedback - " + GameTextConsts.GAME_NAME + " - Android - Mobile - Stand-in device - " + s.account.Id, EtceteraAndroid.LastEmailSubject);
 
 		UIScene.Tap(popup, "MoreGamesBtn");
 		UIScene.Seconds(2f);

@@ -293,7 +293,7 @@ namespace BubblesServer
             if (product == null || key == null || (r.TryGetProperty("purchaseState", out state) && state.ToString() != "0")) return 0;
             if (u.Purchases.Contains(key)) return 1;
             string last = product.Substring(product.LastIndexOf('.') + 1);
-            if (!product.StartsWith("com.norsalin.bubbleland.") || last.Length < 2 || !char.IsDigit(last[^1])) return 0;
+            if (last.Length < 2 || !char.IsDigit(last[^1])) return 0;
             string type = last.Substring(0, last.Length - 1);
             int offer = last[^1] - '0';
             if (type == "coins" || type == "cash")
