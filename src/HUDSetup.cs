@@ -161,7 +161,8 @@ public class HUDSetup : BaseBehaviour {
 	protected void OnApplicationPause(bool pause) {
 		if (pause) {
 			pauseBegin = DateTime.UtcNow;
-		} else {
+		} else if (pauseBegin != DateTime.MinValue) {
+			// A resume with no pause recorded before it (the engine sends one at start-up) adds no time.
 			DateTime pauseEnd = DateTime.UtcNow;
 			// Time spent in the background is fed into the life timers as one large step, so lives
 			// refill while the app is paused.
@@ -172,6 +173,7 @@ public class HUDSetup : BaseBehaviour {
 			}
 			
 			if (Debug.isDebugBuild) Debug.Log("Updating lives after game resume.");
+			pauseBegin = DateTime.MinValue;
 			updateLives(pauseTime);
 		}
 	}

@@ -45,6 +45,10 @@ public class HudTests
 		Assert.True(hud.transform.Find("unlimitedIcon").gameObject.activeSelf);
 		Assert.Equal(new[] { "", "Unlimited lives", "01:01:40" },
 			new[] { UIScene.TextOf(hud, "lifeText"), UIScene.TextOf(hud, "nextLife/nextText"), UIScene.TextOf(hud, "lifeCounterText") });
+		// a resume with no pause before it (as at start-up) takes no time off
+		EngineHost.ApplicationPause(false);
+		Step(1);
+		Assert.Equal("01:01:39", UIScene.TextOf(hud, "lifeCounterText"));
 	}
 
 	static bool[] Audio(GameObject hud)
