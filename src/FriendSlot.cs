@@ -176,8 +176,9 @@ public class FriendSlot : MonoBehaviour
 
 	private void inviteFriend(GameObject button)
 	{
-		// The handler is added on each invite and removed when the row goes, so while the row lives
-		// every completed dialog hides its invite button.
+		// The handler is held once, however often the row invites, and removed when the row goes, so
+		// while the row lives every completed dialog hides its invite button.
+		FacebookManager.dialogCompletedWithUrlEvent -= onComplete;
 		FacebookManager.dialogCompletedWithUrlEvent += onComplete;
 		FacebookSendRequest request = gameObject.AddComponent<FacebookSendRequest>();
 		request.title = _gameModel.GetText(GameTextConsts.FACEBOOK_INVITE_FRIEND_POPUP_TITTLE);

@@ -133,6 +133,10 @@ public class SocialTests
 		Assert.Equal(Game.AliceId, FacebookStandIn.LastDialogOptions["to"]);
 		Assert.Contains("\"life\"", FacebookStandIn.LastDialogOptions["data"]);
 		Assert.False(Game.Child(pre, "friend_1/sentLifeBtn").activeSelf);
+		// An invite tapped while the session is lost sends nothing; the row invites again once it is back.
+		FacebookStandIn.CloseSession();
+		g.Tap(pre, "friend_4/inviteBtn");
+		g.OpenSession();
 		g.Tap(pre, "friend_4/inviteBtn");
 		Assert.Equal("100000000000102", FacebookStandIn.LastDialogOptions["to"]);
 		Assert.False(FacebookStandIn.LastDialogOptions.ContainsKey("data"));
