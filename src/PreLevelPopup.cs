@@ -203,7 +203,7 @@ public class PreLevelPopup : BaseBehaviour
 				}else{
 						// Without a Facebook session only the first row shows the player; every
 						// other row becomes a connect prompt.
-						friendSlotArray[0].Name = ConversionUtils.GetFirstName("PLAYER TEST");
+						friendSlotArray[0].Name = ConversionUtils.GetFirstName(_userModel.Username);
 						friendSlotArray[0].position = "1";
 						friendSlotArray[0].score = ConversionUtils.addSeparateCharToValue(_userModel.GetLevelScore(level), ",");
 						friendSlotArray[0].addPhoto(_userModel.PhotoPath);

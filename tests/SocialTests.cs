@@ -82,11 +82,12 @@ public class SocialTests
 	public void WithoutASessionTheBoardAndTheButtonsOfferTheConnectionAndAFailedLoginIsExplained()
 	{
 		using Game g = new Game();
-		g.Player(1);
+		g.Player(1).Name = "Test Player";
 		g.Boot(typeof(InitGameRemote));
 		GameObject counter = g.GiftCounter();
 		g.Tap(g.Node(1).gameObject);
 		PreLevelPopup pre = g.Shown<PreLevelPopup>();
+		Assert.Equal("Test", Game.Text(pre, "friend_1/headSlotText"));
 		Assert.Equal("1,000", Game.Text(pre, "friend_1/scoreText"));
 		Assert.Equal("[btn_fb_connect]", Game.Text(pre, "friend_2/headSlotText").Trim());
 		Assert.Equal("6", Game.Text(pre, "friend_6/positionText"));
