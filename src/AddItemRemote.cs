@@ -55,12 +55,16 @@ public class AddItemRemote : BaseBehaviour
 			onComplete( result );
 		}
 
-		// The component destroys itself only on success.
 		Destroy(this);
 	}
 
 	private void onRemoteFail( object data )
 	{
+		if( onComplete != null )
+		{
+			onComplete( false );
+		}
 
+		Destroy(this);
 	}
 }

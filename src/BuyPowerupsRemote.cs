@@ -39,20 +39,28 @@ public class BuyPowerupsRemote : BaseBehaviour, ITask
 		 
 		
 		AMFRequest request = new AMFRequest("StoreService", "purchaseItems", serviceParams);
-
+		request.successHandler += onRemoteSuccess;
+		request.failHandler += onRemoteFail;
 		
 		_remoteManager.Call(request);       
 
     }
 
+    // The component stays: its booster button's SimplePurchasableManager uses it for every purchase.
     private void onRemoteSuccess(object data)
     {     
-        Destroy(this);
+        if (complete != null)
+        {
+            complete(this);
+        }
     }
   
     private void onRemoteFail(object data)
     {
-        Destroy(this);
+        if (fail != null)
+        {
+            fail(this);
+        }
     }
 
 }

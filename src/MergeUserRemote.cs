@@ -160,6 +160,7 @@ public class MergeUserRemote : BaseBehaviour
             else
             {
                 Debug.Log("Merge not succeed");
+                fail();
             }
             
             Destroy(this);

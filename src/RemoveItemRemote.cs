@@ -35,12 +35,19 @@ public class RemoveItemRemote : BaseBehaviour, ITask {
 	
 	private void onRemoteSuccess(object data)
 	{
+		if(complete != null){
+			complete(this);
+		}
 		Destroy(this);
 	}
 	
 	
 	private void onRemoteFail (object data)
 	{
+		Singleton<EventManager>.Instance.DispatchEvent(new ConnectionProblemEvent((string)data));
+		if(fail != null){
+			fail(this);
+		}
 		Destroy(this);
 	}
 }

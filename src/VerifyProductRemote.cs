@@ -100,7 +100,7 @@ public class VerifyProductRemote : BaseBehaviour {
 		catch (Exception e)      // catch any NRE or other exception and send it to onFail
 		{
 			Debug.LogError("Parsing server response fail with exception: " + e);
-			onRemoteFail(data);
+			onRemoteFail("Can't parse server response.");
 			return;
 		}
 		

@@ -2,7 +2,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
 using Amf;
 using BubblesServer;
 using Prime31;
@@ -19,6 +21,7 @@ public class RemoteTests : IDisposable
 	GameModel game;
 	ConfigModel config;
 	PersistentData cookie;
+	HttpListener gateway;
 
 	public RemoteTests()
 	{
@@ -33,6 +36,7 @@ public class RemoteTests : IDisposable
 	public void Dispose()
 	{
 		server.Dispose();
+		if (gateway != null) gateway.Close();
 		FacebookStandIn.Reset();
 	}
 
@@ -60,6 +64,27 @@ public class RemoteTests : IDisposable
 
 
 	T Remote<T>() where T : Component { return main.AddComponent<T>(); }
+
+	// In place of the server: a gateway on its address that answers every call with this content.
+	void Gateway(object content)
+	{
+		server.Dispose();
+		HttpListener http = gateway = new HttpListener();
+		http.Prefixes.Add(server.BaseAddress + "/");
+		http.Start();
+		System.Threading.Tasks.Task.Run(() => {
+			for (;;) {
+				HttpListenerContext c;
+				try { c = http.GetContext(); } catch (Exception) { return; }
+				AMFBody call = AMFMessage.FromBytes(new BinaryReader(c.Request.InputStream).ReadBytes((int)c.Request.ContentLength64)).Bodies[0];
+				AMFMessage reply = new AMFMessage();
+				reply.Bodies.Add(new AMFBody(call.Response + "/onResult", "null", new Amf3Wrapper(content)));
+				byte[] bytes = reply.ToBytes();
+				c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				c.Response.Close();
+			}
+		});
+	}
 
 	// For calls the client hears nothing back from: the server changes its state under this lock.
 	bool OnServer(Func<bool> check) { lock (server.State) return check(); }
@@ -224,7 +249,7 @@ public class RemoteTests : IDisposable
 		preLevel.Execute();
 		RemoveItemRemote remove = Remote<RemoveItemRemote>();
 		remove.powerupToRemove = Items("precision", -1);
-		remove.Execute();
+		Assert.True(UIScene.Run(main, remove));
 		UIScene.Until(() => preLevel == null && remove == null); // each removes itself on the reply
 		Assert.Equal(new[] { 2, 0, 900 }, new[] { account.Item("groundhog"), account.Item("precision"), account.Coins });
 		// in a level: owned stock used, and a booster bought for cash and used at once (its backend popup shows)
@@ -240,9 +265,12 @@ public class RemoteTests : IDisposable
 		data.enabled = false;
 		BuyPowerupsRemote buy = Remote<BuyPowerupsRemote>();
 		buy.powerupToSend = Items("paint", 0);
+		bool bought = false;
+		buy.complete += t => bought = true;
 		buy.Execute();
 		Assert.True(data.backendDelayPopup.activeSelf);
-		UIScene.Until(() => OnServer(() => account.Cash == 13));
+		UIScene.Until(() => bought);
+		Assert.Equal(13, account.Cash);
 		// MapSetup's chest: its booster added
 		Assert.True(Answer(done => { AddItemRemote r = Remote<AddItemRemote>(); r.itemsDataToSend = new Dictionary<string, int> { { "meteor", 1 } }; r.onComplete = done; r.Execute(); }));
 		Assert.Equal(1, account.Item("meteor"));
@@ -307,5 +335,31 @@ public class RemoteTests : IDisposable
 		buy.Execute();
 		UIScene.Until(() => failed);
 		Assert.NotNull(problem);
+		// boosters added or given back: the caller hears of the failure
+		Assert.False(Answer(done => { AddItemRemote r = Remote<AddItemRemote>(); r.itemsDataToSend = new Dictionary<string, int> { { "meteor", 1 } }; r.onComplete = done; r.Execute(); }));
+		problem = null;
+		Assert.False(UIScene.Run(main, Remote<RemoveItemRemote>()));
+		Assert.NotNull(problem);
+	}
+
+	[Fact]
+	public void RepliesTheClientCannotUseEndTheCallAsAFailure()
+	{
+		Boot();
+		FacebookStandIn.OpenSession("token", new FacebookMeResult { id = "100000000000001", name = "Test Player" }, null);
+		Amf3Object refused = new Amf3Object();
+		refused["redirect"] = 0;
+		Gateway(refused);
+		// fbMerge refused: CheckFacebook ends, signed out of Facebook
+		Assert.True(UIScene.Run(main, Remote<CheckFacebook>()));
+		Assert.False(FacebookAndroid.isSessionValid());
+		// a receipt reply without a status: the payment hears of it and the problem is shown
+		bool failed = false;
+		VerifyProductRemote verify = Remote<VerifyProductRemote>();
+		verify.receiptData = "{}";
+		verify.onResponseFail = r => failed = true;
+		verify.Execute();
+		UIScene.Until(() => problem != null && verify == null);
+		Assert.True(failed);
 	}
 }
