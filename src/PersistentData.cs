@@ -37,7 +37,15 @@ public class PersistentData : MonoBehaviour
         if (File.Exists(_filePath))
         {
             file = File.Open(_filePath, FileMode.Open);
-            _data = (Hashtable)_formatter.Deserialize(file);
+            try
+            {
+                _data = (Hashtable)_formatter.Deserialize(file);
+            }
+            catch (System.Exception)
+            {
+                // A truncated or corrupt file: start again as on a first install.
+                _data = new Hashtable();
+            }
         }
         else
         {
@@ -101,9 +109,10 @@ public class PersistentData : MonoBehaviour
 
     private void save()
     {
-        FileStream file = File.Open(_filePath, FileMode.Open);
+        // Serialized in memory first, so a failure leaves the file whole and no handle open.
+        MemoryStream file = new MemoryStream();
         _formatter.Serialize(file, _data);
-        file.Close();
+        File.WriteAllBytes(_filePath, file.ToArray());
     }
 
 }
