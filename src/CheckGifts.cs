@@ -48,14 +48,19 @@ public class CheckGifts : BaseBehaviour, ITask {
 
         yield return requestCall;
 
-        XmlDocument xml = new XmlDocument();
-        xml.XmlResolver = null;
-        xml.LoadXml(requestCall.text);
+        try
+        {
+            XmlDocument xml = new XmlDocument();
+            xml.XmlResolver = null;
+            xml.LoadXml(requestCall.text);
 
-        XmlNode appRequestsNode = xml.SelectSingleNode("AppRequests");
-        _gameModel.GiftsRecived = this.parseRequests(appRequestsNode.SelectNodes("request"));
-
-        Destroy(this);
+            XmlNode appRequestsNode = xml.SelectSingleNode("AppRequests");
+            _gameModel.GiftsRecived = this.parseRequests(appRequestsNode.SelectNodes("request"));
+        }
+        finally
+        {
+            Destroy(this);
+        }
     }
 
     private List<GiftRecived> parseRequests(XmlNodeList requests)

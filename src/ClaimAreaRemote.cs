@@ -48,5 +48,11 @@ public class ClaimAreaRemote : BaseBehaviour {
 
     private void onRemoteFail(object data)
     {
+        if (onComplete != null)
+        {
+            onComplete(false);
+        }
+
+        Destroy(this);
     }
 }

@@ -45,6 +45,8 @@ public class UpdatePowerUpInGame : BaseBehaviour {
 	
 	private void onRemoteFail(object data)
 	{
-		
+		if(onComplete != null){
+			onComplete(false);
+		}
 	}
 }

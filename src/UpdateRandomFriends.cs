@@ -30,12 +30,14 @@ public class UpdateRandomFriends : BaseBehaviour, ITask {
 		WWW requestCall = new WWW((_mainController as BubbleAgeManager).apiConfig.GetConfigValue("FACEBOOK_RANDOM_FRIENDS_URL") + "?access_token=" + accesToken);
 		yield return requestCall;
 		
-		XmlDocument xml = new XmlDocument();
-		xml.LoadXml(requestCall.text);
-		XmlNode friendNode = xml.SelectSingleNode("friends");
-		_gameModel.RandomFriends = parseFriends(friendNode.Attributes.GetNamedItem("friendString").InnerText);
-		
-		Destroy(this);
+		try {
+			XmlDocument xml = new XmlDocument();
+			xml.LoadXml(requestCall.text);
+			XmlNode friendNode = xml.SelectSingleNode("friends");
+			_gameModel.RandomFriends = parseFriends(friendNode.Attributes.GetNamedItem("friendString").InnerText);
+		} finally {
+			Destroy(this);
+		}
 	}
 	
 	private List<RandomFriend> parseFriends (string friendsData)

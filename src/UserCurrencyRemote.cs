@@ -22,6 +22,8 @@ public class UserCurrencyRemote : BaseBehaviour {
 		remoteArgs.DenseArray.Add(lives);
 			
 		AMFRequest request = new AMFRequest("UserService", "saveUserCurrency", remoteArgs);
+		request.successHandler += onRemoteResponse;
+		request.failHandler += onRemoteFail;
 		_remoteManager.Call(request);
 		Destroy(this);
 	}
@@ -33,7 +35,7 @@ public class UserCurrencyRemote : BaseBehaviour {
 	
 	private void onRemoteFail(object data)
 	{
-		
+		Singleton<EventManager>.Instance.DispatchEvent(new ConnectionProblemEvent((string)data));
 	}
 
 }
