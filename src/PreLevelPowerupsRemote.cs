@@ -40,11 +40,18 @@ public class PreLevelPowerupsRemote : BaseBehaviour, ITask
 	
 	private void onRemoteSuccess(object data)
 	{
+		if(complete != null){
+			complete(this);
+		}
 		Destroy(this);
 	}
 	
 	private void onRemoteFail(object data)
 	{
+		Singleton<EventManager>.Instance.DispatchEvent(new ConnectionProblemEvent((string)data));
+		if(fail != null){
+			fail(this);
+		}
 		Destroy(this);
 	}
 }

@@ -246,7 +246,7 @@ public class RemoteTests : IDisposable
 		account.Items["precision"] = 1;
 		PreLevelPowerupsRemote preLevel = Remote<PreLevelPowerupsRemote>();
 		preLevel.powerupToSend = Items("groundhog", 2);
-		preLevel.Execute();
+		Assert.True(UIScene.Run(main, preLevel));
 		RemoveItemRemote remove = Remote<RemoveItemRemote>();
 		remove.powerupToRemove = Items("precision", -1);
 		Assert.True(UIScene.Run(main, remove));
@@ -339,6 +339,9 @@ public class RemoteTests : IDisposable
 		Assert.False(Answer(done => { AddItemRemote r = Remote<AddItemRemote>(); r.itemsDataToSend = new Dictionary<string, int> { { "meteor", 1 } }; r.onComplete = done; r.Execute(); }));
 		problem = null;
 		Assert.False(UIScene.Run(main, Remote<RemoveItemRemote>()));
+		Assert.NotNull(problem);
+		problem = null;
+		Assert.False(UIScene.Run(main, Remote<PreLevelPowerupsRemote>()));
 		Assert.NotNull(problem);
 	}
 
