@@ -94,6 +94,10 @@ public class ButtonSprite : MonoBehaviour {
         {
           setDisableState(gameObject);
         }
+        else
+        {
+          setIdleState(gameObject);
+        }
       }
   }
 

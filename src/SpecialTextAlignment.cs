@@ -18,12 +18,12 @@ public class SpecialTextAlignment : MonoBehaviour {
 		if(textBoundsX == 0 && textBoundsY == 0)
 			return;
 		if(textBoundsX != 0) {
-			while(textMesh.renderer.bounds.size.x > textBoundsX) {
+			while(textMesh.fontSize > 1 && textMesh.renderer.bounds.size.x > textBoundsX) {
 				textMesh.fontSize--;
 			}
 		}
 		if(textBoundsY != 0) {
-			while(textMesh.renderer.bounds.size.y > textBoundsY) {
+			while(textMesh.fontSize > 1 && textMesh.renderer.bounds.size.y > textBoundsY) {
 				textMesh.fontSize--;
 			}
 		}

@@ -36,8 +36,12 @@ public class WidgetTests
 		ShadowText shadow = caption.gameObject.AddComponent<ShadowText>();
 		shadow.down = shadow.right = true;
 		shadow.shift = 0.1f;
+		// too long for its box at any size: the smallest size, not 0 (the font's default size)
+		TextMesh title = Label("title", "A title", 10);
+		title.gameObject.AddComponent<SpecialTextAlignment>().textBoundsX = 0.1f;
 		Scene.Frames(1);
 		Assert.Equal(15, caption.fontSize);
+		Assert.Equal(1, title.fontSize);
 		Assert.Equal("one two three\nfour five six", story.text);
 		TextMesh down = caption.transform.Find("captionShadowDown").GetComponent<TextMesh>();
 		Assert.Equal(new Vector3(0, -0.1f, 0.01f), down.transform.localPosition);
@@ -87,7 +91,8 @@ public class WidgetTests
 		GameObject button = new GameObject("button");
 		button.AddComponent<MeshRenderer>();
 		button.AddComponent<Button>();
-		button.AddComponent<ButtonSprite>();
+		ButtonSprite buttonSprite = button.AddComponent<ButtonSprite>();
+		buttonSprite.disableButtonName = "green_button_disable";
 		Scene.Frames(1);
 		Texture idle = Resources.Load("Graphics/Low/Popups/green_button_idle") as Texture;
 		Assert.Same(idle, button.renderer.material.mainTexture);
@@ -97,6 +102,10 @@ public class WidgetTests
 		Assert.Same(Resources.Load("Graphics/Low/Popups/green_button_click"), button.renderer.material.mainTexture);
 		Input.SetTouches(new Touch(screen, TouchPhase.Ended));
 		Scene.Frames(1);
+		Assert.Same(idle, button.renderer.material.mainTexture);
+		buttonSprite.InactiveButton = true;
+		Assert.Same(Resources.Load("Graphics/Low/Popups/green_button_disable"), button.renderer.material.mainTexture);
+		buttonSprite.InactiveButton = false;
 		Assert.Same(idle, button.renderer.material.mainTexture);
 	}
 
