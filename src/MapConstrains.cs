@@ -79,13 +79,13 @@ public class MapConstrains : MonoBehaviour
         float hardMarginY = Mathf.Abs(deltaY) - (mapBounds.extents.y - cameraBounds.extents.y);
 
         // The soft margin lets the map extend past its edge by softMargin of its half-width before
-        // the hard clamp applies.
+        // soft easing pulls the view back.
         if(isSoft)
         {
             float softMarginX = Mathf.Abs(deltaX) - (mapBounds.extents.x * (1f + softMargin) - cameraBounds.extents.x);
             float softMarginY = Mathf.Abs(deltaY) - (mapBounds.extents.y * (1f + softMargin / _softMarginRatio) - cameraBounds.extents.y);
 
-            hardConstrains(softMarginX, softMarginY, deltaX > 0f, deltaY > 0f);
+            softConstrains(softMarginX, softMarginY, deltaX > 0f, deltaY > 0f);
 
             hardMarginX -= Mathf.Max(0f, softMarginX);
             hardMarginY -= Mathf.Max(0f, softMarginY);

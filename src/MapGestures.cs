@@ -178,9 +178,9 @@ public class MapGestures : MonoBehaviour
     private void smoothEnd()
     {
         // Each frame moves a 2*deltaTime fraction of the remaining acceleration, capped at 0.75
-        // per axis.
-        float x = Mathf.Min(0.75f, Mathf.Lerp(0, swipeAcceleration.x, 2f * Time.deltaTime));
-        float y = Mathf.Min(0.75f, Mathf.Lerp(0, swipeAcceleration.y, 2f * Time.deltaTime));
+        // per axis either way.
+        float x = Mathf.Clamp(Mathf.Lerp(0, swipeAcceleration.x, 2f * Time.deltaTime), -0.75f, 0.75f);
+        float y = Mathf.Clamp(Mathf.Lerp(0, swipeAcceleration.y, 2f * Time.deltaTime), -0.75f, 0.75f);
         Vector3 cameraOffset = new Vector3(x, y, 0f);
         _cameraTransform.position -= cameraOffset;
         swipeAcceleration -= cameraOffset;
@@ -189,6 +189,8 @@ public class MapGestures : MonoBehaviour
     private void zoom(Vector3 first, Vector3 second)
     {
         _isPinch = true;
+        // The finger left after the pinch pans from where it is then, not from before the pinch.
+        _isSwipe = false;
         float pinchDistance = Vector3.Distance(first, second);
 
         if(_start)

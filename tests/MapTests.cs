@@ -99,7 +99,7 @@ public class MapTests
 	public void FingersPanAndZoomTheCameraInsideTheMap()
 	{
 		using UIScene s = UIScene.Start();
-		s.Map();
+		MapConstrains constrains = s.Map(m => m.GetComponent<MapConstrains>().isSoft = false).GetComponent<MapConstrains>();
 		Transform camera = Camera.main.transform;
 		// the map is 40 x 60 around the origin, the view 24 x 40: x stays within -8..8
 		Assert.Equal(8f, camera.position.x, 3);
@@ -116,6 +116,19 @@ public class MapTests
 		Touches(moved, 2000);
 		Scene.Frames(60);
 		Assert.Equal(-8f, camera.position.x, 3);
+		// soft, the view may pass the edge by 5 % of the map's half-width (1)
+		constrains.isSoft = true;
+		Touches(began, 1000);
+		Touches(moved, 1040);
+		Scene.Frames(1);
+		Assert.Equal(-8.7f, camera.position.x, 3);
+		// a fling the other way moves at most 0.75 a frame too
+		constrains.isSoft = false;
+		Touches(began, 1000);
+		Touches(moved, 980);
+		Touches(ended, 980);
+		Assert.Equal(-8f + 0.35f + 0.75f, camera.position.x, 3);
+		Scene.Frames(60);
 
 		Touches(began, 140, began, 340);
 		Touches(moved, 90, moved, 390);
@@ -125,6 +138,10 @@ public class MapTests
 		Touches(moved, -600, moved, 900);
 		Touches(moved, 240, moved, 240);
 		Assert.Equal(19f, Camera.main.orthographicSize, 3);
+		// one finger lifted: the other pans from where it is, not from before the pinch
+		Touches(moved, 240);
+		Touches(moved, 220);
+		Assert.Equal(8f + 0.35f, camera.position.x, 3);
 	}
 
 	[Fact]
