@@ -436,6 +436,8 @@ public class GiftMessageSlot : BaseBehaviour
         string imageURL = GameUtils.GetFacebookAvatarURL(sUdid);
         WWW photoLoader = new WWW(imageURL);
         yield return photoLoader;
+        // The slot was filled with another sender meanwhile: that sender's download shows its photo.
+        if (sUdid != senderUid) yield break;
         if (string.IsNullOrEmpty(photoLoader.error))
         {			
             SingleSprite sprite = photoFrame.GetComponent<SingleSprite>();
@@ -492,6 +494,7 @@ public class GiftMessageSlot : BaseBehaviour
 	{
         greenButtonButton.onTapEnd -= new Action<GameObject>(onAcceptButtonTouch);
         greenButton.transform.FindChild("idle").renderer.material.shader = normalShader;
+        greenButton.transform.FindChild("end").renderer.material.shader = normalShader;
         messageText.text = string.Empty;
         messageHead.text = string.Empty;
         timeToUnlock = 0;

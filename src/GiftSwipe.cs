@@ -16,10 +16,10 @@ public class GiftSwipe : MonoBehaviour {
 
     void Update() {    
 
-			if (_start_tap && Input.touchCount == 1) 
+			if (Input.touchCount == 1) 
 			{
 				// Moves of 2 pixels or less in one frame are ignored as jitter.
-				if (Mathf.Abs (Input.touches[0].deltaPosition.y) > 2)
+				if (_start_tap && Mathf.Abs (Input.touches[0].deltaPosition.y) > 2)
 				{
 					 _start_tap = false;
 				    // A downward drag scrolls up, like dragging the list itself.

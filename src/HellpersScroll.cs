@@ -72,7 +72,7 @@ public class HellpersScroll : MonoBehaviour {
 				minDistanceForSwipe = 40;
 			}
 			float distance = (touchStartPosition - position).magnitude;
-			if(distance > minDistanceForSwipe) {
+			if(distance > minDistanceForSwipe && touchTime <= MAX_SWIPE_TIME) {
 				// it's a swipe, direction is determined by y position
 				if(touchStartPosition.y > position.y) {
 					if(onScrollUp != null) {
