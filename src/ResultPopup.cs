@@ -140,7 +140,7 @@ public class ResultPopup : BaseBehaviour
 							  			return element_2.score.CompareTo(element_1.score);});
 						}
 				}else{
-						friendSlotArray[0].Name = ConversionUtils.GetFirstName("PLAYER TEST");
+						friendSlotArray[0].Name = ConversionUtils.GetFirstName(_userModel.Username);
 						friendSlotArray[0].position = "1";
 						friendSlotArray[0].score = ConversionUtils.addSeparateCharToValue(_userModel.GetLevelScore(level), ",");
 						friendSlotArray[0].addPhoto(_userModel.PhotoPath);

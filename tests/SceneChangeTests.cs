@@ -8,7 +8,7 @@ public class SceneChangeTests
 	public void PlayStartsTheLevelAndRetryAfterALossStartsItAgainOrAsksForALife()
 	{
 		using Game g = new Game();
-		g.Player(1);
+		g.Player(1).Name = "Test Player";
 		g.Boot(typeof(InitGameRemote));
 		Levels.Watch();
 		g.Tap(g.Node(2).gameObject);
@@ -27,6 +27,7 @@ public class SceneChangeTests
 			result.resultData = new ResultData { result = false };
 			g.popups.ShowPopup(result.gameObject);
 			Scene.Frames(2);
+			Assert.Equal("Test", Game.Text(result, "friend_1/headSlotText"));
 			g.Tap(result, "mainBtn");
 			if (retry == 0) {
 				Assert.True(Scene.Until(() => Levels.Loaded.Count == 4 && g.main.GetComponent<SceneChange>() == null));
