@@ -216,8 +216,8 @@ public class GamePlayUserData : BaseBehaviour {
 		AddPlayerCoins(0);
 		AddPlayerCash(0);
 		
-		// These items, apart from rotate, infect and snail, are dereferenced without a null check, so
-		// they must exist in the game model.
+		// These items, apart from rotate, infect, dino-sizer and snail, are dereferenced without a
+		// null check, so they must exist in the game model.
 		ItemData choice = _gameModel.getItem("choice");
 		ItemData hatcher = _gameModel.getItem(23);
 		ItemData iceDelay = _gameModel.getItem(26);
@@ -237,7 +237,7 @@ public class GamePlayUserData : BaseBehaviour {
 		stoneOfChoice = choice.quantity;
 		stoneOfHatcher = hatcher.quantity;
 		stoneOfIceDelay = iceDelay.quantity;
-		DisasterHitLimit = dinoSizer.quantity;
+		DisasterHitLimit = disasterLimit.quantity;
         stoneOfRotate = rotate != null ? rotate.quantity : 0;
         stoneOfFungus = infect != null ? infect.quantity : 0;
 

@@ -38,7 +38,7 @@ public class ObstacleTests {
 	{
 		LevelScene s = LevelScene.Load("- - - - - 32 - - - - - - - - - - - - - - 33,", 30, null, scene => {
 			ObstacleScene.Obstacles(scene);
-			scene.game.getItem(22).quantity = 1;
+			scene.game.getItem(28).quantity = 1;  // the disaster limit, not the dino-sizer (22)
 		});
 		LevelScene.Frames(2);
 		GameObject bee = ((BubbleBeehive)s.At(0, 5)).beezContainer[0], swarm = GamePlayUserData.beezAnimationContainer;
