@@ -100,9 +100,9 @@ public class MultiRayCast : MonoBehaviour
 				
 				totalLength += (hit.point - ray.origin).magnitude;
 
-                // Any object not named as the wall ends the trace as a bubble hit, so a floor
-                // object reaches this branch first and is recorded as a bubble.
-                if (hit.collider.gameObject.name != BubbleConsts.WALL_NAME) {
+                // Any object named neither as the wall nor as the floor ends the trace as a
+                // bubble hit.
+                if (hit.collider.gameObject.name != BubbleConsts.WALL_NAME && hit.collider.gameObject.name != BubbleConsts.FLOOR_NAME) {
                     collision.type = MR.CollisionType.Bubble;
                     findedCollisions[findedReflections - 1] = collision;
                     break;

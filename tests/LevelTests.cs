@@ -89,6 +89,20 @@ public class LevelTests {
 	}
 
 	[Fact]
+	public void TheAimGuideTellsTheFloorFromABubble()
+	{
+		Scene.Reset();
+		new GameObject(BubbleConsts.FLOOR_NAME, typeof(BoxCollider)).transform.position = new Vector3(0, 0, 5);
+		GameObject guide = new GameObject("guide", typeof(LineRenderer));
+		guide.renderer.material.mainTexture = new Texture2D(2, 2);
+		MultiRayCast ray = guide.AddComponent<MultiRayCast>();
+		ray.goTransform = guide.transform;
+		ray.RayCastCalulateMask = -1;
+		LevelScene.Frames(1);
+		Assert.Equal(MR.CollisionType.Floor, ray.GetCollisions()[0].type);
+	}
+
+	[Fact]
 	public void ATapOnThePlayAreaFiresTheFrontBubble()
 	{
 		LevelScene s = LevelScene.Load(Pairs);
