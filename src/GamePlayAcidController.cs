@@ -138,6 +138,8 @@ public class GamePlayAcidController : MonoBehaviour
 	
 	private void stopIdleState()
 	{
+		idleObject.SetActive(false);
+		GetAcidBubble.SetActive(false);
 		closeObject.SetActive(true);
 		isAcidOpen = false;
 		addDelegate();
@@ -188,7 +190,7 @@ public class GamePlayAcidController : MonoBehaviour
 		Singleton<BubblesEngine.UndoManager>.Instance.AddStep(new BubblesEngine.SimpleUndoStep(delegate
 		{
 			// Undo closes the booster only if this very step is the one that filled the bar.
-			if((currentDropCount >= maxBarCouter)&&(oldDropCount < maxBarCouter))
+			if((oldDropCount + _value >= maxBarCouter)&&(oldDropCount < maxBarCouter))
 			{
 				stopIdleState();
 			}

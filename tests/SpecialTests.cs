@@ -111,6 +111,14 @@ public class SpecialTests {
 		LevelScene.Seconds(1);
 		Assert.Equal(8, s.Count());
 		Assert.True(GamePlayAcidController.isAcidOpen);
+		// Undoing the drop that filled the bar closes it again, and takes its acorn away.
+		acid.tornadoObject.GetComponent<TornadoSimpleManager>().showPorcupine();
+		LevelScene.Tap(s.undoButton.transform.position);
+		LevelScene.Frames(2);
+		Assert.False(GamePlayAcidController.isAcidOpen || acid.GetAcidBubble.activeSelf);
+		s.ShootUpAt(1.25f);
+		LevelScene.Seconds(1);
+		Assert.True(GamePlayAcidController.isAcidOpen);
 		Assert.True(acid.tornadoObject.activeSelf);
 
 		acid.tornadoObject.GetComponent<TornadoSimpleManager>().showPorcupine();
