@@ -139,9 +139,8 @@ namespace BubblesEngine
 				ptr.uvAnimationXTile = 6;
 				ptr.uvAnimationYTile = 4;
 				
-				// This starts the onion's own emitter, even when a neighbour is the bubble passed
-				// in.
-				particleEmitter.emit = true;
+				// This starts the emitter of the bubble passed in, the onion or a neighbour.
+				bubble.particleEmitter.emit = true;
 			}
 		}
 		
