@@ -139,10 +139,16 @@ public class StarsControler : MonoBehaviour {
         else if (actualScore > star_2 && actualScore <= star_3)
         {
 
-            if (!activeStars[1])
+            if (!activeStars[0])
             {
                 GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
                 stars[0].OnTextureChange(goldStar);
+                Instantiate(starEffect, stars[0].transform.position + new Vector3(0.2f, 0, -0.2f), stars[0].transform.rotation);
+                activeStars[0] = true;
+            }
+            if (!activeStars[1])
+            {
+                GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
                 stars[1].OnTextureChange(goldStar);
                 Instantiate(starEffect, stars[1].transform.position + new Vector3(0.2f, 0, -0.2f), stars[1].transform.rotation);
                 activeStars[1] = true;
@@ -160,13 +166,25 @@ public class StarsControler : MonoBehaviour {
         }
         else
         {
-            // Above star_3 the bar is full, and the third star lights along with the lower two.
+            // Above star_3 the bar is full, and a lower star not yet lit lights with its own effect.
             setProgressBar(actualScore, 2);
-            if (!activeStars[2])
+            if (!activeStars[0])
             {
                 GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
                 stars[0].OnTextureChange(goldStar);
+                Instantiate(starEffect, stars[0].transform.position + new Vector3(0.2f, 0, -0.2f), stars[0].transform.rotation);
+                activeStars[0] = true;
+            }
+            if (!activeStars[1])
+            {
+                GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
                 stars[1].OnTextureChange(goldStar);
+                Instantiate(starEffect, stars[1].transform.position + new Vector3(0.2f, 0, -0.2f), stars[1].transform.rotation);
+                activeStars[1] = true;
+            }
+            if (!activeStars[2])
+            {
+                GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
                 stars[2].OnTextureChange(goldStar);                
                 Instantiate(starEffect, stars[2].transform.position + new Vector3(0.2f, 0, -0.2f), stars[2].transform.rotation);
                 activeStars[2] = true;

@@ -1,3 +1,4 @@
+using System.Linq;
 using BubblesEngine;
 using UnityEngine;
 using Xunit;
@@ -293,6 +294,8 @@ public class LevelTests {
 		Assert.Equal("ScoreBar_Star_Lit", s.stars.stars[0].currentTexture);
 		Assert.Equal("ScoreBar_Star_Lit", s.stars.stars[1].currentTexture);
 		Assert.NotEqual("ScoreBar_Star_Lit", s.stars.stars[2].currentTexture);
+		// each lit star has its own effect
+		Assert.Equal(2, Object.FindObjectsOfType(typeof(GameObject)).Count(o => o.name == "starEffect(Clone)"));
 	}
 
 	[Fact]
