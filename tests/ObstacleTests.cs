@@ -91,6 +91,36 @@ public class ObstacleTests {
 	}
 
 	[Fact]
+	public void IceThatSpreadsAgainPlaysTheFreezingClipFromItsStart()
+	{
+		// Ice over each colour's three; the first shot end freezes the left one of each three.
+		LevelScene s = LevelScene.Load("1* - - - - 2* - - - - 3* - - - - - - - - - 33,\n1 1 1 - - 2 2 2 - - 3 3 3,", 30, null, scene => {
+			ObstacleScene.Obstacles(scene);
+			GameObject ice = SharedPrefabs.Instance.CrystallBubbleDecorationPrefab = LevelScene.Child(scene.prefabs, "ice");
+			IceAnimationController clips = ice.AddComponent<IceAnimationController>();
+			clips.freezingAnimation = LevelScene.Child(ice, "freezing", typeof(Animation), typeof(UnityHelpers.UVMeshSpriteAnimation)).animation;
+			clips.breakingAnimation = LevelScene.Child(ice, "breaking", typeof(Animation), typeof(UnityHelpers.UVMeshSpriteAnimation)).animation;
+			clips.freezed = LevelScene.Child(ice, "frozen");
+		});
+		LevelScene.Frames(2);
+		s.ShootInto(0, 18);
+		LevelScene.Seconds(0.5f);
+		int t = s.ActualType, c = 5 * (t - 1);
+		Assert.IsType<BubbleCrystal>(s.At(1, c));
+		AnimationState freezing = s.At(1, c).GetComponentInChildren<IceAnimationController>().freezingAnimation["freeze"];
+		freezing.time = 1;  // the clip has played to its end
+
+		// The other two pop and thaw it; two shot ends later the ice above freezes it again.
+		s.ShootInto(2, c + 2);
+		Assert.IsNotType<BubbleCrystal>(s.At(1, c));
+		s.ShootInto(0, 18);
+		LevelScene.Seconds(0.5f);
+		Assert.IsType<BubbleCrystal>(s.At(1, c));
+		Assert.Equal(0, freezing.time);
+		Assert.Null(EngineHost.LastException);
+	}
+
+	[Fact]
 	public void ALockHoldsItsNeighboursUntilItsColourMatches()
 	{
 		// One lock a colour; the shot goes under the lock of its colour.

@@ -19,7 +19,7 @@ namespace BubblesEngine
             this.freezingSpriteAnimation.frame = 0f;
             this.freezingSpriteAnimation.Update();
             this.freezingAnimation.gameObject.SetActive(true);
-            this.breakingAnimation.Rewind();
+            this.freezingAnimation.Rewind();
             this.freezingAnimation.Play();
             GamePlaySoundController.Instance.CrystalBubbleSound();
             return;
