@@ -374,6 +374,7 @@ public class GamePlaySoundController : MonoBehaviour
 	public void PlayLavaSound()
 	{
 		if(!lavaSound.isPlaying)
+			if(!SoundsArray.isMute)
 		lavaSound.Play();
 	}
 	

@@ -196,13 +196,14 @@ namespace UnityEngine
 
     public class AudioClip : Object { }
 
-    // Nothing is played: isPlaying stays false.
+    // Nothing is played: isPlaying stays false; timesPlayed counts the Play calls.
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public bool isPlaying { get { return false; } }
-        public void Play() { }
+        public int timesPlayed { get; private set; }
+        public void Play() { timesPlayed++; }
         public void Stop() { }
     }
 
