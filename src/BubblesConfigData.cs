@@ -62,11 +62,9 @@ public class BubblesConfigData: BaseData
         _mysteryObstacle = 33;
         _crystalObstacle = 34;
         _lockObstacle = 35;
-        // Zero-infected and full-infected both map to 38, so code that compares against either one
-        // cannot tell the two apart.
         _zeroInfectedObstacle = 38;
         _halfInfectedObstacle = 36;
-        _fullInfectedObstacle = 38;
+        _fullInfectedObstacle = 37;
         _spawnerObstacle = 40;
         _colorSpawnerObstacle = 39;
         _spiderNestObstacle = 41;

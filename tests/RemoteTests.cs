@@ -128,6 +128,7 @@ public class RemoteTests : IDisposable
 		Assert.Equal(new[] { 5.0, 5.0, 0.0, 1e9 }, new[] { game.lives, game.maxLives, game.freeLives, game.timestamp });
 		Assert.Equal(1800, config.appConfig.LifeRefillTime);
 		Assert.Equal(4, config.gameConfig.GoodDrop);
+		Assert.NotEqual(config.bubblesConfig.ZeroInfectedObstacle, config.bubblesConfig.FullInfectedObstacle);
 		// the billing check, then StartPopups showed the connect popup; the first day's bonus waits behind it
 		Assert.True(config.isBillingSupported);
 		Assert.True(main.transform.Find("Facebook_Connection_popup(Clone)").gameObject.activeSelf);
