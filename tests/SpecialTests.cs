@@ -78,8 +78,12 @@ public class SpecialTests {
 	{
 		LevelScene s = ObstacleScene.WithOwnedBooster("1 2 3o 1 2 - - - - - - - - - - - - - - - 33,\n3 1 2 3,", "chestnut", c => c.lavaButton);
 		Assert.Equal(ObstacleScene.Lava, s.ActualType);
+		AudioSource lava = GamePlaySoundController.Instance.lavaSound = new GameObject("lava", typeof(AudioSource)).GetComponent<AudioSource>();
+		SoundsArray.isMute = true;
 
 		s.ShootInto(2, 2);
+		SoundsArray.isMute = false;
+		Assert.Equal(0, lava.timesPlayed);
 		for (int c = 0; c < 4; c++) Assert.Null(s.At(1, c));
 		Assert.Null(s.At(0, 2));
 		Assert.Equal(new[] { 1, 2, 1, 2 }, new[] { s.At(0, 0).type, s.At(0, 1).type, s.At(0, 3).type, s.At(0, 4).type });
@@ -143,6 +147,9 @@ public class SpecialTests {
 		LevelScene s = LevelScene.Load("33 - 33 - 33 - 33 - 1 2 3 1 2 3 1 2 3,", 30, null, scene => {
 			ObstacleScene.Specials(scene);
 			ObstacleScene.Level(scene, 6);
+			new GameObject("SharedPrefabs").AddComponent<SharedPrefabs>();
+			ObstacleScene.Colour(scene, 1).gameObject.AddComponent<ParticleRenderer>();
+			ObstacleScene.Colour(scene, 1).gameObject.AddComponent<ParticleEmitter>().emit = false;
 		});
 		TitorialToolTips tutorial = ObstacleScene.Tutorial(s);
 		FrenzyModeController frenzy = s.level.gebrilCharacter.GetComponent<FrenzyModeController>();
@@ -162,8 +169,10 @@ public class SpecialTests {
 		LevelScene.Frames(1);
 		Assert.True(s.level.IsFeverMode());
 
+		ParticleEmitter burst = s.At(0, 11).particleEmitter;  // a yellow one that an onion bursts
 		for (int c = 8; c <= 14; c += 3) s.ShootInto(1, c);
 		for (int c = 8; c <= 16; c++) Assert.Equal(c % 3 == 1, s.At(0, c) != null);
+		Assert.True(burst.emit);
 		LevelScene.Seconds(2);
 		Assert.False(s.level.IsFeverMode());
 		Assert.False(frenzy.chipmunkGlass.activeSelf);
