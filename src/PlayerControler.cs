@@ -830,7 +830,7 @@ public class PlayerControler : BaseBehaviour {
 	{
 		// A prepare already in progress is finished first. Otherwise the queue would shift twice
 		// from a stale state, or a new coroutine would overlap the old one.
-		if(prepare) {
+		if(prepare || snapBall) {
 			FinalizePrepareInstantly();
 		}
 		

@@ -134,8 +134,8 @@ namespace BubblesEngine
         }
 
         /// <summary>
-        /// No duplicate check, since it is only called with the child just created or upgraded by
-        /// Infect. A half child that is picked again is added a second time.
+        /// No duplicate check, since it is only called with the child just created by Infect; a half
+        /// child that is picked again is upgraded in place and already listed.
         /// </summary>
         private void InternalRegisterInfectedChild(BubbleInfectedChild bubble)
         {
@@ -277,7 +277,10 @@ namespace BubblesEngine
                 // children, is more likely to be chosen.
                 Bubble b = infectionTargets[Random.Range(0, infectionTargets.Count)];
                 BubbleInfectedChild bubble = BubbleInfectedChild.Infect(b, this, false);
-                InternalRegisterInfectedChild(bubble);
+                if (bubble != b)
+                {
+                    InternalRegisterInfectedChild(bubble);
+                }
             }
 
             infectionTargets.Clear();

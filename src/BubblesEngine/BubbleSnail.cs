@@ -281,8 +281,8 @@ namespace BubblesEngine
 
         private void FixDecorationRotatation()
         {
-            stopAngle = Mathf.Repeat(GetAngleForNeighbour(nextNeighbour) + decorationAngleOffset, 360.0f);
-            decoration.transform.localRotation = Quaternion.Euler(0, 0, stopAngle);
+            stopAngle = Mathf.Repeat(GetAngleForNeighbour(nextNeighbour), 360.0f);
+            decoration.transform.localRotation = Quaternion.Euler(0, 0, stopAngle + decorationAngleOffset);
         }
     }
 }
