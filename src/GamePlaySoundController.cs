@@ -373,8 +373,7 @@ public class GamePlaySoundController : MonoBehaviour
 	// This function plays sound when lava particle moves through the bubbles.
 	public void PlayLavaSound()
 	{
-		if(!lavaSound.isPlaying)
-			if(!SoundsArray.isMute)
+		if(!lavaSound.isPlaying && !SoundsArray.isMute)
 		lavaSound.Play();
 	}
 	
