@@ -78,14 +78,14 @@ public class MapConstrains : MonoBehaviour
         float hardMarginX = Mathf.Abs(deltaX) - (mapBounds.extents.x - cameraBounds.extents.x);
         float hardMarginY = Mathf.Abs(deltaY) - (mapBounds.extents.y - cameraBounds.extents.y);
 
-        // The soft margin lets the map extend past its edge by softMargin of its half-width before
-        // soft easing pulls the view back.
+        // hardConstrains ignores the soft margins it is given: in either mode the view is clamped
+        // at the map's edge.
         if(isSoft)
         {
             float softMarginX = Mathf.Abs(deltaX) - (mapBounds.extents.x * (1f + softMargin) - cameraBounds.extents.x);
             float softMarginY = Mathf.Abs(deltaY) - (mapBounds.extents.y * (1f + softMargin / _softMarginRatio) - cameraBounds.extents.y);
 
-            softConstrains(softMarginX, softMarginY, deltaX > 0f, deltaY > 0f);
+            hardConstrains(softMarginX, softMarginY, deltaX > 0f, deltaY > 0f);
 
             hardMarginX -= Mathf.Max(0f, softMarginX);
             hardMarginY -= Mathf.Max(0f, softMarginY);

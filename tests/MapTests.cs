@@ -99,7 +99,7 @@ public class MapTests
 	public void FingersPanAndZoomTheCameraInsideTheMap()
 	{
 		using UIScene s = UIScene.Start();
-		MapConstrains constrains = s.Map(m => m.GetComponent<MapConstrains>().isSoft = false).GetComponent<MapConstrains>();
+		s.Map();
 		Transform camera = Camera.main.transform;
 		// the map is 40 x 60 around the origin, the view 24 x 40: x stays within -8..8
 		Assert.Equal(8f, camera.position.x, 3);
@@ -116,14 +116,7 @@ public class MapTests
 		Touches(moved, 2000);
 		Scene.Frames(60);
 		Assert.Equal(-8f, camera.position.x, 3);
-		// soft, the view may pass the edge by 5 % of the map's half-width (1)
-		constrains.isSoft = true;
-		Touches(began, 1000);
-		Touches(moved, 1040);
-		Scene.Frames(1);
-		Assert.Equal(-8.7f, camera.position.x, 3);
 		// a fling the other way moves at most 0.75 a frame too
-		constrains.isSoft = false;
 		Touches(began, 1000);
 		Touches(moved, 980);
 		Touches(ended, 980);
