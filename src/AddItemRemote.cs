@@ -46,9 +46,8 @@ public class AddItemRemote : BaseBehaviour
 		// The response body is read as a wrapped boolean; a different payload type will cause a
 		// cast exception.
 		AMFResponse response = (AMFResponse) data;
-		object obj = response.body.Content;
 		
-		bool result = (bool) ((Amf3Wrapper) obj).Content;
+		bool result = (bool) ((Amf3Wrapper) response.body.Content).Content;
 
 		if( onComplete != null )
 		{

@@ -20,7 +20,7 @@ public class CheckInvites : BaseBehaviour, ITask
         _userModel = bubbleAgeManager.GetModel("User") as UserModel;
         _gameModel = bubbleAgeManager.GetModel("Game") as GameModel;
 
-        _appConfigData = ((ConfigModel)((BubbleAgeManager)_mainController).GetModel("Config")).appConfig;
+        _appConfigData = ((ConfigModel)bubbleAgeManager.GetModel("Config")).appConfig;
 	}
 
 	protected override void Clean()

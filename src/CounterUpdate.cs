@@ -65,7 +65,7 @@ public class CounterUpdate : MonoBehaviour
 		_valueToAdd += valueToAdd; 
 		_destinationValue = currentValue;
 		_currentValue = -1 * _valueToAdd + currentValue;
-		_offset = Mathf.Abs(_valueToAdd)/(int)(30 * _countingTime / 1000);
+		_offset = Mathf.Abs(_valueToAdd)/(30 * _countingTime / 1000);
 		_offset = Mathf.Max(1, _offset);
 	}
 }

@@ -62,7 +62,7 @@ public class DailyBonusPopup : BaseBehaviour
 		for( int i = 1; i <= days; ++i )
 		{
 			int coinValue = _appConfigData.CoinsForDay * i;
-			( (TextMesh) gameObject.transform.FindChild("dayValue_" + i).GetComponent<TextMesh>() ).text = coinValue.ToString();
+			gameObject.transform.FindChild("dayValue_" + i).GetComponent<TextMesh>().text = coinValue.ToString();
 			
 			if( i <= currentDay )
 			{
@@ -94,7 +94,7 @@ public class DailyBonusPopup : BaseBehaviour
 
 		// The flat daily bonus is always added, even when currentDay is 0.
 		_dailyCoinsBonus += _appConfigData.DailyBonus;
-		( (TextMesh) gameObject.transform.FindChild("freeBonusValue").GetComponent<TextMesh>() ).text = _appConfigData.DailyBonus.ToString();
+		gameObject.transform.FindChild("freeBonusValue").GetComponent<TextMesh>().text = _appConfigData.DailyBonus.ToString();
 		
 		// If a coins booster is already owned, its permanent bonus is added to the total and the
 		// buy button is hidden.
@@ -134,14 +134,14 @@ public class DailyBonusPopup : BaseBehaviour
 		bonusValueText1.text = _dailyCoinsBonus.ToString();
 		bonusValueText2.text = _dailyCoinsBonus.ToString();
 		
-		( (TextMesh) gameObject.transform.FindChild("cashText").GetComponent<TextMesh>() ).text = _appConfigData.CashForDays.ToString();
+		gameObject.transform.FindChild("cashText").GetComponent<TextMesh>().text = _appConfigData.CashForDays.ToString();
 		
-		( (TextMesh) gameObject.transform.FindChild("popupNameText").GetComponent<TextMesh>() ).text = _gameModel.GetText("label_bonus");
-		( (TextMesh) gameObject.transform.FindChild("popupNameTextShadow").GetComponent<TextMesh>() ).text = _gameModel.GetText("label_bonus");
+		gameObject.transform.FindChild("popupNameText").GetComponent<TextMesh>().text = _gameModel.GetText("label_bonus");
+		gameObject.transform.FindChild("popupNameTextShadow").GetComponent<TextMesh>().text = _gameModel.GetText("label_bonus");
 		
-		( (TextMesh) gameObject.transform.FindChild("freeBonusText").GetComponent<TextMesh>() ).text = _gameModel.GetText("text_dailyBonus");
-		( (TextMesh) collectButtonTemp.transform.FindChild("idle").gameObject.transform.FindChild("buttonText").GetComponent<TextMesh>() ).text = _gameModel.GetText("btn_collectBonus");
-		( (TextMesh) collectButtonTemp.transform.FindChild("end").gameObject.transform.FindChild("buttonText").GetComponent<TextMesh>() ).text = _gameModel.GetText("btn_collectBonus");
+		gameObject.transform.FindChild("freeBonusText").GetComponent<TextMesh>().text = _gameModel.GetText("text_dailyBonus");
+		collectButtonTemp.transform.FindChild("idle").gameObject.transform.FindChild("buttonText").GetComponent<TextMesh>().text = _gameModel.GetText("btn_collectBonus");
+		collectButtonTemp.transform.FindChild("end").gameObject.transform.FindChild("buttonText").GetComponent<TextMesh>().text = _gameModel.GetText("btn_collectBonus");
 	}
 	
 	private void buyBooster( GameObject button )

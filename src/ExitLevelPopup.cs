@@ -32,13 +32,13 @@ public class ExitLevelPopup : BaseBehaviour
 		Button exitButton = gameObject.transform.FindChild("exitBtn").GetComponent<Button>();
 		Button resumeButton = gameObject.transform.FindChild("resumeBtn").GetComponent<Button>();
 		
-		( (TextMesh) gameObject.transform.FindChild("popupNameText").GetComponent<TextMesh>() ).text = _gameModel.GetText("label_exit");
-		( (TextMesh) gameObject.transform.FindChild("popupNameTextShadow").GetComponent<TextMesh>() ).text = _gameModel.GetText("label_exit");
-		( (TextMesh) gameObject.transform.FindChild("descriptionText").GetComponent<TextMesh>() ).text = ConversionUtils.lineWrap(_gameModel.GetText("info_exit"), 40, true);
-		( (TextMesh) exitButton.transform.FindChild("idle").gameObject.transform.FindChild("exitButtonText").GetComponent<TextMesh>() ).text = _gameModel.GetText("btn_exitNow");
-		( (TextMesh) exitButton.transform.FindChild("end").gameObject.transform.FindChild("exitButtonText").GetComponent<TextMesh>() ).text = _gameModel.GetText("btn_exitNow");
-		( (TextMesh) resumeButton.transform.FindChild("idle").gameObject.transform.FindChild("resumeButtonText").GetComponent<TextMesh>() ).text = _gameModel.GetText("btn_resume");
-		( (TextMesh) resumeButton.transform.FindChild("end").gameObject.transform.FindChild("resumeButtonText").GetComponent<TextMesh>() ).text = _gameModel.GetText("btn_resume");
+		gameObject.transform.FindChild("popupNameText").GetComponent<TextMesh>().text = _gameModel.GetText("label_exit");
+		gameObject.transform.FindChild("popupNameTextShadow").GetComponent<TextMesh>().text = _gameModel.GetText("label_exit");
+		gameObject.transform.FindChild("descriptionText").GetComponent<TextMesh>().text = ConversionUtils.lineWrap(_gameModel.GetText("info_exit"), 40, true);
+		exitButton.transform.FindChild("idle").gameObject.transform.FindChild("exitButtonText").GetComponent<TextMesh>().text = _gameModel.GetText("btn_exitNow");
+		exitButton.transform.FindChild("end").gameObject.transform.FindChild("exitButtonText").GetComponent<TextMesh>().text = _gameModel.GetText("btn_exitNow");
+		resumeButton.transform.FindChild("idle").gameObject.transform.FindChild("resumeButtonText").GetComponent<TextMesh>().text = _gameModel.GetText("btn_resume");
+		resumeButton.transform.FindChild("end").gameObject.transform.FindChild("resumeButtonText").GetComponent<TextMesh>().text = _gameModel.GetText("btn_resume");
 		Button closeButton = gameObject.transform.FindChild("closeBtn").GetComponent<Button>();
 		
 		exitButton.onTapEnd += exit;

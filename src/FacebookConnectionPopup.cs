@@ -56,7 +56,7 @@ public class FacebookConnectionPopup : BaseBehaviour
 		connectButton.onTapEnd += connect;
 		
 		_facebookConectText.text = _gameModel.GetText("mobile_facebookc");
-		( (TextMesh) gameObject.transform.FindChild("popupNameTextShadow").gameObject.GetComponent<TextMesh>() ).text = _facebookConectText.text;
+		gameObject.transform.FindChild("popupNameTextShadow").gameObject.GetComponent<TextMesh>().text = _facebookConectText.text;
 		_connectWithText.text = _gameModel.GetText("mobile_cwfacebook");
 		_facebookText.text = _gameModel.GetText("mobile_facebook");
 		connectText.Text = _gameModel.GetText("mobile_connect");
