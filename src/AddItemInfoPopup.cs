@@ -69,7 +69,7 @@ public class AddItemInfoPopup : BaseBehaviour
 		// This popup is hidden before the buy popup opens so only one shows at a time.
 		_popupManager.HideLastPopup();
 		
-		GameObject buyBooster_popup = _popupManager.CreatePopup( "Buy" + _type + "_popup" );
-		_popupManager.ShowPopup( buyBooster_popup );
+		GameObject buyPopup = _popupManager.CreatePopup( "Buy" + _type + "_popup" );
+		_popupManager.ShowPopup( buyPopup );
 	}
 }

@@ -24,8 +24,8 @@ public class BubbleAgeManager : ApplicationManager {
 
     // A missing setting reads as null and defaults to sound on; a stored value is written back
     // unchanged.
-    var isSudoOn = dataSaver.GetProperty("sounds_status");
-    dataSaver.SaveProperty("sounds_status", (isSudoOn == null) ? true : (bool)isSudoOn, true);
+    var isSoundOn = dataSaver.GetProperty("sounds_status");
+    dataSaver.SaveProperty("sounds_status", (isSoundOn == null) ? true : (bool)isSoundOn, true);
 
     // Caps rendering at 30 frames per second on every device.
     Application.targetFrameRate = 30;

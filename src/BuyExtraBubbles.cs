@@ -52,8 +52,8 @@ public class BuyExtraBubbles: BaseBehaviour
 		headText.text = _gameModel.GetText("text_needMore");
 		// Quantity is inserted before price, so the text_bubblesFor template must take its
 		// placeholders in that order.
-		string[] _tmp = {extraBubblesQuantity.ToString(), extraBubblesPrice.ToString()};
-		priceText.text = ConversionUtils.addValueToString(_gameModel.GetText("text_bubblesFor"), _tmp);
+		string[] textValues = {extraBubblesQuantity.ToString(), extraBubblesPrice.ToString()};
+		priceText.text = ConversionUtils.addValueToString(_gameModel.GetText("text_bubblesFor"), textValues);
 		costText.text = extraBubblesPrice.ToString();
 	}
 
