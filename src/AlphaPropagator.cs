@@ -43,7 +43,7 @@ public class AlphaPropagator : MonoBehaviour {
                 // Destroyed renderers are dropped; i is not advanced so the shifted next entry is
                 // checked.
                 if (r != null) {
-                    i++;;
+                    i++;
                     // Accessing material makes a per-renderer instance, so shared materials are
                     // not altered.
                     var material = r.material;

@@ -6,7 +6,7 @@ public class Bootstrap : BaseBehaviour {
 	
 	private void Start(){
 		
-		TaskManager taskManager = _mainController.GetController(3) as TaskManager;
+		TaskManager taskManager = _mainController.GetController(BubbleConsts.TASK_MANAGER) as TaskManager;
 		DeviceSupportInfo deviceInfo = _mainObject.GetComponent<DeviceSupportInfo>();
 		SceneChange sceneChange = _mainObject.AddComponent<SceneChange>();
 		sceneChange.additively = true;
