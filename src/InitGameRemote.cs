@@ -68,7 +68,7 @@ public class InitGameRemote : BaseBehaviour, ITask
     {
         int collection_length=collection.Count;
 
-        List<BaseData> collection_dict = new List<BaseData>();
+        List<BaseData> collection_list = new List<BaseData>();
 
         BaseData temp_item = null;
         Amf3Object temp_obj = null;
@@ -78,10 +78,10 @@ public class InitGameRemote : BaseBehaviour, ITask
             temp_obj = (Amf3Object)collection[i];
             temp_item = BubbleDataFactory.CreateInstance(temp_obj.ClassDef.Name);
             temp_item.FillData(temp_obj);
-            collection_dict.Add(temp_item);
+            collection_list.Add(temp_item);
         }
         
-        return collection_dict;
+        return collection_list;
     }
 
     private BaseData parseDataItem(Amf3Object item)
@@ -103,22 +103,22 @@ public class InitGameRemote : BaseBehaviour, ITask
     // events
     private void onRemoteResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
+        object content = ((AMFResponse)data).body.Content;
 
         // game model
-        Amf3Array lives = (Amf3Array)Resolver.Resolve(temp, "lives");
+        Amf3Array lives = (Amf3Array)Resolver.Resolve(content, "lives");
 
         // config model
-        Amf3Array configObj = (Amf3Array)Resolver.Resolve(temp, "config");
-        Amf3Array locales = (Amf3Array)Resolver.Resolve(temp, "locale");
-        Amf3Array levels = (Amf3Array)Resolver.Resolve(temp, "levels");
-        Amf3Array areas = (Amf3Array)Resolver.Resolve(temp, "areas");
+        Amf3Array configObj = (Amf3Array)Resolver.Resolve(content, "config");
+        Amf3Array locales = (Amf3Array)Resolver.Resolve(content, "locale");
+        Amf3Array levels = (Amf3Array)Resolver.Resolve(content, "levels");
+        Amf3Array areas = (Amf3Array)Resolver.Resolve(content, "areas");
 
         // user model
-        Amf3Array items = (Amf3Array)Resolver.Resolve(temp, "items");
-        Amf3Array gifts = (Amf3Array)Resolver.Resolve(temp, "gifts");
-        Amf3Array friends = (Amf3Array)Resolver.Resolve(temp, "friends");
-        Amf3Object userData = (Amf3Object)Resolver.Resolve(temp, "userData");
+        Amf3Array items = (Amf3Array)Resolver.Resolve(content, "items");
+        Amf3Array gifts = (Amf3Array)Resolver.Resolve(content, "gifts");
+        Amf3Array friends = (Amf3Array)Resolver.Resolve(content, "friends");
+        Amf3Object userData = (Amf3Object)Resolver.Resolve(content, "userData");
 
         object userLives     = Resolver.Resolve(lives, "freeLives");
 
@@ -140,7 +140,7 @@ public class InitGameRemote : BaseBehaviour, ITask
         _gameModel.Items = parseCollectionToList(items.DenseArray);
         _gameModel.Gifts = parseCollectionToList(gifts.DenseArray);
 
-        _gameModel.timestamp = (double)Resolver.Resolve(temp, "timestamp");
+        _gameModel.timestamp = (double)Resolver.Resolve(content, "timestamp");
         _gameModel.giftTime = _gameModel.timestamp - Time.time; // the server time at Time.time 0, for the gift cooldowns
         _gameModel.lives = (double)Resolver.Resolve(lives, "lives");
         _gameModel.maxLives = (int)Resolver.Resolve(lives, "lifeSlots");

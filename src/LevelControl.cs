@@ -306,7 +306,7 @@ public class LevelControl : MonoBehaviour {
 		this.bubblesWasChanged = true;
 	}
 
-	public void UnregisterInfectedChild(Bubble bubblE) {
+	public void UnregisterInfectedChild(Bubble bubble) {
 		this.livingInfectedBubbleChilds -= 1;
 		this.bubblesWasChanged = true;
 	}

@@ -117,10 +117,10 @@ public class MapGestures : MonoBehaviour
         }
         else if(Input.touchCount == 2)
         {
-            Touch firstPosition = Input.touches[0];
-            Touch secondPosition = Input.touches[1];
+            Touch firstTouch = Input.touches[0];
+            Touch secondTouch = Input.touches[1];
 
-            zoom(new Vector3(firstPosition.position.x, firstPosition.position.y, 0f), new Vector3(secondPosition.position.x, secondPosition.position.y, 0f));
+            zoom(new Vector3(firstTouch.position.x, firstTouch.position.y, 0f), new Vector3(secondTouch.position.x, secondTouch.position.y, 0f));
         }
         else
         {

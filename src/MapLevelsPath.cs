@@ -16,7 +16,7 @@ public class MapLevelsPath : MonoBehaviour {
 		if (pathElement == null) {
 			throw new UnityException("Element path needed");
 		}
-		var pathTextureSize = Resources.Load(assetRoot + "/" + DeviceSupportInfo.GraphicPrefix + "/" + assetPath + "/" + assetName, typeof(Texture2D)) as Texture2D;
+		var pathTexture = Resources.Load(assetRoot + "/" + DeviceSupportInfo.GraphicPrefix + "/" + assetPath + "/" + assetName, typeof(Texture2D)) as Texture2D;
 		_maxLevel = 1;
 	}
 

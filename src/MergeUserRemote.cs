@@ -139,13 +139,13 @@ public class MergeUserRemote : BaseBehaviour
     private void onRemoteResponse(object data)
     {
         try {
-            object temp = ((AMFResponse)data).body.Content;        
+            object content = ((AMFResponse)data).body.Content;        
 
             // handling response
-            int redirect = (int)Resolver.Resolve(temp, "redirect");
+            int redirect = (int)Resolver.Resolve(content, "redirect");
             if (redirect == 1)
             {
-                string new_id = Resolver.Resolve(temp, "userId").ToString();
+                string new_id = Resolver.Resolve(content, "userId").ToString();
                 string new_pass = (new_id + "YOUR_PASSWORD_SALT").toMD5();
 
                 _deviceData.SaveProperty("facebook_id", new_id, true);
