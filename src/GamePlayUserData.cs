@@ -422,11 +422,7 @@ public class GamePlayUserData : BaseBehaviour {
 	}
 	
 	public void AddPlayerBubbles(int _value) {
-		int value = 0;
-		
-		value = _value;
-		
-		playerBubbles += value;
+		playerBubbles += _value;
 		
 		_gui.SetPlayerBubbles(playerBubbles);
 	}

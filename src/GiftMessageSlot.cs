@@ -111,7 +111,7 @@ public class GiftMessageSlot : BaseBehaviour
         {            
             // timeToUnlock is in seconds and is lowered by deltaTime below, so it reaches zero
             // after about that much real time.
-            timeText.text = "Time: " + ConversionUtils.parseTime(Convert.ToDouble(timeToUnlock), true, false);
+            timeText.text = "Time: " + ConversionUtils.parseTime(timeToUnlock, true, false);
             messageText.text = _gameModel.GetText("text_cooldown");
             timeText.renderer.enabled = true;            
             timeToUnlock -= Time.deltaTime;

@@ -45,7 +45,7 @@ public class LangDetermination : BaseBehaviour , ITask {
 		
 		if(langObj == null){
 			if(_langMapper.ContainsKey(Application.systemLanguage)){
-				_gameModel.currentLang = _langMapper[Application.systemLanguage].ToString();
+				_gameModel.currentLang = _langMapper[Application.systemLanguage];
 			}else{
 				
 				_gameModel.currentLang = "en";
