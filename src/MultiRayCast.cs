@@ -174,7 +174,7 @@ public class MultiRayCast : MonoBehaviour
 			float aspect = (float)lineRenderer.material.mainTexture.width / (float)lineRenderer.material.mainTexture.height;
 			// Repeats the texture once per 0.15 × aspect units of total path length so dots keep
 			// their proportions.
-			lineRenderer.material.mainTextureScale = new Vector2(totalLength / (0.15f * aspect), 1);
+			lineRenderer.material.mainTextureScale = new Vector2(totalLength / (ladderSize * aspect), 1);
 		} else {
             // internal error
             Debug.LogWarning("Internal error: can't detect any ray cast hit with walls or bubbles.");
