@@ -42,10 +42,10 @@ public class NoBubblesPopup : BaseBehaviour
 		_userModel = ((BubbleAgeManager)_mainController).GetModel("User") as UserModel;
 		
 		_gameConfigData = _configModel.gameConfig;
-		_userRemote = (UserCurrencyRemote)buyBubblesBtn.GetComponent<UserCurrencyRemote>();
+		_userRemote = buyBubblesBtn.GetComponent<UserCurrencyRemote>();
 		
-		_eventManager = _mainObject.GetComponent<EventManager>() as EventManager;
-		_popupManager = _mainObject.GetComponent<PopupManager>() as PopupManager;
+		_eventManager = _mainObject.GetComponent<EventManager>();
+		_popupManager = _mainObject.GetComponent<PopupManager>();
 		
 		bubblesPrice = _gameConfigData.ExtraBubblePriceEnd;
 		bubblesValue = _gameConfigData.ExtraBubbleNumberEnd;

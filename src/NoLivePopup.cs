@@ -16,7 +16,7 @@ public class NoLivePopup : BaseBehaviour
 	
 	protected override void Init()
 	{
-		_popupManager = _mainObject.GetComponent<PopupManager>() as PopupManager;
+		_popupManager = _mainObject.GetComponent<PopupManager>();
 		_gameModel = ((BubbleAgeManager)_mainController).GetModel("Game") as GameModel;
 	}
 	

@@ -33,7 +33,7 @@ public class PowerUpSlot : BaseBehaviour
 		gameObject.transform.FindChild("powerUpQuantity").GetComponent<TextMesh>().text = string.Empty;
 		
 		_userModel = ((BubbleAgeManager)_mainController).GetModel("User") as UserModel;
-		_eventManager = _mainObject.GetComponent<EventManager>() as EventManager;
+		_eventManager = _mainObject.GetComponent<EventManager>();
 		_gameModel = ((BubbleAgeManager)_mainController).GetModel("Game") as GameModel;
 		
 		_button = gameObject.GetComponent<Button>();

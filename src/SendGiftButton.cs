@@ -13,10 +13,10 @@ public class SendGiftButton : MonoBehaviour
     void Start()
     {
         GameObject go = GameObject.FindWithTag("GameController");
-        BubbleAgeManager bam = go.GetComponent<BubbleAgeManager>() as BubbleAgeManager;
+        BubbleAgeManager bam = go.GetComponent<BubbleAgeManager>();
 
         _gameModel = bam.GetModel("Game") as GameModel;
-        gameObject.GetComponent<Button>().onTapEnd += new System.Action<GameObject>(sendGift);
+        gameObject.GetComponent<Button>().onTapEnd += sendGift;
     }
     private void sendGift(GameObject button)
     {

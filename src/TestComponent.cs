@@ -33,7 +33,7 @@ public class TestComponent : MonoBehaviour
         float num3 = 0.5235988f;
         for (int i = 0; i < 6; i++)
         {
-            Gizmos.DrawLine(Vector3.zero, new Vector3(Mathf.Cos((float)i * num2 + num3), Mathf.Sin((float)i * num2 + num3)));
+            Gizmos.DrawLine(Vector3.zero, new Vector3(Mathf.Cos(i * num2 + num3), Mathf.Sin(i * num2 + num3)));
         }
         return;
     }

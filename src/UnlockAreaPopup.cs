@@ -142,7 +142,7 @@ public class UnlockAreaPopup : ABasePopup {
 		
 		// Rounds up, so any part of a missing friend needs a whole slot. For example, 250 still
 		// needed with FriendValue 100 gives 3 slots.
-		int slotsToUnlock = Mathf.CeilToInt((float)(toUnlock - currentValue) / (float)_configModel.appConfig.FriendValue);
+		int slotsToUnlock = Mathf.CeilToInt((float)(toUnlock - currentValue) / _configModel.appConfig.FriendValue);
 		
 		if (slotsToUnlock < 0)
 		{
