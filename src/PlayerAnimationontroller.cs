@@ -146,9 +146,9 @@ public class PlayerAnimationontroller : MonoBehaviour
             if (SpiderAnimControl.FREEZE && SpiderAnimControl.SpiderAnchor)
             {
                 Vector2 lookat = (Vector2)SpiderAnimControl.SpiderAnchor.transform.position - (Vector2)emiterTransform.position;
-                // 57.29578 converts radians to degrees; 90 minus the angle makes straight up 0, so
+                // Rad2Deg converts radians to degrees; 90 minus the angle makes straight up 0, so
                 // a target to the right gives a positive angle.
-                angle = 90.0f - (Mathf.Atan2(lookat.y, lookat.x) * 57.29578f);
+                angle = 90.0f - (Mathf.Atan2(lookat.y, lookat.x) * Mathf.Rad2Deg);
                 ButtonIsPushed = false;
             }
             else

@@ -17,8 +17,8 @@ public class TestComponent : MonoBehaviour
         Vector3 localPosition = base.transform.localPosition;
         // The constants turn radians to degrees and back; Repeat maps negative angles into [0,
         // 360).
-        this.angle = Mathf.Atan2(localPosition.y, localPosition.x) * 57.29578f;
-        float num = Mathf.Repeat(this.angle, 360f) * 0.0174532924f;
+        this.angle = Mathf.Atan2(localPosition.y, localPosition.x) * Mathf.Rad2Deg;
+        float num = Mathf.Repeat(this.angle, 360f) * Mathf.Deg2Rad;
         float d = 4f;
         GizmosExtension.DrawArrow(Vector3.zero, new Vector3(Mathf.Cos(num), Mathf.Sin(num), 0f) * d, 0.1f);
         Vector2 position;
