@@ -183,25 +183,25 @@ public class PlayerAnimationontroller : MonoBehaviour
                     {
 
 
-                        Vector2 vector1 = worldTarget - emitterWorldPosition;
+                        Vector2 emitterToTouch = worldTarget - emitterWorldPosition;
                         //*** calculating horizontal = horizontal + vertical * k, k - damper, start in 1, end in 0
 
-                        Vector2 vector2 = worldTarget - startWorldPosition;
+                        Vector2 dragDelta = worldTarget - startWorldPosition;
 
                         // A drag across one orthographic half-height turns by 0.55 * maxAngle *
                         // sensitivity degrees, e.g. 0.55 * 75.5 * 1 ≈ 41.5 at the default
                         // settings.
-                        float horizontalOffset = vector2.x * 0.55f * maxAngle * sensivity / camera.orthographicSize;
+                        float horizontalOffset = dragDelta.x * 0.55f * maxAngle * sensivity / camera.orthographicSize;
                         // The damper is 0 within minDistance horizontally of the emitter and
                         // reaches 1 at maxDistance, so vertical drag steers only when the touch is
                         // off to the side.
-                        float damper = (Mathf.Abs(vector1.x) - minDistanceForUsingVerticalOffset) / (maxDistanceForUsingVerticalOffset - minDistanceForUsingVerticalOffset);
+                        float damper = (Mathf.Abs(emitterToTouch.x) - minDistanceForUsingVerticalOffset) / (maxDistanceForUsingVerticalOffset - minDistanceForUsingVerticalOffset);
                         damper = Mathf.Clamp(damper, 0.0f, 1.0f);
 
-                        float verticalOffset = vector2.y * 0.55f * maxAngle * sensivity / camera.orthographicSize;
+                        float verticalOffset = dragDelta.y * 0.55f * maxAngle * sensivity / camera.orthographicSize;
                         // Dragging up turns the aim toward the emitter's centre line from either
                         // side.
-                        if (vector1.x >= 0)
+                        if (emitterToTouch.x >= 0)
                         {
                             horizontalOffset -= verticalOffset * damper;
                         }

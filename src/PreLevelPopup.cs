@@ -389,15 +389,15 @@ public class PreLevelPopup : BaseBehaviour
 		private void loadLevel (GameObject button) {
 				//code for sending server changes 
 				if(_totalPrice > 0){
-						PreLevelPowerupsRemote prlr = playBtn.GetComponent<PreLevelPowerupsRemote>();
-						prlr.powerupToSend = powerupToSend;
-						prlr.Execute();
+						PreLevelPowerupsRemote powerupsRemote = playBtn.GetComponent<PreLevelPowerupsRemote>();
+						powerupsRemote.powerupToSend = powerupToSend;
+						powerupsRemote.Execute();
 				}
 				
 				if(powerupToRemove.AssociativeArray.Count > 0){
-						RemoveItemRemote rir = playBtn.GetComponent<RemoveItemRemote>();
-						rir.powerupToRemove = powerupToRemove;
-						rir.Execute();
+						RemoveItemRemote removeItemRemote = playBtn.GetComponent<RemoveItemRemote>();
+						removeItemRemote.powerupToRemove = powerupToRemove;
+						removeItemRemote.Execute();
 				}
 				
 				// CurrentLevel must be set before the launch, since the result popup reads it

@@ -40,9 +40,9 @@ public class PurchasePowerUpRemote : BaseBehaviour {
 	
 	private void onRemoteResponse(object data)
 	{
-		object temp = ((AMFResponse)data).body.Content;
+		object content = ((AMFResponse)data).body.Content;
 		
-		bool response = (bool)((Amf3Wrapper)temp).Content;
+		bool response = (bool)((Amf3Wrapper)content).Content;
 		if (onComplete != null) {
 			onComplete(response);
 		}

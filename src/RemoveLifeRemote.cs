@@ -34,12 +34,12 @@ public class RemoveLifeRemote : BaseBehaviour, ITask
 	private void onRemoteResponse(object data)
 	{
 		object content = ((AMFResponse)data).body.Content;
-		Amf3Array diccionario = (Amf3Array)Resolver.Resolve(content, "lives");
-		object freeLives = Resolver.Resolve(diccionario, "freeLives");
+		Amf3Array livesData = (Amf3Array)Resolver.Resolve(content, "lives");
+		object freeLives = Resolver.Resolve(livesData, "freeLives");
 		
 		_gameModel.timestamp = (double)Resolver.Resolve(content , "timestamp");
-		_gameModel.lives = (double)Resolver.Resolve(diccionario, "lives");
-		_gameModel.maxLives = (int)Resolver.Resolve(diccionario, "lifeSlots");
+		_gameModel.lives = (double)Resolver.Resolve(livesData, "lives");
+		_gameModel.maxLives = (int)Resolver.Resolve(livesData, "lifeSlots");
 		_gameModel.freeLives = freeLives is int ? (int)freeLives : (double)freeLives ;
 		
 		complete(this);

@@ -136,10 +136,10 @@ public class SimplePurchasableManager : BaseBehaviour
                     quantityText.gameObject.SetActive(false);
                 }
             }
-            Amf3Array arr = new Amf3Array();
+            Amf3Array powerUps = new Amf3Array();
             // A value of -1 tells the remote side that one owned unit was spent.
-            arr.AssociativeArray.Add(objectName, -1);
-            powerupUpdate.powerUp = arr;
+            powerUps.AssociativeArray.Add(objectName, -1);
+            powerupUpdate.powerUp = powerUps;
             powerupUpdate.Execute();
             updateBubblesValue();
 
@@ -159,10 +159,10 @@ public class SimplePurchasableManager : BaseBehaviour
             // Local cash is reduced before the event, so listeners read the new balance.
             _userModel.Cash -= objectPrice;
             _eventManager.DispatchEvent(new CashEvent(-objectPrice));
-            Amf3Array arr = new Amf3Array();
+            Amf3Array powerUps = new Amf3Array();
             // A value of 0 marks a cash purchase instead of the use of owned stock.
-            arr.AssociativeArray.Add(objectName, 0);
-            _userRemote.powerupToSend = arr;
+            powerUps.AssociativeArray.Add(objectName, 0);
+            _userRemote.powerupToSend = powerUps;
             _userRemote.Execute();
             return true;
         }

@@ -16,11 +16,11 @@ public class SpriteAnimation : MonoBehaviour
         this.framesCount = this.sprite.frames.Count;
         if (this.framesCount > 0)
         {
-            int num = this.currentFrame % this.framesCount;
-            if (num != this.currentFrame)
+            int frameIndex = this.currentFrame % this.framesCount;
+            if (frameIndex != this.currentFrame)
             {
-                this.currentFrame = num;
-                this.sprite.showFrame(num);
+                this.currentFrame = frameIndex;
+                this.sprite.showFrame(frameIndex);
             }
         }
         return;
@@ -35,22 +35,22 @@ public class SpriteAnimation : MonoBehaviour
     {
         if (this.framesCount > 0)
         {
-            int num;
+            int frameIndex;
             if (this.looped)
             {
                 // Looped playback wraps: with 8 frames, frame 9.7 shows frame 1. Negative frames
                 // give a negative remainder here.
-                num = (int)this.frame % this.framesCount;
+                frameIndex = (int)this.frame % this.framesCount;
             }
             else
             {
                 // Unlooped playback holds on the first or last frame outside the range.
-                num = Mathf.Clamp((int)this.frame, 0, this.framesCount - 1);
+                frameIndex = Mathf.Clamp((int)this.frame, 0, this.framesCount - 1);
             }
-            if (num != this.currentFrame)
+            if (frameIndex != this.currentFrame)
             {
-                this.currentFrame = num;
-                this.sprite.showFrame(num);
+                this.currentFrame = frameIndex;
+                this.sprite.showFrame(frameIndex);
             }
         }
         return;

@@ -18,9 +18,9 @@ public class TestComponent : MonoBehaviour
         // The constants turn radians to degrees and back; Repeat maps negative angles into [0,
         // 360).
         this.angle = Mathf.Atan2(localPosition.y, localPosition.x) * Mathf.Rad2Deg;
-        float num = Mathf.Repeat(this.angle, 360f) * Mathf.Deg2Rad;
+        float angleRadians = Mathf.Repeat(this.angle, 360f) * Mathf.Deg2Rad;
         float d = 4f;
-        GizmosExtension.DrawArrow(Vector3.zero, new Vector3(Mathf.Cos(num), Mathf.Sin(num), 0f) * d, 0.1f);
+        GizmosExtension.DrawArrow(Vector3.zero, new Vector3(Mathf.Cos(angleRadians), Mathf.Sin(angleRadians), 0f) * d, 0.1f);
         Vector2 position;
         Bubble.GetWorldPosition(this.bubble.line, this.bubble.column, out position);
         Gizmos.color = Color.red;
@@ -29,11 +29,11 @@ public class TestComponent : MonoBehaviour
         Gizmos.color = Color.green;
         Gizmos.DrawSphere(position, 0.25f);
         Gizmos.color = Color.blue;
-        float num2 = 1.04719758f;
-        float num3 = 0.5235988f;
+        float rayStep = 1.04719758f;
+        float rayOffset = 0.5235988f;
         for (int i = 0; i < 6; i++)
         {
-            Gizmos.DrawLine(Vector3.zero, new Vector3(Mathf.Cos(i * num2 + num3), Mathf.Sin(i * num2 + num3)));
+            Gizmos.DrawLine(Vector3.zero, new Vector3(Mathf.Cos(i * rayStep + rayOffset), Mathf.Sin(i * rayStep + rayOffset)));
         }
         return;
     }
