@@ -23,13 +23,11 @@ public class SpriteAnimation : MonoBehaviour
                 this.sprite.showFrame(frameIndex);
             }
         }
-        return;
     }
     private void Awake()
     {
         this.sprite = base.GetComponent<TPSprite>();
         this.Refresh();
-        return;
     }
     private void Update()
     {
@@ -53,7 +51,6 @@ public class SpriteAnimation : MonoBehaviour
                 this.sprite.showFrame(frameIndex);
             }
         }
-        return;
     }
 
     public float frame;

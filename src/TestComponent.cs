@@ -35,7 +35,6 @@ public class TestComponent : MonoBehaviour
         {
             Gizmos.DrawLine(Vector3.zero, new Vector3(Mathf.Cos(i * rayStep + rayOffset), Mathf.Sin(i * rayStep + rayOffset)));
         }
-        return;
     }
     private void CheckBubble()
     {
@@ -47,7 +46,6 @@ public class TestComponent : MonoBehaviour
             this.bubble.line = 0;
             this.bubble.column = 0;
         }
-        return;
     }
     private Bubble bubble;
 }
