@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Missing from the project, written from its callers: picks the graphics tier ("Low", "Med"...)
+// Picks the graphics tier ("Low", "Med"...)
 // whose minimum screen size, graphics memory and dpi the device meets.
 public class DeviceSupportInfo : MonoBehaviour {
 	

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// Missing from the project, written from its callers: hands each dispatched event to the handlers
+// Hands each dispatched event to the handlers
 // added under its name.
 public class EventManager : Singleton<EventManager>
 {

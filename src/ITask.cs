@@ -1,4 +1,4 @@
-// Missing from the project, written from its callers: a step that a TaskManager queue runs.
+// A step that a TaskManager queue runs.
 public interface ITask {
 	
 	event OnTaskDelegate complete;

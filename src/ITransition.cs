@@ -1,5 +1,4 @@
-// Missing from the project, written from its callers (SceneFadeTranstion implements it): a scene
-// change effect that SceneManager runs in, then out.
+// A scene change effect that SceneManager runs in, then out (SceneFadeTranstion implements it).
 public interface ITransition {
 	
 	event OnTrasitionDelegate finishInHandler;

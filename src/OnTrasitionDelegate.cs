@@ -1,2 +1,2 @@
-// Missing from the project, written from its callers (the misspelling is theirs): a transition step.
+// A transition step.
 public delegate void OnTrasitionDelegate();

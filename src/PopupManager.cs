@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Missing from the project, written from its callers: shows the popups (prefabs named in the
+// Shows the popups (prefabs named in the
 // inspector) one at a time. The others wait in priority order, lowest first, or stay hidden for a
 // while; all of them live under this persistent object, so they survive a level load.
 public class PopupManager : MonoBehaviour {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Amf;
 using UnityEngine;
 
-// Missing from the project, written from its callers: posts each AMF request to the gateway at url
+// Posts each AMF request to the gateway at url
 // and hands the reply to the request's success or fail handler. Each call runs in its own
 // coroutine and is matched to its reply by its response number.
 public class RemoteManager : MonoBehaviour {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Missing from the project, written from its callers: runs the transition in, loads the level
+// Runs the transition in, loads the level
 // behind it, then runs the transition out.
 public class SceneManager : MonoBehaviour {
 	

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Missing from the project, written from its callers: runs the queued tasks one after another, in
+// Runs the queued tasks one after another, in
 // ascending order, and drops the rest of the queue when one fails.
 public class TaskManager : MonoBehaviour {
 	
