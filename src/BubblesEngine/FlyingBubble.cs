@@ -112,22 +112,22 @@ namespace BubblesEngine
         /// </summary>
         private void MoveStep()
         {
-            Vector2 vector = this.transform.localPosition;
-            Vector2 vector2 = vector;
-            Vector2 vector3 = vector;
-            float num = Time.deltaTime;
+            Vector2 startPosition = this.transform.localPosition;
+            Vector2 position = startPosition;
+            Vector2 endPosition = startPosition;
+            float timeLeft = Time.deltaTime;
             // Cleared when a handler has already set the final position, so the end-of-frame write
             // cannot overwrite it.
-            bool flag = true;
-            int num2 = 0;
-            int num3 = 5;
-            while (num2 < num3)
+            bool setEndPosition = true;
+            int bounce = 0;
+            int maxBounces = 5;
+            while (bounce < maxBounces)
             {
-                Vector2 a = this.velocity * num;
+                Vector2 step = this.velocity * timeLeft;
                 CollisionInfo collisionInfo;
-                if (!this.bubble.collisionManager.CheckBubbleCollision(vector2, this.radius, a, true, out collisionInfo))
+                if (!this.bubble.collisionManager.CheckBubbleCollision(position, this.radius, step, true, out collisionInfo))
                 {
-                    vector3 = vector2 + a;
+                    endPosition = position + step;
                     break;
                 }
                 // Wall and ceiling go to the bounce branch; floor and bubble hits end the flight.
@@ -135,21 +135,21 @@ namespace BubblesEngine
                 {
                     if (collisionInfo.type == CollisionType.Floor)
                     {
-                        vector3 = collisionInfo.point;
+                        endPosition = collisionInfo.point;
                         // The floor stop point comes from the collision, not the full step, so the
                         // bubble does not pass through the floor before it starts falling.
                         this.previousPosition = this.transform.localPosition;
-                        this.transform.localPosition = (Vector3)vector3 + new Vector3(0f, 0f, BubbleConsts.BUBBLE_Z_FOR_FLYING);
-                        flag = false;
+                        this.transform.localPosition = (Vector3)endPosition + new Vector3(0f, 0f, BubbleConsts.BUBBLE_Z_FOR_FLYING);
+                        setEndPosition = false;
                         this.HandleCollisionWithFloor(collisionInfo);
                         break;
                     }
                     if (collisionInfo.type == CollisionType.Bubble)
                     {
-                        vector3 = vector2 + a;
-                        this.previousPosition = vector2;
-                        this.transform.localPosition = (Vector3)vector3 + new Vector3(0f, 0f, BubbleConsts.BUBBLE_Z_FOR_FLYING);
-                        flag = false;
+                        endPosition = position + step;
+                        this.previousPosition = position;
+                        this.transform.localPosition = (Vector3)endPosition + new Vector3(0f, 0f, BubbleConsts.BUBBLE_Z_FOR_FLYING);
+                        setEndPosition = false;
                         this.HandleCollisionWithBubble(collisionInfo);
                         break;
                     }
@@ -164,36 +164,36 @@ namespace BubblesEngine
                         int line;
                         int column;
                         Bubble.GetNearestGridPosition(collisionInfo.point, out line, out column);
-                        bool flag2 = false;
+                        bool hasNeighbour = false;
                         for (int i = 0; i < Bubble.NEIGHBOURS_COUNT; i++)
                         {
                             if (this.levelController.GetBubbleNeihgobur(line, column, i) != null)
                             {
-                                flag2 = true;
+                                hasNeighbour = true;
                                 break;
                             }
                         }
-                        if (flag2)
+                        if (hasNeighbour)
                         {
-                            vector3 = vector2 + a;
+                            endPosition = position + step;
                             this.previousPosition = this.transform.localPosition;
-                            this.transform.localPosition = (Vector3)vector3 + new Vector3(0f, 0f, BubbleConsts.BUBBLE_Z_FOR_FLYING);
-                            flag = false;
+                            this.transform.localPosition = (Vector3)endPosition + new Vector3(0f, 0f, BubbleConsts.BUBBLE_Z_FOR_FLYING);
+                            setEndPosition = false;
                             this.HandleCollisionWithCeiling(collisionInfo);
                             break;
                         }
                     }
-                    Vector2 point = vector2;
+                    Vector2 legStart = position;
                     // Bounces planned during aiming are used first so the real path matches the
                     // drawn aim line. Only the contact point comes from the plan; the normal still
                     // comes from the live collision.
                     if (this.precalculatedCollisions != null)
                     {
-                        CollisionInfo collisionInfo2 = this.precalculatedCollisions[this.currentPrecalculatedCollision];
-                        if (collisionInfo2.type == CollisionType.Wall)
+                        CollisionInfo plannedCollision = this.precalculatedCollisions[this.currentPrecalculatedCollision];
+                        if (plannedCollision.type == CollisionType.Wall)
                         {
-                            vector2 = collisionInfo2.point;
-                            vector3 = vector2;
+                            position = plannedCollision.point;
+                            endPosition = position;
                             Vector2 reflected = Vector2Extension.Reflect(this.velocity, collisionInfo.normal);
                             this.velocity = reflected.normalized * this.speed;
                             this.currentPrecalculatedCollision++;
@@ -206,37 +206,35 @@ namespace BubblesEngine
                         }
                         else
                         {
-                            vector2 = collisionInfo.point;
-                            vector3 = vector2;
+                            position = collisionInfo.point;
+                            endPosition = position;
                             this.velocity = Vector2Extension.Reflect(this.velocity, collisionInfo.normal).normalized * this.speed;
                         }
                     }
                     else
                     {
-                        vector2 = collisionInfo.point;
-                        vector3 = vector2;
+                        position = collisionInfo.point;
+                        endPosition = position;
                         Vector2 reflected = Vector2Extension.Reflect(this.velocity, collisionInfo.normal);
                         this.velocity = reflected.normalized * this.speed;
                     }
                     // Time used up = distance to the bounce point / speed, and it is taken from
                     // this frame's time budget.
-                    Vector2 vector5 = vector2 - point;
-                    float num4 = vector5.magnitude / this.speed;
-                    num -= num4;
+                    timeLeft -= (position - legStart).magnitude / this.speed;
                     // A frame that ends exactly on a bounce stops here. If the loop runs out after
-                    // 5 bounces, vector3 is the last bounce point and the bubble waits there until
+                    // 5 bounces, endPosition is the last bounce point and the bubble waits there until
                     // the next frame.
-                    if (num < float.Epsilon)
+                    if (timeLeft < float.Epsilon)
                     {
                         break;
                     }
                 }
-                num2++;
+                bounce++;
             }
-            if (flag)
+            if (setEndPosition)
             {
                 this.previousPosition = this.transform.localPosition;
-                this.transform.localPosition = (Vector3)vector3 + new Vector3(0f, 0f, BubbleConsts.BUBBLE_Z_FOR_FLYING);
+                this.transform.localPosition = (Vector3)endPosition + new Vector3(0f, 0f, BubbleConsts.BUBBLE_Z_FOR_FLYING);
             }
             return;
         }
@@ -249,16 +247,16 @@ namespace BubblesEngine
             this.snapStartPosition = this.transform.localPosition;
             Vector2 point = collisionInfo.point;
             Bubble bubble = collisionInfo.bubble;
-            Vector2 vector = point - bubble.GetWorldPosition();
-            int nearestValidIndexWithVector = bubble.GetNearestValidIndexWithVector(vector);
+            Vector2 direction = point - bubble.GetWorldPosition();
+            int nearestValidIndexWithVector = bubble.GetNearestValidIndexWithVector(direction);
             Bubble neighbour = bubble.GetNeighbour(nearestValidIndexWithVector);
             // When the slot next to the hit bubble is taken, the search moves one step to that
             // occupant and tries again from there.
             if (neighbour != null)
             {
                 bubble = neighbour;
-                vector = point - bubble.GetWorldPosition();
-                nearestValidIndexWithVector = neighbour.GetNearestValidIndexWithVector(vector);
+                direction = point - bubble.GetWorldPosition();
+                nearestValidIndexWithVector = neighbour.GetNearestValidIndexWithVector(direction);
                 neighbour = bubble.GetNeighbour(nearestValidIndexWithVector);
             }
             int line;
@@ -274,20 +272,20 @@ namespace BubblesEngine
                 // Fallback: walks back along the path it came, one radius at a time, until it
                 // reaches a valid empty cell.
                 Vector2 pos = point;
-                Vector2 vector2 = (this.previousPosition - (Vector2)this.snapStartPosition).normalized * this.radius;
-                int num = 0;
+                Vector2 stepBack = (this.previousPosition - (Vector2)this.snapStartPosition).normalized * this.radius;
+                int tries = 0;
                 for (; ;)
                 {
-                    num++;
+                    tries++;
                     Bubble.GetNearestGridPosition(pos, out line, out column);
-                    pos += vector2;
+                    pos += stepBack;
                     if (Bubble.IsSlotValid(line, column) && this.levelController.GetBubble(line, column) == null)
                     {
                         break;
                     }
                     // After 20 failed steps the bubble is destroyed and no reaction or drop test
                     // follows.
-                    if (num > 20)
+                    if (tries > 20)
                     {
                         Debug.LogError("Can't find empty slot.");
                         UnityEngine.Object.Destroy(base.gameObject);
@@ -298,7 +296,7 @@ namespace BubblesEngine
                 this.bubble.column = column;
                 if (Debug.isDebugBuild)
                 {
-                    Debug.Log("Finded empty slot by checking nearest empty slot. Check interations=" + num);
+                    Debug.Log("Finded empty slot by checking nearest empty slot. Check interations=" + tries);
                 }
             }
             // The checks short-circuit in this order, so at most one reaction fires and a later

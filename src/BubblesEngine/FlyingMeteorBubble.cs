@@ -66,16 +66,16 @@ namespace BubblesEngine
         private void MoveStep()
         {
             Vector3 localPosition = this.transform.localPosition;
-            Vector2 vector = localPosition;
+            Vector2 position = localPosition;
             // Every pop this frame sits between Begin and End, so the controller can treat them as
             // one batch.
             this.levelController.NotifyBubblePopBegin();
-            Vector2 a = this.velocity * Time.deltaTime;
+            Vector2 step = this.velocity * Time.deltaTime;
             CollisionInfo collisionInfo;
             // Each pass destroys the bubble it hits, so the next check finds the next one on the
             // same step; the 100 cap stops the loop if a hit bubble is never removed.
-            int num = 100;
-            while (num > 0 && this.bubble.collisionManager.CheckBubbleCollision(vector, this.radius, a, true, out collisionInfo))
+            int triesLeft = 100;
+            while (triesLeft > 0 && this.bubble.collisionManager.CheckBubbleCollision(position, this.radius, step, true, out collisionInfo))
             {
                 if (collisionInfo.type == CollisionType.Bubble)
                 {
@@ -100,22 +100,22 @@ namespace BubblesEngine
                     this.isMoving = false;
                     // The step is cut short at the contact point before the explosion, so the
                     // final position is the wall, ceiling or floor hit.
-                    a = collisionInfo.point - vector;
+                    step = collisionInfo.point - position;
                     this.FireExplosionAnimation();
                     break;
                 }
-                num--;
-                if (num <= 0)
+                triesLeft--;
+                if (triesLeft <= 0)
                 {
                     Debug.LogError("Problem with destroying some bubbles on level.");
                     break;
                 }
             }
             this.levelController.NotifyBubblePopEnd();
-            Vector2 vector2 = vector + a;
+            Vector2 newPosition = position + step;
             Transform transform = this.transform;
             // Keeps the existing z, unlike FlyingBubble, which forces BUBBLE_Z_FOR_FLYING.
-            transform.localPosition = new Vector3(vector2.x, vector2.y, localPosition.z);
+            transform.localPosition = new Vector3(newPosition.x, newPosition.y, localPosition.z);
             return;
         }
         private void FireExplosionAnimation()
