@@ -225,13 +225,13 @@ namespace BubblesEngine
 
             if (isInfected)
             {
-                Bubble b = GetNeighbourToInfect();
-                if (b != null)
+                Bubble neighbour = GetNeighbourToInfect();
+                if (neighbour != null)
                 {
                     // The target's state is saved before it gets covered so undo can uncover it.
-                    b.RegisterUndoStep();
+                    neighbour.RegisterUndoStep();
 
-                    BubbleCrystal.InfectBubble(b, !isLeftChild, counter);
+                    BubbleCrystal.InfectBubble(neighbour, !isLeftChild, counter);
                 }
             }
         }

@@ -275,9 +275,9 @@ namespace BubblesEngine
             {
                 // One target is picked at random. A bubble listed more than once, through several
                 // children, is more likely to be chosen.
-                Bubble b = infectionTargets[Random.Range(0, infectionTargets.Count)];
-                BubbleInfectedChild bubble = BubbleInfectedChild.Infect(b, this, false);
-                if (bubble != b)
+                Bubble target = infectionTargets[Random.Range(0, infectionTargets.Count)];
+                BubbleInfectedChild bubble = BubbleInfectedChild.Infect(target, this, false);
+                if (bubble != target)
                 {
                     InternalRegisterInfectedChild(bubble);
                 }

@@ -40,28 +40,28 @@ namespace BubblesEngine
         {
             // When given a bubble that is already a child, it is upgraded in place instead of
             // getting another component.
-            BubbleInfectedChild variant = bubble as BubbleInfectedChild;
-            if (variant != null)
+            BubbleInfectedChild child = bubble as BubbleInfectedChild;
+            if (child != null)
             {
-                variant.InfectSelf(forceFullInfect);
+                child.InfectSelf(forceFullInfect);
             }
             else
             {
-                variant = bubble.gameObject.AddComponent<BubbleInfectedChild>();
+                child = bubble.gameObject.AddComponent<BubbleInfectedChild>();
 
-                variant.collisionManager = bubble.collisionManager;
-                variant.parent = parent;
-                variant.bubble = bubble;
-                variant.type = bubble.type;
-                variant.canMatchByTypeWithOtherBubbles = bubble.canMatchByTypeWithOtherBubbles;
-                variant.line = bubble.line;
-                variant.column = bubble.column;
-                variant.InfectSelf(forceFullInfect);
+                child.collisionManager = bubble.collisionManager;
+                child.parent = parent;
+                child.bubble = bubble;
+                child.type = bubble.type;
+                child.canMatchByTypeWithOtherBubbles = bubble.canMatchByTypeWithOtherBubbles;
+                child.line = bubble.line;
+                child.column = bubble.column;
+                child.InfectSelf(forceFullInfect);
 
-                return variant;
+                return child;
             }
 
-            return variant;
+            return child;
         }
 
         public override bool IsActive
@@ -250,10 +250,10 @@ namespace BubblesEngine
                 return;
             }
 
-            // Parity is read from inLevelLine; despite the name, the flag is true for odd values.
+            // Parity is read from inLevelLine; the flag is true for odd values.
             // The rotation is meant to point the half decoration toward the parent; the same-line
             // and upper/lower cases pick their angles according to this flag.
-            bool parentIsInEvenLine = parent.inLevelLine % 2 == 1;
+            bool parentIsInOddLine = parent.inLevelLine % 2 == 1;
             float angle = 0.0f;
             if (parent.inLevelLine == bubble.inLevelLine)
             {
@@ -270,7 +270,7 @@ namespace BubblesEngine
             else if (parent.inLevelLine < bubble.inLevelLine)
             {
                 // upper line
-                if (parentIsInEvenLine)
+                if (parentIsInOddLine)
                 {
                     if (bubble.inLevelColumn > parent.inLevelColumn)
                     {
@@ -296,7 +296,7 @@ namespace BubblesEngine
             else
             {
                 // bottom line
-                if (parentIsInEvenLine)
+                if (parentIsInOddLine)
                 {
                     if (bubble.inLevelColumn > parent.inLevelColumn)
                     {

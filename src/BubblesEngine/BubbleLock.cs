@@ -56,21 +56,21 @@ namespace BubblesEngine
             Unlock(false);
         }
 
-        public void GetInternalState(out bool disamred, out bool locked, out bool shouldUnlock)
+        public void GetInternalState(out bool disarmed, out bool locked, out bool shouldUnlock)
         {
-            disamred = disarmed;
+            disarmed = this.disarmed;
             locked = this.locked;
             shouldUnlock = this.shouldUnlock;
         }
 
-        public void SetInternalState(bool disamred, bool locked, bool shouldUnlock)
+        public void SetInternalState(bool disarmed, bool locked, bool shouldUnlock)
         {
-            this.disarmed = disamred;
+            this.disarmed = disarmed;
             this.shouldUnlock = shouldUnlock;
 
             // A disarmed or unlocked state is applied at once; a locked state is rebuilt in
             // LateUpdate, after neighbours from the same undo have been restored.
-            if (disamred || !locked)
+            if (disarmed || !locked)
             {
                 Unlock(false);
             }

@@ -132,12 +132,12 @@ namespace BubblesEngine
 		
 		private void FireAnimation(Bubble bubble)
 		{
-			ParticleRenderer ptr = bubble.GetComponent<ParticleRenderer>();
-			if(ptr != null)
+			ParticleRenderer particleRenderer = bubble.GetComponent<ParticleRenderer>();
+			if(particleRenderer != null)
 			{
-				ptr.material = SharedPrefabs.Instance.OnionExplosionMaterial;
-				ptr.uvAnimationXTile = 6;
-				ptr.uvAnimationYTile = 4;
+				particleRenderer.material = SharedPrefabs.Instance.OnionExplosionMaterial;
+				particleRenderer.uvAnimationXTile = 6;
+				particleRenderer.uvAnimationYTile = 4;
 				
 				// This starts the emitter of the bubble passed in, the onion or a neighbour.
 				bubble.particleEmitter.emit = true;

@@ -71,14 +71,14 @@ namespace BubblesEngine
 
         public override void UpdateAfterShoot()
         {
-            bool isSshActive = (GamePlayUserData.stoneOfRotate > 0);
+            bool isStoneActive = (GamePlayUserData.stoneOfRotate > 0);
 
             RegisterUndoStep();
 
             // counter alternates 0 and 1. With the stone active, only every other shot rotates.
             counter = (counter + 1) & 0x1;
 
-            if (!isSshActive || counter == 1)
+            if (!isStoneActive || counter == 1)
             {
                 Rotate();
             }

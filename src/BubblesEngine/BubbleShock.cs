@@ -94,18 +94,18 @@ namespace BubblesEngine
 						{
 							bubbleDroppedOrDestroyed = true;
 							
-							BubbleInfectedChild infcB = currentBubble as BubbleInfectedChild;
+							BubbleInfectedChild infectedChild = currentBubble as BubbleInfectedChild;
 							
 							// A fully infected child is not popped. It is only disarmed.
-							if (infcB == null || !infcB.IsFullInfected)
+							if (infectedChild == null || !infectedChild.IsFullInfected)
 							{	
-								ParticleRenderer ptr = currentBubble.GetComponent<ParticleRenderer>();
-								if (ptr != null)
+								ParticleRenderer particleRenderer = currentBubble.GetComponent<ParticleRenderer>();
+								if (particleRenderer != null)
 								{
 									// Gives the pop a flash particle sheet of 5 by 3 frames.
-									ptr.material = Resources.Load("Graphics/Low/GamePlay/Animation/FrashMaterial", typeof(Material)) as Material;
-									ptr.uvAnimationXTile = 5;
-									ptr.uvAnimationYTile = 3;
+									particleRenderer.material = Resources.Load("Graphics/Low/GamePlay/Animation/FrashMaterial", typeof(Material)) as Material;
+									particleRenderer.uvAnimationXTile = 5;
+									particleRenderer.uvAnimationYTile = 3;
 								}
 								
 								currentBubble.DestroyWithSpecial();
@@ -113,7 +113,7 @@ namespace BubblesEngine
 							}
 							else
 							{
-								infcB.Disarm();
+								infectedChild.Disarm();
 							}
 						}
 					}

@@ -9,7 +9,7 @@ namespace BubblesEngine
     {
         public InfectedBubbleUndoStep(BubbleInfected bubble) : base(bubble)
         {
-            bubble.GetInternalState(out this.counter, out disaremd, out this.gridCoords);
+            bubble.GetInternalState(out this.counter, out disarmed, out this.gridCoords);
         }
         public override void Execute()
         {
@@ -17,7 +17,7 @@ namespace BubblesEngine
             BubbleInfected bubbleInfected = this.newBubble as BubbleInfected;
             if (bubbleInfected != null)
             {
-                bubbleInfected.SetInternalState(this.counter, this.disaremd, this.gridCoords);
+                bubbleInfected.SetInternalState(this.counter, this.disarmed, this.gridCoords);
             }
             else
             {
@@ -26,6 +26,6 @@ namespace BubblesEngine
         }
         private GridCoord[] gridCoords;
         private int counter;
-        private bool disaremd;
+        private bool disarmed;
     }
 }
