@@ -71,7 +71,6 @@ namespace BubblesEngine
 
 		public override void DestroyByType(Vector2 startPosition)
 		{
-			return;
 		}
 
 		/// <summary>

@@ -26,7 +26,6 @@ namespace BubblesEngine
             // exist in the scene before Register runs.
             this.levelController = (FindObjectOfType(typeof(LevelControl)) as LevelControl);
             this.Register();
-            Transform transform = this.transform;
             // Position values below are local to the collision manager, the same space
             // CheckBubbleCollision and the grid work in.
             transform.parent = this.bubble.collisionManager.transform;
@@ -48,12 +47,10 @@ namespace BubblesEngine
             this.currentPrecalculatedCollision = 0;
             if (this.bubble.mainBubbleGraph != null)
             {
-                Transform transform2 = this.bubble.mainBubbleGraph.transform;
-                transform2.localScale = new Vector3(1f, 1f, 1f);
+                this.bubble.mainBubbleGraph.transform.localScale = new Vector3(1f, 1f, 1f);
             }
             // Movement starts on the next Update; until then the bubble sits at startPosition.
             this.move = true;
-            return;
         }
         public float GetRadius()
         {
@@ -62,7 +59,6 @@ namespace BubblesEngine
         private void Awake()
         {
             this.bubble = base.GetComponent<Bubble>();
-            return;
         }
         private void Update()
         {
@@ -77,12 +73,10 @@ namespace BubblesEngine
                     this.SnapStep();
                 }
             }
-            return;
         }
         private void OnDestroy()
         {
             this.Unregister();
-            return;
         }
         /// <summary>
         /// Slides from where the flying bubble touched to its grid cell over SNAPPING_TIME seconds,
@@ -95,7 +89,6 @@ namespace BubblesEngine
             if (this.snapTime < FlyingBubble.SNAPPING_TIME)
             {
                 float t = this.snapTime / FlyingBubble.SNAPPING_TIME;
-                Transform transform = this.transform;
                 transform.localPosition = Vector3.Lerp(this.snapStartPosition, this.snapTargetPosition, t);
             }
             else
@@ -103,7 +96,6 @@ namespace BubblesEngine
                 this.transform.localPosition = this.snapTargetPosition;
                 this.DestroyThisComponent();
             }
-            return;
         }
         /// <summary>
         /// Moves one frame's distance, bouncing off walls and ceiling up to 5 times in the frame.
@@ -236,7 +228,6 @@ namespace BubblesEngine
                 this.previousPosition = this.transform.localPosition;
                 this.transform.localPosition = (Vector3)endPosition + new Vector3(0f, 0f, BubbleConsts.BUBBLE_Z_FOR_FLYING);
             }
-            return;
         }
         /// <summary>
         /// Finds the grid cell for a bubble that hit another bubble, then either lets the bubbles
@@ -322,7 +313,6 @@ namespace BubblesEngine
             // Runs after both a reaction and a snap, so bubbles left without support are dropped
             // either way.
             this.levelController.RequestTestAndDropBubbles();
-            return;
         }
         private void HandleCollisionWithCeiling(CollisionInfo collisionInfo)
         {
@@ -362,7 +352,6 @@ namespace BubblesEngine
                 Debug.LogError("Can't use slot. Slot is occupied by other bubble.");
                 UnityEngine.Object.Destroy(base.gameObject);
             }
-            return;
         }
         /// <summary>
         /// Control passes to FallingBubble; only the flying component goes, and the bubble object
@@ -373,7 +362,6 @@ namespace BubblesEngine
             this.bubble.collisionManager.levelController.NotifyFlyingBubbleHitFloor();
             FallingBubble.Fire(this.bubble, true);
             this.DestroyThisComponent();
-            return;
         }
         /// <summary>
         /// Unregisters at once instead of waiting for OnDestroy, because Destroy takes effect only
@@ -383,13 +371,11 @@ namespace BubblesEngine
         {
             this.Unregister();
             UnityEngine.Object.Destroy(this);
-            return;
         }
         private void DestroyBubble()
         {
             this.Unregister();
             this.bubble.DestroyBubble();
-            return;
         }
         /// <summary>
         /// The registered flag keeps the level controller's count to one entry per flight, even
@@ -402,7 +388,6 @@ namespace BubblesEngine
                 this.registered = true;
                 this.levelController.RegisterFlyingBubble(this);
             }
-            return;
         }
         private void Unregister()
         {
@@ -411,7 +396,6 @@ namespace BubblesEngine
                 this.registered = false;
                 this.levelController.UnregisterFlyingBubble(this);
             }
-            return;
         }
         GameObject IFlyingBubble.gameObject
         {

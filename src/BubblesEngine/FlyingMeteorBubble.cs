@@ -30,11 +30,9 @@ namespace BubblesEngine
             this.velocity = startDirection.normalized * this.speed;
             if (this.bubble.mainBubbleGraph != null)
             {
-                Transform transform = this.bubble.mainBubbleGraph.transform;
-                transform.localScale = new Vector3(1f, 1f, 1f);
+                this.bubble.mainBubbleGraph.transform.localScale = new Vector3(1f, 1f, 1f);
             }
             this.isMoving = true;
-            return;
         }
         public float GetRadius()
         {
@@ -43,7 +41,6 @@ namespace BubblesEngine
         private void Awake()
         {
             this.bubble = base.GetComponent<Bubble>();
-            return;
         }
         private void Update()
         {
@@ -51,7 +48,6 @@ namespace BubblesEngine
             {
                 this.MoveStep();
             }
-            return;
         }
         private void OnDestroy()
         {
@@ -61,7 +57,6 @@ namespace BubblesEngine
             {
                 this.Unregister();
             }
-            return;
         }
         private void MoveStep()
         {
@@ -113,16 +108,13 @@ namespace BubblesEngine
             }
             this.levelController.NotifyBubblePopEnd();
             Vector2 newPosition = position + step;
-            Transform transform = this.transform;
             // Keeps the existing z, unlike FlyingBubble, which forces BUBBLE_Z_FOR_FLYING.
             transform.localPosition = new Vector3(newPosition.x, newPosition.y, localPosition.z);
-            return;
         }
         private void FireExplosionAnimation()
         {
             this.Unregister();
             this.bubble.DestroyBubble();
-            return;
         }
         private void Register()
         {
@@ -132,7 +124,6 @@ namespace BubblesEngine
                 this.bubble.collisionManager.levelController.RegisterFlyingBubble(this);
                 this.bubble.collisionManager.levelController.RegisterWatchedBubble(this.transform);
             }
-            return;
         }
         private void Unregister()
         {
@@ -142,7 +133,6 @@ namespace BubblesEngine
                 this.bubble.collisionManager.levelController.UnregisterFlyingBubble(this);
                 this.bubble.collisionManager.levelController.UnregisterWatchedBubble(this.transform);
             }
-            return;
         }
         GameObject IFlyingBubble.gameObject
         {

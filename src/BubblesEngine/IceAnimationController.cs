@@ -22,7 +22,6 @@ namespace BubblesEngine
             this.freezingAnimation.Rewind();
             this.freezingAnimation.Play();
             GamePlaySoundController.Instance.CrystalBubbleSound();
-            return;
         }
 
         public void PlayBreakAnimation()
@@ -35,7 +34,6 @@ namespace BubblesEngine
             this.breakingAnimation.Rewind();
             this.breakingAnimation.Play();
             GamePlaySoundController.Instance.CrystalBubbleSound();
-            return;
         }
 
         /// <summary>
@@ -50,7 +48,6 @@ namespace BubblesEngine
             {
                 this.onFreezingAnimationDone();
             }
-            return;
         }
 
         /// <summary>
@@ -63,7 +60,6 @@ namespace BubblesEngine
             {
                 this.onBreakingAnimationDone();
             }
-            return;
         }
 
         /// <summary>
@@ -74,7 +70,6 @@ namespace BubblesEngine
         {
             this.freezingSpriteAnimation = this.freezingAnimation.GetComponent<UVMeshSpriteAnimation>();
             this.breakingSpriteAnimation = this.breakingAnimation.GetComponent<UVMeshSpriteAnimation>();
-            return;
         }
 
         public Animation freezingAnimation;

@@ -11,7 +11,6 @@ namespace BubblesEngine
         public void OnFreezingAnimationDone()
         {
             this.animationController.OnFreezingAnimationDone();
-            return;
         }
     }
 }

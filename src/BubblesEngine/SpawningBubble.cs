@@ -23,7 +23,6 @@ namespace BubblesEngine
             this.time = 0f;
             this.levelController = this.bubble.collisionManager.levelController;
             this.Register();
-            return;
         }
         private void Update()
         {
@@ -41,7 +40,6 @@ namespace BubblesEngine
             {
                 this.FinalizeMove();
             }
-            return;
         }
         private void FinalizeMove()
         {
@@ -58,7 +56,6 @@ namespace BubblesEngine
             this.bubble.IsStatic = true;
             this.bubble.SetPositionToGrid();
             UnityEngine.Object.Destroy(this);
-            return;
         }
         private void Register()
         {
@@ -68,7 +65,6 @@ namespace BubblesEngine
                 this.levelController.Reserve(this.bubble);
                 this.levelController.RegisterSpawningBubble(this.bubble);
             }
-            return;
         }
         private void Unregister()
         {
@@ -78,7 +74,6 @@ namespace BubblesEngine
                 this.levelController.CancelReservation(this.bubble);
                 this.levelController.UnregisterSpawningBubble(this.bubble);
             }
-            return;
         }
 
         private void OnDestroy()
