@@ -189,7 +189,7 @@ namespace BubblesEngine
         {
             // Only these two types stop falling and play the cage animation; other types keep
             // bouncing after the first floor hit.
-            if (bubble.type == 30 || bubble.type == 33)
+            if (bubble.type == LevelGridLoader.BUBBLE_TYPE_CAGE_BIG || bubble.type == LevelGridLoader.BUBBLE_TYPE_CAGE_SMALL)
             {
                 time = 0;
                 falling = false;
