@@ -1,6 +1,6 @@
-// Missing from the project, written from its callers (BubbleBeehive.FireDisaster, LosePopup's
-// LOSE_POPUP_BEEZE flag): one bee of a hive. It flies to the swarm ("beezAnimation"); the first
-// bee then shows the swarm for a while and ends the level in the lose popup, as the hawk does.
+// One bee of a hive (BubbleBeehive.FireDisaster, LosePopup's LOSE_POPUP_BEEZE flag). It flies
+// to the swarm ("beezAnimation"); the first bee then shows the swarm for a while and ends the
+// level in the lose popup, as the hawk does.
 namespace BubblesEngine
 {
     using System.Collections;
