@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Runtime.CompilerServices;
 using Amf;
 
 public class RemoveLifeRemote : BaseBehaviour, ITask

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using System.Runtime.CompilerServices;
 using Amf;
 
 public class SaveUserRemote : BaseBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Amf;
-using System.Runtime.CompilerServices;
 
 public class SetupGameRemote : BaseBehaviour, ITask
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using System.Runtime.CompilerServices;
 using Amf;
 
 public class UpdatePowerUpInGame : BaseBehaviour {
