@@ -115,13 +115,7 @@ public class StarsControler : MonoBehaviour {
         }
         else if (actualScore > star_1 && actualScore <= star_2)
         {
-            if (!activeStars[0])
-            {
-                GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
-                stars[0].OnTextureChange(goldStar);
-                Instantiate(starEffect, stars[0].transform.position + new Vector3(0.2f, 0, -0.2f), stars[0].transform.rotation);
-                activeStars[0] = true;
-            }
+            lightStar(0);
 
             float m = (StarRegion[1].By - StarRegion[1].Ay) / (StarRegion[1].Bx - StarRegion[1].Ax);
             float c = StarRegion[1].Ay - (m * StarRegion[1].Ax);
@@ -139,20 +133,8 @@ public class StarsControler : MonoBehaviour {
         else if (actualScore > star_2 && actualScore <= star_3)
         {
 
-            if (!activeStars[0])
-            {
-                GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
-                stars[0].OnTextureChange(goldStar);
-                Instantiate(starEffect, stars[0].transform.position + new Vector3(0.2f, 0, -0.2f), stars[0].transform.rotation);
-                activeStars[0] = true;
-            }
-            if (!activeStars[1])
-            {
-                GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
-                stars[1].OnTextureChange(goldStar);
-                Instantiate(starEffect, stars[1].transform.position + new Vector3(0.2f, 0, -0.2f), stars[1].transform.rotation);
-                activeStars[1] = true;
-            }
+            lightStar(0);
+            lightStar(1);
 
 
             float m = (StarRegion[2].By - StarRegion[2].Ay) / (StarRegion[2].Bx - StarRegion[2].Ax);
@@ -168,27 +150,21 @@ public class StarsControler : MonoBehaviour {
         {
             // Above star_3 the bar is full, and a lower star not yet lit lights with its own effect.
             setProgressBar(actualScore, 2);
-            if (!activeStars[0])
-            {
-                GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
-                stars[0].OnTextureChange(goldStar);
-                Instantiate(starEffect, stars[0].transform.position + new Vector3(0.2f, 0, -0.2f), stars[0].transform.rotation);
-                activeStars[0] = true;
-            }
-            if (!activeStars[1])
-            {
-                GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
-                stars[1].OnTextureChange(goldStar);
-                Instantiate(starEffect, stars[1].transform.position + new Vector3(0.2f, 0, -0.2f), stars[1].transform.rotation);
-                activeStars[1] = true;
-            }
-            if (!activeStars[2])
-            {
-                GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
-                stars[2].OnTextureChange(goldStar);                
-                Instantiate(starEffect, stars[2].transform.position + new Vector3(0.2f, 0, -0.2f), stars[2].transform.rotation);
-                activeStars[2] = true;
-            }           
+            lightStar(0);
+            lightStar(1);
+            lightStar(2);
+        }
+    }
+
+    // A star not yet lit gets its sound, gold texture and effect once.
+    private void lightStar(int index)
+    {
+        if (!activeStars[index])
+        {
+            GameObject.Find("-Sounds").SendMessage("PlayStarGetSound");
+            stars[index].OnTextureChange(goldStar);
+            Instantiate(starEffect, stars[index].transform.position + new Vector3(0.2f, 0, -0.2f), stars[index].transform.rotation);
+            activeStars[index] = true;
         }
     }
 
