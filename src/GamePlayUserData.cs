@@ -216,15 +216,14 @@ public class GamePlayUserData : BaseBehaviour {
 		AddPlayerCoins(0);
 		AddPlayerCash(0);
 		
-		// These items, apart from rotate, infect, dino-sizer and snail, are dereferenced without a
-		// null check, so they must exist in the game model.
+		// These items, apart from rotate, infect and snail, are dereferenced without a null check, so
+		// they must exist in the game model.
 		ItemData choice = _gameModel.getItem("choice");
 		ItemData hatcher = _gameModel.getItem(23);
 		ItemData iceDelay = _gameModel.getItem(26);
 		ItemData disasterLimit = _gameModel.getItem(28);
         ItemData rotate = _gameModel.getItem(24);
         ItemData infect = _gameModel.getItem(27);
-        ItemData dinoSizer = _gameModel.getItem(22);
 		ItemData snail = _gameModel.getItem("snail");
 		_helper_Snail = snail != null ? snail.quantity > 0 : false;
 		
