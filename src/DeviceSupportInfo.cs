@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Picks the graphics tier ("Low", "Med"...)
-// whose minimum screen size, graphics memory and dpi the device meets.
+// Picks the graphics tier ("Low", "Med"...) whose minimum screen size, graphics memory and dpi the
+// device meets.
 public class DeviceSupportInfo : MonoBehaviour {
 	
 	public static string GraphicPrefix;

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// Hands each dispatched event to the handlers
-// added under its name.
+// Hands each dispatched event to the handlers added under its name.
 public class EventManager : Singleton<EventManager>
 {
 	private Dictionary<string, List<Action<IEvent>>> _handlers = new Dictionary<string, List<Action<IEvent>>>();

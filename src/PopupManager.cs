@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Shows the popups (prefabs named in the
-// inspector) one at a time. The others wait in priority order, lowest first, or stay hidden for a
-// while; all of them live under this persistent object, so they survive a level load.
+// Shows the popups (prefabs named in the inspector) one at a time. The others wait in priority
+// order, lowest first, or stay hidden for a while; all of them live under this persistent object,
+// so they survive a level load.
 public class PopupManager : MonoBehaviour {
 	
 	public List<NamePrefabPair> popups = new List<NamePrefabPair>();

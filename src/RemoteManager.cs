@@ -4,9 +4,8 @@ using System.Collections.Generic;
 using Amf;
 using UnityEngine;
 
-// Posts each AMF request to the gateway at url
-// and hands the reply to the request's success or fail handler. Each call runs in its own
-// coroutine and is matched to its reply by its response number.
+// Posts each AMF request to the gateway at url and hands the reply to the request's success or fail
+// handler. Each call runs in its own coroutine and is matched to its reply by its response number.
 public class RemoteManager : MonoBehaviour {
 	
 	public string url;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
-// Runs the transition in, loads the level
-// behind it, then runs the transition out.
+// Runs the transition in, loads the level behind it, then runs the transition out.
 public class SceneManager : MonoBehaviour {
 	
 	public void ChangeScene(string sceneName, ITransition transition)

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Runs the queued tasks one after another, in
-// ascending order, and drops the rest of the queue when one fails.
+// Runs the queued tasks one after another, in ascending order, and drops the rest of the queue when
+// one fails.
 public class TaskManager : MonoBehaviour {
 	
 	private List<KeyValuePair<int, ITask>> _tasks = new List<KeyValuePair<int, ITask>>();
